@@ -1,0 +1,18 @@
+using UnityTest;
+
+/// <summary>
+/// A read-only view of one test outcome; every member is a getter.
+/// </summary>
+public interface ITestResult {
+    TestResultState ResultState { get; }
+    string Message { get; }
+    string Logs { get; }
+    bool Executed { get; }
+    string Name { get; }
+    string FullName { get; }
+    string Id { get; }
+    bool IsSuccess { get; }
+    double Duration { get; }
+    string StackTrace { get; }
+    bool IsIgnored { get; }
+}

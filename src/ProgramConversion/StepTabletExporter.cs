@@ -1,0 +1,66 @@
+using System.Xml;
+using Persistence;
+using EV3Programs.Representation.BlockDefs;
+
+namespace ProgramConversion
+{
+
+/// <summary>
+/// Maps steps to tablet element names: StartBlock, ConfigurableWaitFor, or ConfigurableMethodCall
+/// for everything else.
+/// </summary>
+internal class StepTabletExporter : StepExporter
+{
+	private readonly NamespacesTablet NS;
+
+	public StepTabletExporter(TerminalTabletExporter terminalExporter)
+		: base(terminalExporter)
+	{
+		NS = new NamespacesTablet();
+	}
+
+	protected override XmlElement CreateStepElement(Step step, EV3PProgram program)
+	{
+		string elementName;
+		if (step is StartStep)
+			elementName = "StartBlock";
+		else if (step is WaitStep)
+			elementName = "ConfigurableWaitFor";
+		else
+			elementName = "ConfigurableMethodCall";
+
+		XmlElement element = program.CreateElement(elementName, NS.X3_NS);
+		return element;
+	}
+
+	/// <summary>
+	/// Block kinds are recognised by exact, case-sensitive GVI file name.
+	/// </summary>
+	protected override bool IsStopAfterNumberIterations(string gviName)
+	{
+		return gviName == "StopAfterNumberIterations.gvi";
+	}
+
+	protected override bool IsIRProximityCompare(string gviName)
+	{
+		return gviName == "IRProximityCompare.gvi";
+	}
+
+	protected override bool IsStartBlock(string gviName)
+	{
+		return gviName == "X3CustomDfirSimple_2A058539-ED76-4476-93FE-CCE8AA559C5A_StartBlock.gvi";
+	}
+
+	protected override bool IsTimeCompare(string gviName)
+	{
+		return gviName == "TimeCompare.gvi";
+	}
+
+	protected override string TargetValueForMode(IBlockModeDefinition modeDef)
+	{
+		// The tablet format stores the mode's GVI name as the target.
+		return modeDef.GVIName();
+	}
+}
+
+}

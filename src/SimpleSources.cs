@@ -1,0 +1,2 @@
+using EV3Programs.Representation;
+using EV3Programs.Common;

@@ -1,0 +1,15 @@
+using UnityEngine;
+using Controller;
+using Model;
+using Managers;
+using Messaging;
+
+namespace UI 
+{
+    /// <summary>
+    /// Adds nothing to Snap; exists as its own type.
+    /// </summary>
+    public class StretchableSnap : Snap 
+    {
+    }
+}
