@@ -3,7 +3,7 @@ namespace BlockDefs {
 	/// Holds the data shared by action and condition blocks; the display name is looked up through
 	/// the localization helper by the block id on each call.
 	/// </summary>
-	internal class AbstractBlockDefinition : IBlockDefinition {
+	public class AbstractBlockDefinition : IBlockDefinition {
 		private readonly string id;
 		private readonly string iconFileName;
 
@@ -64,7 +64,7 @@ namespace BlockDefs {
 		}
 	}
 
-	internal class ConditionBlockDefinition : AbstractBlockDefinition, IBlockDefinition, IConditionBlockDefinition {
+	public class ConditionBlockDefinition : AbstractBlockDefinition, IBlockDefinition, IConditionBlockDefinition {
 		public delegate object VisitImpl (IConditionBlockVisitor visitor, object arg);
 
 		private readonly VisitImpl visitImpl;

@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Xml.Linq;
 using ICSharpCode.SharpZipLib.Zip;
-using Notifications;
-using Utilities;
 
 namespace BlockDefs
 {
@@ -13,12 +11,12 @@ namespace BlockDefs
         /// Static initializers in this class run in textual order. Any field that refers to another
         /// static field must come after it, or it reads null at initialization.
         /// </summary>
-        public static readonly DiscreteMeasurementSource dms_BrickButtonsCheck = new DiscreteMeasurementSource("Brick-Buttons-Check");
+        public static readonly DiscreteMeasurementSource dms_BrickButtonsCheck = new DiscreteMeasurementSource("Brick-Buttons-Check", null);
         /// <summary>
         /// Only the switch Measure mode and the brick-button Change wait use this source. The
         /// Compare modes use dms_BrickButtonsCheck instead.
         /// </summary>
-        public static readonly DiscreteMeasurementSource dms_PressedBrickButton = new DiscreteMeasurementSource("Pressed-Brick-Button");
+        public static readonly DiscreteMeasurementSource dms_PressedBrickButton = new DiscreteMeasurementSource("Pressed-Brick-Button", null);
         /// <summary>
         /// Each measurement source carries the port parameter of its sensor. This lets a condition
         /// built on it find which port to read.

@@ -7,7 +7,7 @@ namespace BlockDefs {
 	/// A single mode of a block. The visit delegates decide which visitor method is called, so
 	/// subclasses close over their extra data in lambdas.
 	/// </summary>
-	internal class BlockModeDefinition : IBlockModeDefinition {
+	public class BlockModeDefinition : IBlockModeDefinition {
 		public delegate void VisitImpl(IBlockModeVisitor visitor, string[] ports, object[] parameters);
 		public delegate void OutVisitImpl(IBlockModeOutVisitor visitor, string[] ports, object[] parameters);
 		private readonly string id;
@@ -115,7 +115,7 @@ namespace BlockDefs {
 	/// Both lambdas capture the constructor's condition argument, so the visitor receives the
 	/// condition fixed at construction.
 	/// </summary>
-	internal class ConditionBlockModeDefinition : BlockModeDefinition, IConditionBlockModeDefinition {
+	public class ConditionBlockModeDefinition : BlockModeDefinition, IConditionBlockModeDefinition {
 
 		public delegate void CondVisitImpl(IBlockModeVisitor visitor, string[] ports, object[] parameters, ICondition Condition);
 		public delegate void OutCondVisitImpl(IBlockModeOutVisitor visitor, string[] ports, object[] parameters, ICondition Condition);
@@ -145,7 +145,7 @@ namespace BlockDefs {
 	/// <summary>
 	/// As with the condition modes, the selector source is captured by the lambdas at construction.
 	/// </summary>
-	internal class SelectorBlockModeDefinition : BlockModeDefinition, ISelectorBlockModeDefinition {
+	public class SelectorBlockModeDefinition : BlockModeDefinition, ISelectorBlockModeDefinition {
 		public readonly IDiscreteMeasurementSource selectorSource;
 		
 				public delegate void SelectorVisitImpl(IBlockModeVisitor visitor, string[] ports, object[] parameters, IDiscreteMeasurementSource selectorSource);

@@ -10,7 +10,7 @@ namespace BlockDefs {
 		
 	}
 
-	internal class AnalogMeasurementSource : IAnalogMeasurementSource {
+	public class AnalogMeasurementSource : IAnalogMeasurementSource {
 			private string mType;
 			/// <summary>
 			/// Null when the sensor has no sub type.
@@ -40,7 +40,7 @@ namespace BlockDefs {
 			}
 	}
 
-	internal class DiscreteMeasurementSource : IDiscreteMeasurementSource {
+	public class DiscreteMeasurementSource : IDiscreteMeasurementSource {
 			private string mType;
 			private IPortParameterDefinition portParameterDefinition;
 

@@ -91,7 +91,7 @@ namespace Managers
 
         private void Initialize()
         {
-            LogManager.RootLevel = Debug.isDebugBuild ? LogLevel.DEBUG : LogLevel.WARN;
+            LogManager.RootLevel = Debug.isDebugBuild ? LogLevel.Debug : LogLevel.Warn;
             LogManager.AddAppender(new LEGO.WelraLor.Logger.UnityEngineLogAppender());  // Enable normal UnityEngineLog
             if (!FeatureManager.Mode.PRODUCTION.Equals(FeatureManager.ActiveMode()))
             {

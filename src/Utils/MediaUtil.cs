@@ -15,7 +15,7 @@ namespace Utils
         #region Sound Methods
 
         /// <summary>
-        /// This Method adds a 16-byte header to the audio data byte[]
+        /// This Method adds the 8-byte RSF header to the audio data byte[], the one RemoveRSFHeader takes off
         /// This is needed to ensure compatibility to htxt
         /// </summary>
         /// <param name="soundData">referenced soundData array. Used to ensure performance by not copying the array unnecessarily</param>
@@ -25,9 +25,9 @@ namespace Utils
             // On a little-endian host the header gets the high byte first: 1000 (0x03E8) gives
             // 0x03, 0xE8.
             byte[] tempLen = BitConverter.GetBytes((ushort)soundData.Length);
-            byte[] rsfHeader = { 0x01, 0x00, tempLen[1], tempLen[0], 0x1F, 0x40, 0x00, 0x00, 0x80, 0x80, 0x80, 0x80, 0x80, 0x80, 0x80, 0x80 };
+            byte[] rsfHeader = { 0x01, 0x00, tempLen[1], tempLen[0], 0x1F, 0x40, 0x00, 0x00 };
 
-            // The result is 16 bytes longer, e.g. 1000 bytes of data give 1016.
+            // The result is 8 bytes longer, e.g. 1000 bytes of data give 1008.
             byte[] newData = new byte[rsfHeader.Length + soundData.Length];
             System.Buffer.BlockCopy(rsfHeader, 0, newData, 0, rsfHeader.Length);
             System.Buffer.BlockCopy(soundData, 0, newData, rsfHeader.Length, soundData.Length);

@@ -8,7 +8,6 @@ using EV3Programs.Compiler.Model2;
 using EV3Programs.Compiler.Model3;
 using EV3Programs.Compiler.Optimization;
 using EV3Programs.Compiler.Translation;
-using EV3Programs.Compiler.TypeCheck;
 using EV3Programs.Compiler.Emitter;
 using EV3Programs.Compiler.SymbolicBytecode;
 using EV3Programs.Compiler.BCTranslation;

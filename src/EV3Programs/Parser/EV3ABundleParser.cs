@@ -2,15 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using UnityEngine;
 using EV3Programs.Common;
 using EV3Programs.Representation;
-using EV3Programs.Persistence;
-using EV3Programs.ProgramConversion;
-using EV3Programs.Rep;
+using ProgramConversion;
 using System.Collections;
 using LitJson;
-using EV3Programs.Compiler.LLConstants;
 
 namespace EV3Programs.Parser
 {

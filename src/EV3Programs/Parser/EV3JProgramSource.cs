@@ -1,13 +1,6 @@
 using System;
-using EV3Programs.Rep;
-using EV3Programs.Compiler.LLConstants;
 using EV3Programs.Common;
-using UnityEngine;
-using LEGO.WelraLor.Commands.AssignCommand;
 using EV3Programs.Representation;
-using EV3Programs.Managers;
-using UnityEngine.UI;
-using EV3Programs.UI.Utility;
 
 namespace EV3Programs.Parser
 {

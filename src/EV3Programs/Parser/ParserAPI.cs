@@ -1,11 +1,5 @@
-using EV3Programs.Compiler.LLConstants;
 using EV3Programs.Common;
-using UnityEngine;
-using LEGO.WelraLor.Commands.AssignCommand;
 using EV3Programs.Representation;
-using EV3Programs.Managers;
-using UnityEngine.UI;
-using EV3Programs.UI.Utility;
 
 namespace EV3Programs.Parser
 {

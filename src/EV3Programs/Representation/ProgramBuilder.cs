@@ -1,6 +1,4 @@
 using System;
-using LEGO.WelraLor;
-using LEGO.WelraLor.Logger;
 
 namespace EV3Programs.Representation {
     /// <summary>

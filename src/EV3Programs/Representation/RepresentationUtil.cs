@@ -8,7 +8,7 @@ namespace EV3Programs.Representation
         /// Returns the logical negation, not the mirrored relation: GreaterThan becomes
         /// LessThanOrEqual, not LessThan.
         /// </summary>
-        public static Comparison Invert(Comparison cmp)
+        public static Comparison Invert(this Comparison cmp)
         {
             switch (cmp)
             {

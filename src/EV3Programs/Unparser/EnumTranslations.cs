@@ -27,55 +27,55 @@ namespace EV3Programs.Unparser {
         /// A value added to one of these enums but not given a name here converts to null.
         /// </summary>
         static EnumTranslations() {
-            CommentColorNames[(int)Represent.CommentColor.OK] = "green";
-            CommentColorNames[(int)Represent.CommentColor.Hmm] = "yellow";
-            CommentColorNames[(int)Represent.CommentColor.Missing] = "purple";
+            CommentColorNames[(int)Represent.CommentColor.Green] = "green";
+            CommentColorNames[(int)Represent.CommentColor.Yellow] = "yellow";
+            CommentColorNames[(int)Represent.CommentColor.Purple] = "purple";
 
 
-            BrickLEDColorNames[(int)Represent.BrickLEDColor.Off] = "black";
-            BrickLEDColorNames[(int)Represent.BrickLEDColor.Green] = "green";
-            BrickLEDColorNames[(int)Represent.BrickLEDColor.Red] = "red";
-            BrickLEDColorNames[(int)Represent.BrickLEDColor.Orange] = "orange";
+            BrickLEDColorNames[(int)Represent.BrickLEDColor.BLACK] = "black";
+            BrickLEDColorNames[(int)Represent.BrickLEDColor.GREEN] = "green";
+            BrickLEDColorNames[(int)Represent.BrickLEDColor.RED] = "red";
+            BrickLEDColorNames[(int)Represent.BrickLEDColor.ORANGE] = "orange";
 
-            BrickLEDPatternNames[(int)Represent.BrickLEDPattern.Constant] = "constant";
-            BrickLEDPatternNames[(int)Represent.BrickLEDPattern.Flash] = "flash";
-            BrickLEDPatternNames[(int)Represent.BrickLEDPattern.Pulse] = "pulse";
+            BrickLEDPatternNames[(int)Represent.BrickLEDPattern.CONSTANT] = "constant";
+            BrickLEDPatternNames[(int)Represent.BrickLEDPattern.FLASH] = "flash";
+            BrickLEDPatternNames[(int)Represent.BrickLEDPattern.PULSE] = "pulse";
 
-            SoundPlayModeNames[(int)Represent.SoundPlayMode.Wait] = "wait";
+            SoundPlayModeNames[(int)Represent.SoundPlayMode.WaitForCompletion] = "wait";
             SoundPlayModeNames[(int)Represent.SoundPlayMode.Once] = "once";
             SoundPlayModeNames[(int)Represent.SoundPlayMode.Repeat] = "repeat";
 
             // Input ports are written as digit strings and output ports as letters, so the two
             // kinds of port stay distinct in the JSON.
-            InputPortNames[(int)Represent.InputPort.S1] = "1";
-            InputPortNames[(int)Represent.InputPort.S2] = "2";
-            InputPortNames[(int)Represent.InputPort.S3] = "3";
-            InputPortNames[(int)Represent.InputPort.S4] = "4";
+            InputPortNames[(int)Represent.InputPort.Port1] = "1";
+            InputPortNames[(int)Represent.InputPort.Port2] = "2";
+            InputPortNames[(int)Represent.InputPort.Port3] = "3";
+            InputPortNames[(int)Represent.InputPort.Port4] = "4";
 
-            OutputPortNames[(int)Represent.OutputPort.A] = "A";
-            OutputPortNames[(int)Represent.OutputPort.B] = "B";
-            OutputPortNames[(int)Represent.OutputPort.C] = "C";
-            OutputPortNames[(int)Represent.OutputPort.D] = "D";
+            OutputPortNames[(int)Represent.OutputPort.PortA] = "A";
+            OutputPortNames[(int)Represent.OutputPort.PortB] = "B";
+            OutputPortNames[(int)Represent.OutputPort.PortC] = "C";
+            OutputPortNames[(int)Represent.OutputPort.PortD] = "D";
 
             // Comparison names are operator symbols, and "<>" stands for not equal.
-            ComparisonNames[(int)Represent.Comparison.EQ] = "=";
-            ComparisonNames[(int)Represent.Comparison.NE] = "<>";
-            ComparisonNames[(int)Represent.Comparison.GT] = ">";
-            ComparisonNames[(int)Represent.Comparison.GE] = ">=";
-            ComparisonNames[(int)Represent.Comparison.LT] = "<";
-            ComparisonNames[(int)Represent.Comparison.LE] = "<=";
+            ComparisonNames[(int)Represent.Comparison.Equal] = "=";
+            ComparisonNames[(int)Represent.Comparison.NotEqual] = "<>";
+            ComparisonNames[(int)Represent.Comparison.GreaterThan] = ">";
+            ComparisonNames[(int)Represent.Comparison.GreaterThanOrEqual] = ">=";
+            ComparisonNames[(int)Represent.Comparison.LessThan] = "<";
+            ComparisonNames[(int)Represent.Comparison.LessThanOrEqual] = "<=";
 
-            ButtonCheckTypeNames[(int)Represent.ButtonCheckType.RELEASED] = "released";
-            ButtonCheckTypeNames[(int)Represent.ButtonCheckType.PRESSED] = "pressed";
-            ButtonCheckTypeNames[(int)Represent.ButtonCheckType.BUMPED] = "bumped";
+            ButtonCheckTypeNames[(int)Represent.ButtonCheckType.Released] = "released";
+            ButtonCheckTypeNames[(int)Represent.ButtonCheckType.Pressed] = "pressed";
+            ButtonCheckTypeNames[(int)Represent.ButtonCheckType.Bumped] = "bumped";
 
             FontIDNames[(int)Represent.FontID.NORMAL] = "normal";
             FontIDNames[(int)Represent.FontID.BOLD] = "bold";
             FontIDNames[(int)Represent.FontID.LARGE] = "large";
 
-            ChangeDirectionNames[(int)Represent.ChangeDirection.INC] = "inc";
-            ChangeDirectionNames[(int)Represent.ChangeDirection.DEC] = "dec";
-            ChangeDirectionNames[(int)Represent.ChangeDirection.CHG] = "chg";
+            ChangeDirectionNames[(int)Represent.ChangeDirection.Increase] = "inc";
+            ChangeDirectionNames[(int)Represent.ChangeDirection.Decrease] = "dec";
+            ChangeDirectionNames[(int)Represent.ChangeDirection.AnyChange] = "chg";
 
 
         }

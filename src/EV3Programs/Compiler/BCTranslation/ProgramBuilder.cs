@@ -162,11 +162,11 @@ namespace EV3Programs.Compiler.BCTranslation
             namedThreads.Add(id, threadObj);
         }
 
-        public Program Build(ThreadObject entryObj)
+        public SymbolicBytecode.Program Build(ThreadObject entryObj)
         {
             // Subroutines come from dictionary values, so their order in the program is not
             // guaranteed.
-            return new Program(threadObjects, blockObjects, new List<Subroutine>(subroutines.Values), globalRootScope, new ObjectRef(entryObj));
+            return new SymbolicBytecode.Program(threadObjects, blockObjects, new List<Subroutine>(subroutines.Values), globalRootScope, new ObjectRef(entryObj));
         }
     }
 }

@@ -132,7 +132,7 @@ namespace EV3Programs.Compiler.BCTranslation
         /// Only the four numeric types can be allocated; any other DataType is treated as a
         /// compiler bug.
         /// </summary>
-        public static Var Alloc(VariableScope scope, DataType type, string name)
+        public static Var Alloc(SymbolicBytecode.VariableScope scope, DataType type, string name)
         {
             switch (type)
             {

@@ -761,7 +761,7 @@ namespace EV3Programs.Compiler.BCTranslation
             Emit(Opcode.JR_FALSE,
                 destVarTarget,
                 lSkipClear);
-            Emit(SubOpcode.INPUT_DEVICE_CLEAR_CHANGES,
+            Emit(SubOpcode.INPUT_DEVICE_CLR_CHANGES,
                 m.layerVar, m.portNrVar);
             Emit(lSkipClear);
             PopLocals();
@@ -834,10 +834,10 @@ namespace EV3Programs.Compiler.BCTranslation
 
         public void SetBrickLightPattern(BrickLEDColor color, BrickLEDPattern pattern) {
             int paId;
-            if (color == BrickLEDColor.Off) {
+            if (color == BrickLEDColor.BLACK) {
                 paId = 0;
             } else {
-                // Colors are numbered within a pattern and patterns step by 3. Off overrides any
+                // Colors are numbered within a pattern and patterns step by 3. Black (off) overrides any
                 // pattern and yields 0.
                 paId = (int)color + 3 * (int)pattern;
             }

@@ -794,30 +794,6 @@ namespace EV3Programs.Compiler.Model1
         public abstract R DiscreteChange(DiscreteChangeCondition cond);
     }
 
-    public abstract class AnalogSource
-    {
-        public abstract R Visit<R>(AnalogSourceVisitor<R> v);
-        public abstract bool InvolvesScheduler { get; }
-        protected AnalogSource() { }
-    }
-
-    public abstract class AnalogSourceWithPort : AnalogSource
-    {
-        public readonly InputPort port;
-        public AnalogSourceWithPort(InputPort port)
-        {
-            this.port = port;
-        }
-
-        /// <summary>
-        /// Every port-bound analog source reports that it involves the scheduler.
-        /// </summary>
-        public override bool InvolvesScheduler
-        {
-            get { return true; }
-        }
-    }
-
     public abstract class AnalogIRChannelSource : AnalogSourceWithPort
     {
         public readonly int channel;

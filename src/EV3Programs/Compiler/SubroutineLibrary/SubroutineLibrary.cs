@@ -95,10 +95,10 @@ namespace EV3Programs.Compiler.SubroutineLibrary
             ForthJumpScope quitLoopTarget = new ForthJumpScope(loopTarget);
             body.Add(new ReadButtonPressed(testVar, checkVar));
             // A nonzero reading leaves the loop with the current index still in testVar.
-            body.Add(new JumpOnComparisonStep(checkVar, Comparison.NotEqual, new IntConstant(0), DataType.INT8, forceUnsigned: false, target: quitLoopTarget));
+            body.Add(new JumpOnComparisonStep(checkVar, Comparison.NotEqual, new IntConstant(0), DataType.INT8, jumpOnNaN: false, target: quitLoopTarget));
             body.Add(new ComputationStep(testVar, BinOp.ADD, new IntConstant(1), testVar));
             // Loops while the index is at most 5, so index 0 is never tested by the loop.
-            body.Add(new JumpOnComparisonStep(testVar, Comparison.LessThanOrEqual, new IntConstant(5), DataType.INT8, forceUnsigned: false, target: loopTarget));
+            body.Add(new JumpOnComparisonStep(testVar, Comparison.LessThanOrEqual, new IntConstant(5), DataType.INT8, jumpOnNaN: false, target: loopTarget));
             // Reached only when no button in 1 to 5 was pressed, so index 0 is what gets looked
             // up.
             body.Add(new AssignmentStep(new IntConstant(0), testVar));
@@ -167,16 +167,16 @@ namespace EV3Programs.Compiler.SubroutineLibrary
             ifBranch.Add(new ComputationStep(new IntConstant(1), BinOp.RL, checkVar, checkVar));
             ifBranch.Add(new ComputationStep(buttonsMaskVar, BinOp.AND, checkVar, checkVar));
             // Buttons whose bit is clear skip the hardware read and go straight to the next index.
-            ifBranch.Add(new JumpOnComparisonStep(checkVar, Comparison.Equal, new IntConstant(0), DataType.INT8, forceUnsigned: false, target: keepLoopingTarget));
+            ifBranch.Add(new JumpOnComparisonStep(checkVar, Comparison.Equal, new IntConstant(0), DataType.INT8, jumpOnNaN: false, target: keepLoopingTarget));
             // The mask uses UI numbering, but the read needs the VM button number, so index i is
             // translated first.
             ifBranch.Add(new ArrayLookup(brickButtonNr2Data, testVar32, buttonNrVar));
             ifBranch.Add(checkCodeGen(buttonNrVar, checkVar));
-            ifBranch.Add(new JumpOnComparisonStep(checkVar, checkComparison, checkOperand, DataType.INT8, forceUnsigned: false, target: quitLoopTarget));
+            ifBranch.Add(new JumpOnComparisonStep(checkVar, checkComparison, checkOperand, DataType.INT8, jumpOnNaN: false, target: quitLoopTarget));
 
             body.Add(keepLoopingTarget);
             body.Add(new ComputationStep(testVar32, BinOp.ADD, new IntConstant(1), testVar32));
-            body.Add(new JumpOnComparisonStep(testVar32, Comparison.LessThanOrEqual, new IntConstant(5), DataType.INT32, forceUnsigned: false, target: loopTargetScope));
+            body.Add(new JumpOnComparisonStep(testVar32, Comparison.LessThanOrEqual, new IntConstant(5), DataType.INT32, jumpOnNaN: false, target: loopTargetScope));
             body.Add(new AssignmentStep(new IntConstant(0), readingIntVar));
             // Returning here keeps the failure path from falling through into the success
             // assignment after quitLoopTarget.

@@ -42,7 +42,7 @@ namespace EV3Programs.Compiler.Subroutines
                 case DataType.INT16: return 16;
                 case DataType.INT8: return 8;
                 // Any type without a listed alignment is rejected at construction.
-                default: throw new InternalCompilerException();
+                default: throw new InternalCompilerException("Invalid data type: " + type);
             }
         }
     }

@@ -165,7 +165,7 @@ namespace EV3Programs.Compiler.Translation
         }
 
         // Tracking state while expanding Model2 into Model3
-        private class SequenceContext : StepVisitor
+        private class SequenceContext : Model2.StepVisitor
         {
 
             private readonly List<SimpleStep> dest = new List<SimpleStep>();
@@ -190,7 +190,7 @@ namespace EV3Programs.Compiler.Translation
 
             // VISITOR ///////////////////////////////////////////////////////////
 
-            public override void StartStep(StartStep step)
+            public override void StartStep(Model2.StartStep step)
             {
                 // Start steps record a shadow trace and then wait until the trace becomes nonzero,
                 // as described in the class note.

@@ -1,0 +1,9 @@
+namespace EV3Programs.Representation {
+    /// <summary>
+    /// Unit of the ultrasonic distance reading.
+    /// </summary>
+    public enum LengthUnit {
+        Cm,
+        Inch,
+    }
+}
