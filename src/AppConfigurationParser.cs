@@ -4,8 +4,6 @@ using LEGO.WelraLor.Logger;
 using UnityEngine;
 using System.Xml.Schema;
 using System.Reflection;
-using Common;
-using Com.Lego.Education.Mindstorms.Editor;
 
 /// <summary>
 /// XML model of the remote app settings; element and attribute names match the property names, so

@@ -7,9 +7,7 @@ using Managers;
 using Views;
 using Modi;
 using Utils;
-using Actions;
 using Persistence;
-using Controllers;
 using UnityEngine.EventSystems;
 using EV3Programs.Representation;
 

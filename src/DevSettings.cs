@@ -1,7 +1,6 @@
 using System;
 using Managers;
 using Model;
-using Platform;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using BlockDefs;
 using LEGO.WelraLor.Logger;
-using Managers.UserPrograms;
 using UI;
 using UI.Android;
 using UnityEngine;

@@ -1,6 +1,4 @@
-using Bricks.UI;
 using Managers;
-using Platform;
 using UnityEngine;
 using UnityEngine.UI;
 

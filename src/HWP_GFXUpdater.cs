@@ -1,8 +1,7 @@
 using Bluetooth;
 
-using Messaging.NotificationCenter;
+using static Messaging.NotificationCenter;
 
-using Data;
 using Managers;
 
 using UnityEngine;

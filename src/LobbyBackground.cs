@@ -1,5 +1,4 @@
 using Managers;
-using SimpleJSON;
 using UI;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using System.Collections;
-using LEGO.Localization;
 using TMPro;
 using UnityEngine;
 using System;

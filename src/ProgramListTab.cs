@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Managers;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Rendering;
 using UnityEngine.UI;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Controllers;
 using LEGO.WelraLor.Logger;
 using Managers;
 using Modi;

@@ -6,7 +6,6 @@ using System.Xml.Serialization;
 using System;
 using System.Reflection;
 using LEGO.WelraLor.Logger;
-using LEGO.UI.Localization;
 using Utils;
 using Managers;
 

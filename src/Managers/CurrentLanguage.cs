@@ -1,5 +1,4 @@
 using BlockDefs;
-using LEGO.UI.Localization;
 
 namespace Managers
 {

@@ -12,7 +12,6 @@ using UI.Dialogs;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Views;
-using Views.Interfaces;
 using Button = UnityEngine.UI.Button;
 using Image = UnityEngine.UI.Image;
 using Utils;

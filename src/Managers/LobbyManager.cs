@@ -1,12 +1,10 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Constants;
 using UI;
 using UnityEngine;
 using Utils;
 using BlockDefs;
-using Microsoft.MarbleApp.Utils;
 using Model;
 using Modi;
 using Persistence;

@@ -2,8 +2,6 @@ using System.Linq;
 using Modi;
 using Utils;
 using UnityEngine;
-using Constants;
-using Microsoft.MarbleApp.Utils;
 using UI;
 
 namespace Managers

@@ -8,8 +8,6 @@ using UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Utils;
-using Microsoft.MarbleApp.Utils;
-using Constants;
 using Model;
 using Messaging;
 using Views;

@@ -3,21 +3,13 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Messaging;
 using Views;
-using Lego.Ev3.Core;
-using Lego.Ev3.Desktop;
-using Lego.Ev3.Core.TestingInterregation.TestingPack;
 using System.IO;
-using SimpleJSONFull;
 using UnityEngine.UI;
 using Utils;
-using Controller;
 using Model;
-using GUI;
 using BlockDefs;
-using Math;
 using Modi;
 using Undo;
-using Serialization;
 namespace Managers
 {
     /// <summary>

@@ -4,9 +4,7 @@ using UnityEngine.EventSystems;
 using System;
 
 using System.Collections.Generic;
-using KDTree;
 using LEGO.WelraLor.Logger;
-using Math;
 
 using Views;
 using UI;

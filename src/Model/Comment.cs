@@ -4,7 +4,6 @@ using Bluetooth;
 using EV3Programs;
 using EV3Programs.Representation;
 using LEGO.WelraLor.Logger;
-using LEGOModelDataModel;
 using UnityEngine;
 
 namespace Model

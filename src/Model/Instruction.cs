@@ -8,8 +8,6 @@ using LEGO.WelraLor.Logger;
 using BlockDefs;
 using Views;
 using Managers;
-using Proxies;
-using Model.Functions;
 
 #pragma warning disable 219
 #pragma warning disable 414

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Model;
 using Managers;
-using SimsSharedUi.UiBuilder;
 using BlockDefs;
 
 namespace Model

@@ -4,27 +4,19 @@ using System.Collections.Generic;
 
 using Managers;
 using Model;
-using Utilz;
 
 using BlockDefs;
 
 using Messaging;
-using RecordedEvents;
 
-using Modules.Algorithms;
 
-using Pocketcode;
 
-using Model.Rules.BlockDropRules;
 
 using ThreadState = System.Diagnostics.ThreadState;
 using Stopwatch = System.Diagnostics.Stopwatch;
 
-using VerificationCase = XmlHelper.Verifier.VerificationCase;
 
-using Mediator = Messaging.Mediator;
 
-using CommandExecution = UI.CommandExecution;
 using MonoBehaviour = UnityEngine.MonoBehaviour;
 
 using Random = UnityEngine.Random;

@@ -1,13 +1,11 @@
 using System;
 
-using Pocketcode;
 
 using UI;
 
 using UnityEngine;
 
 using Managers;
-using Utilz;
 
 using Point = UnityEngine.Vector2;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Utilz;
 using Messaging;
 using Managers;
 using UI;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using Utilz;
 using Messaging;
 using Managers;
 using UI;

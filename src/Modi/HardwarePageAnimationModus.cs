@@ -1,7 +1,6 @@
 using LEGO.WelraLor.Logger;
 using Managers;
 using UnityEngine;
-using Helper;
 
 namespace Modi
 {

@@ -2,7 +2,6 @@ using LEGO.WelraLor.Logger;
 using Messaging;
 using Managers;
 using UnityEngine;
-using Helper;
 
 namespace Modi
 {

@@ -1,5 +1,4 @@
 using System;
-using Helper;
 using UnityEngine;
 using LEGO.WelraLor.Logger;
 using Managers;

@@ -1,11 +1,8 @@
 using Managers;
 using UI;
-using UI.Progress;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Profiling;
 using Utils;
-using Event = Persistence.Event;
 
 namespace Modi
 {

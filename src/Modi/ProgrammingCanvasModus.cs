@@ -1,7 +1,6 @@
 using Managers;
 using TMPro;
 using UI;
-using UI.Progress;
 using UnityEngine;
 
 

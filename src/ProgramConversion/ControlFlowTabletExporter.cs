@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Xml;
 using Persistence;
 using EV3Programs.Representation;
-using ExporterInternalStep = ProgramConversion.ControlFlowExporter.ExporterInternalStep;
-using EV3PMultiwayBranch = EV3Programs.EV3PMultiwayBranchStepFactory.EV3PMultiwayBranch;
 
 namespace ProgramConversion
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Xml;
 using Managers;
-using EV3Params = BlockDefs.EV3Params;
 using EV3Programs.Common;
 using EV3Programs.Representation;
 using EV3Rep = EV3Programs.Representation;

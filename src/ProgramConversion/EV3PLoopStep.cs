@@ -1,6 +1,5 @@
 using System.Xml;
 using MediaUtil = Utils.MediaUtil;
-using EV3Params = BlockDefs.EV3Params;
 using EV3Programs.Representation;
 using EV3Rep = EV3Programs.Representation;
 using Persistence;

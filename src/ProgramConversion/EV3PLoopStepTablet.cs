@@ -4,7 +4,6 @@ using Persistence;
 using EV3Programs.Representation;
 
 using StretchableDimensions = EV3Programs.Representation.StretchableDimensions;
-using CaseDescription = EV3Programs.Representation.ConditionalBranchDescription.CaseDescription;
 
 namespace ProgramConversion
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using EV3Programs;
-using EV3Programs.Core;
 using EV3Programs.Representation;
 namespace ProgramConversion {
 	public class ScopeImporter<CSc, Sc, Seq, Step, Dur, Cond, Branch, ASrc, DSrc, Prg> 

@@ -1,6 +1,5 @@
 using System.Xml;
 using Persistence;
-using EV3Programs.Representation.BlockDefs;
 
 namespace ProgramConversion
 {

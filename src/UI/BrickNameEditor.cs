@@ -5,7 +5,6 @@ using Bluetooth.Android;
 using LEGO.WelraLor.Logger;
 using Managers;
 using TMPro;
-using UI.Components;
 using UnityEngine;
 
 namespace UI

@@ -1,8 +1,6 @@
-using ControlsKit;
 using UnityEngine;
 using UnityEngine.UI;
 using BlockDefs;
-using Controller;
 using Managers;
 using UI;
 using System;

@@ -4,7 +4,6 @@ using LEGO.WelraLor.Logger;
 using Managers;
 using Model;
 using Modi;
-using Snap;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using Model;
-using Snap;
-using UI.Views;
-using UI.Views.Ghosts;
+using Views;
+using Views.Ghosts;
 using UnityEngine;
 
 namespace UI

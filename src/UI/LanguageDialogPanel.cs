@@ -1,4 +1,3 @@
-using Interaction;
 
 namespace UI
 {

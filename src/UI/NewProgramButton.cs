@@ -1,4 +1,3 @@
-using BlockCodeWorld.Scripts;
 using Managers;
 using TMPro;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using BlockCodeWorld.Scripts;
 using Managers;
 using TMPro;
 using UI;

@@ -1,9 +1,7 @@
 using System;
 using UnityEngine;
 using System.Text.RegularExpressions;
-using ControlsKit;
 using BlockDefs;
-using Controller;
 using Managers;
 using UI;
 using Messaging;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using BlockDefs;
-using Controller;
 using Model;
 using Messaging;
 using Managers;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Controller;
 using Model;
 using Managers;
 using Messaging;

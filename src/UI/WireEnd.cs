@@ -3,7 +3,6 @@ using LEGO.WelraLor.Logger;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Modi;
-using Controllers;
 using Managers;
 using Model;
 using Undo;

@@ -5,14 +5,9 @@ using Views;
 using System;
 using Persistence;
 using EV3Programs.Representation;
-using Animations;
-using Model.Serialization;
 using EV3Programs.Parser;
-using EV3Programs.Backend;
 using BlockDefs;
 using Bluetooth;
-using Persistence.Twins;
-using LEGO.MindstormsCommunication;
 
 namespace Undo {
     /// <summary>

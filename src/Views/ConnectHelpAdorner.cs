@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using BlockDefs;
-using Blocks;
 using Bluetooth;
-using GestureTool;
 using LEGO.WelraLor.Logger;
 using Managers;
 using Messaging;

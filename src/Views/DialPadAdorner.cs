@@ -1,4 +1,3 @@
-using Blocks;
 using Model;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,5 @@
 using BlockDefs;
 
-using Flow;
-using Flow.TubeWire;
 
 using Managers;
 

@@ -4,9 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Blocks;
 using Model;
-using Blockly.Layouts;
 using Managers;
 
 namespace Views

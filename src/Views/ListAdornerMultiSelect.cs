@@ -1,5 +1,4 @@
 using BlockDefs;
-using Blocks;
 using Managers;
 using Model;
 using System;

@@ -1,9 +1,7 @@
 using Model;
 using UnityEngine;
 using Managers;
-using Flow.TubeWire;
 using Utils;
-using Flow;
 
 namespace Views{
 	/// <summary>

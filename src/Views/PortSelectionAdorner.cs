@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using EV3Programs.Representation;
 using BlockDefs;
 using Model;
-using Messages;
 using UnityEngine.UI;
 
 namespace Views {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Model;
 using BlockDefs;
 using Utils;
-using Files;
 using Managers;
 using UI;
 using Modi;

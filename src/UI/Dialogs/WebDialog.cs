@@ -1,8 +1,6 @@
 using Managers;
 using UnityEngine;
 using UnityEngine.UI;
-using UI.Animation.ColorTweeners;
-using UI.Animation.ScaleTweeners;
 using Utils;
 using LEGO.WelraLor.Logger;
 using System.Collections.Generic;

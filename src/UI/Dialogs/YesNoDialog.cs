@@ -3,9 +3,6 @@ using UnityEngine.UI;
 using System.Collections;
 using Managers;
 using TMPro;
-using UI.Animation.ColorTweeners;
-using UI.Animation.ScaleTweeners;
-using UI.Animation.PositionTweeners;
 using Utils;
 
 

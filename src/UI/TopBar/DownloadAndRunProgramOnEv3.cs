@@ -3,7 +3,6 @@ using Messaging;
 using Bluetooth;
 using BlockDefs;
 using System;
-using Commands;
 using ICSharpCode.SharpZipLib.Zip;
 using Managers;
 

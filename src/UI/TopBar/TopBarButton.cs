@@ -1,4 +1,3 @@
-using Controllers;
 using LEGO.WelraLor.Logger;
 using Managers;
 using UnityEngine;
