@@ -1,0 +1,18 @@
+// Stand-in for the UniWebView plug-in's UniWebViewEdgeInsets: the web view's distances from the
+// screen edges, in pixels.
+
+public class UniWebViewEdgeInsets
+{
+    public int top;
+    public int left;
+    public int bottom;
+    public int right;
+
+    public UniWebViewEdgeInsets(int top, int left, int bottom, int right)
+    {
+        this.top = top;
+        this.left = left;
+        this.bottom = bottom;
+        this.right = right;
+    }
+}

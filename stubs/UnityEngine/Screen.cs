@@ -1,0 +1,44 @@
+// Stand-in for UnityEngine.Screen and Resolution (Unity engine): a fixed tablet-sized screen that a host may change.
+namespace UnityEngine
+{
+    public static class Screen
+    {
+        private static int s_Width = 1024;
+        private static int s_Height = 768;
+
+        public static int width
+        {
+            get { return s_Width; }
+        }
+
+        public static int height
+        {
+            get { return s_Height; }
+        }
+
+        public static float dpi { get; set; } = 132f;
+
+        public static bool fullScreen { get; set; } = true;
+
+        public static Resolution currentResolution
+        {
+            get { return new Resolution { width = s_Width, height = s_Height }; }
+        }
+
+        /// <summary>Sets the screen size (a host program may call it before building its objects).</summary>
+        public static void SetResolution(int width, int height, bool fullscreen)
+        {
+            s_Width = width;
+            s_Height = height;
+            fullScreen = fullscreen;
+        }
+    }
+
+    public struct Resolution
+    {
+        public int width { get; set; }
+
+        public int height { get; set; }
+    }
+
+}
