@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Developer panel listing one toggle per feature; it removes itself and its opening button in
-/// canary or higher program levels.
+/// demo or higher build modes.
 /// </summary>
 public class DevSettings : MonoBehaviour
 {
@@ -26,7 +26,7 @@ public class DevSettings : MonoBehaviour
         devSettingsButton = GameObject.FindWithTag("DevSettings").GetComponent<Button>();
         // Destroying in Awake keeps Start from ever running, so no toggles are built for those
         // builds.
-        if (FeatureManager.ActiveMode() >= FeatureManager.ProgramLevel.CANARY){
+        if (FeatureManager.ActiveMode() >= FeatureManager.Mode.DEMO){
             Destroy(devSettingsButton.gameObject);
             Destroy(gameObject);
             return;

@@ -50,7 +50,7 @@ public abstract class GuiUtil
 	/// clears firstRun so the opening frame returns the start value. Example: 0.5s anim at
 	/// 0.02s/frame adds 0.04 per frame. invert returns 1 - value without changing currentValue.
 	/// </summary>
-	public static float GetLerpValue(ref float currentValue, ref bool firstRun, float animTimeInSecs, bool invert){
+	public static float GetLerpValue(ref float currentValue, ref bool firstRun, float animTimeInSecs, bool invert = false){
 		if(!firstRun){
 			currentValue += (Time.deltaTime / (animTimeInSecs));
 			currentValue = Mathf.Clamp01(currentValue);

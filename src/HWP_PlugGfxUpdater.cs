@@ -13,6 +13,7 @@ using Bluetooth.Android;
 using UnityEngine.UI;
 using DeviceTypes;
 using Managers;
+using Port = Bluetooth.EV3.Port;
 
 public class HWP_PlugGfxUpdater : HardwarePageBase {
     private static readonly ILog logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);

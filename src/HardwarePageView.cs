@@ -410,12 +410,11 @@ public class HardwarePageView : MonoBehaviour {
         string payloadText = Encoding.ASCII.GetString(generalPayload);
 
         int brickNameAddress = DirectCommands.BrickInformationCmd.brickName.address.GetAddress();
-        // Substring runs to the end of the payload; only trailing NULs are trimmed, so any text
-        // after the field stays attached.
-        string brickName = payloadText.Substring(brickNameAddress).TrimEnd('\0');
+        // Each string field ends at its first NUL, so the fields that follow it are cut off.
+        string brickName = payloadText.Substring(brickNameAddress).Split('\0')[0];
 
         int fwVersionAddress = DirectCommands.BrickInformationCmd.fwVersion.address.GetAddress();
-        string firmwareVersion = payloadText.Substring(fwVersionAddress).TrimEnd('\0');
+        string firmwareVersion = payloadText.Substring(fwVersionAddress).Split('\0')[0];
 
         int batteryLevel = DirectCommands.BrickInformationCmd.lbat.DecodeFrom(generalPayload);
         int memoryTotal = DirectCommands.BrickInformationCmd.memoryTotal.DecodeFrom(generalPayload);

@@ -44,6 +44,25 @@ public static partial class MathUtil
 
     #region Collisions
 
+    /// <summary>
+    /// Intersects the unbounded lines through a0-a1 and b0-b1. Parallel lines, and a line given by
+    /// two equal points, give false and hit = default.
+    /// </summary>
+    public static bool LineIntersection(Vector2 a0, Vector2 a1, Vector2 b0, Vector2 b1, out Vector2 hit)
+    {
+        Vector2 da = a1 - a0, db = b1 - b0;
+        float denominator = da.x * db.y - da.y * db.x;
+        if (denominator == 0f)
+        {
+            hit = default(Vector2);
+            return false;
+        }
+
+        float t = ((b0.x - a0.x) * db.y - (b0.y - a0.y) * db.x) / denominator;
+        hit = a0 + t * da;
+        return true;
+    }
+
     public static bool SegmentIntersection(Vector2 a0, Vector2 a1, Vector2 b0, Vector2 b1, out Vector2 hit)
     {
         bool intersection = LineIntersection(a0, a1, b0, b1, out hit);

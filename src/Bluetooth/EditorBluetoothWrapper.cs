@@ -8,7 +8,6 @@ using LEGO.WelraLor.Logger;
 using Managers;
 using Messaging;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using LitJson;
 using EV3Programs.Compiler;
 
@@ -558,7 +557,7 @@ namespace Bluetooth {
             }
         }
 
-        public override bool Equals (Object obj) {
+        public override bool Equals (object obj) {
             if (obj == null) {
                 return false;
             }

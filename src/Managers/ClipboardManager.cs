@@ -7,6 +7,8 @@ using Persistence;
 using Modi;
 using Undo;
 using LEGO.WelraLor.Logger;
+using Comment = Model.Comment;
+using Scope = Persistence.Scope;
 
 namespace Managers
 {
@@ -114,7 +116,7 @@ namespace Managers
                 foreach (Sequence persistentSeq in rootScope.sequences)
                 {
                     if (persistentSeq.predecessor != null)
-                        LoaderUtil.ConnectWire(persistentSeq);
+                        LoaderUtil.ConnectWire(persistentSeq, null);
                 }
 
                 AppManager.Instance.SelectionManager.RemoveAll();
@@ -142,9 +144,9 @@ namespace Managers
                 // fix for SMAR-5641
                 if (AppManager.Instance.InstructionManager.GetDeepestNestingLevel() >= 8)
                 {
-                    modus.EditModus.ReplaceTopModus(new UndoRedoModus(toggleOnly: true));
+                    modus.EditModus.ReplaceTopModus(new UndoRedoModus(true));
                     ActionManager.Instance.ClearRedoStack();
-                    AppManager.Instance.GUIManager.DialogController.DisplayNestingLevelErrorDialog(display: true);
+                    AppManager.Instance.GUIManager.DialogController.DisplayNestingLevelErrorDialog(canvasError: true);
                 }
             }
         }

@@ -333,11 +333,11 @@ namespace Managers
         {
             IEV3CommServer commSrv = AppManager.Instance.BluetoothManager.BluetoothManagerWrapper.EV3CommServer;
             CompilationResult cr = new CompilationResult();
-            // When the brick is not connected, completionMethod still runs, with an empty
-            // CompilationResult.
             if (!commSrv.IsConnected)
             {
                 logger.Info("Not connected to brick - cannot download file");
+                downloadFailedMethod();
+                return;
             }
             else
             {
@@ -638,7 +638,7 @@ namespace Managers
                 return;
             }
             int replySeqNr;
-            DirectCommands.DownloadComplete(out replySeqNr, new MessageReplyHandler(
+            DirectCommands.DownloadComplete(out replySeqNr, new SuccessOnlyReplyHandler(
                 delegate(int seqNr, byte[] response)
                 {
                     logger.Debug("DownloadComplete command completed");

@@ -369,10 +369,10 @@ namespace Managers
       topBarElements["Connect"].SetAlpha(0, false);
       topBarElements["Run"].SetAlpha(0, false);
       topBarElements["Share"].SetAlpha(0, false);
-      topBarElements["Edit"].FadeToAlpha(0, 1f);
-      topBarElements["Menu"].FadeToAlpha(0, 1f);
-      topBarElements["Help"].FadeToAlpha(0, 1f);
-      topBarElements["Share"].FadeToAlpha(0, 1f);
+      topBarElements["Edit"].FadeToAlpha(0, 1f, true);
+      topBarElements["Menu"].FadeToAlpha(0, 1f, true);
+      topBarElements["Help"].FadeToAlpha(0, 1f, true);
+      topBarElements["Share"].FadeToAlpha(0, 1f, true);
       if (TopBarTitle != null)
         TopBarTitle.color = Consts.WhiteColor;
       if (TopBarBackground != null)
@@ -401,7 +401,7 @@ namespace Managers
         }
       }
 
-      hwPageButtonFader.FadeToAlpha(0, 1f);
+      hwPageButtonFader.FadeToAlpha(0, 1f, true);
 
       // Takes the first text in the fader to be the button label; an empty textsToFade list throws
       // here.
@@ -441,12 +441,12 @@ namespace Managers
 
       topbarState = new CanvasTopbarState();
       topbarState.LocalizeTopbarTitle(BuildConfigurationManager.Instance.LocalizationHelper, TopBarTitle, topBarElements["BackToLobby"].button);
-      topBarElements["Undo"].FadeToAlpha(0, 1f);
-      topBarElements["Redo"].FadeToAlpha(0, 1f);
-      topBarElements["Help"].FadeToAlpha(0, 1f);
-      topBarElements["Run"].FadeToAlpha(0, 1f);
-      topBarElements["Download"].FadeToAlpha(0, 1f);
-      topBarElements["Connect"].FadeToAlpha(0, 1f);
+      topBarElements["Undo"].FadeToAlpha(0, 1f, true);
+      topBarElements["Redo"].FadeToAlpha(0, 1f, true);
+      topBarElements["Help"].FadeToAlpha(0, 1f, true);
+      topBarElements["Run"].FadeToAlpha(0, 1f, true);
+      topBarElements["Download"].FadeToAlpha(0, 1f, true);
+      topBarElements["Connect"].FadeToAlpha(0, 1f, true);
       topBarElements["Edit"].SetAlpha(0, false);
       topBarElements["Menu"].SetAlpha(0, false);
       topBarElements["Share"].SetAlpha(0, false);
@@ -460,7 +460,7 @@ namespace Managers
         }
       }
 
-      backButtonFader.FadeToAlpha(0, 1f);
+      backButtonFader.FadeToAlpha(0, 1f, true);
 
       TextMeshProUGUI buttonText = backButtonFader.textsToFade[0];
       if (buttonText != null)
@@ -532,7 +532,7 @@ namespace Managers
     {
       GameObject inputBlockerObj = Object.Instantiate(InputBLockerPrefab);
       InputBlocker inputBlocker = inputBlockerObj.GetComponent<InputBlocker>();
-      inputBlocker.Initialize(new InputBlocker.OnClickCallback(blockerClickCallback.Invoke), t.parent, t, destroyAfterCallback, isOverlay: false);
+      inputBlocker.Initialize(new InputBlocker.OnClickCallback(blockerClickCallback.Invoke), t.parent, t, destroyAfterCallback);
 
       return inputBlocker;
     }

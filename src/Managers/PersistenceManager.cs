@@ -13,6 +13,7 @@ using Messaging;
 using Views;
 using BlockDefs;
 using EV3Programs.Unparser;
+using Comment = Model.Comment;
 
 namespace Managers
 {

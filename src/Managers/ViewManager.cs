@@ -154,7 +154,7 @@ namespace Managers
             // Raycasts on the canvas content are enabled only while looking up the canvas under
             // the click, then disabled again.
             AppManager.Instance.GUIManager.ProgrammingCanvasContentGroup.blocksRaycasts = true;
-            GameObject canvas = AppManager.Instance.GUIManager.GetCanvasAtPosition(position);
+            GameObject canvas = AppManager.Instance.GUIManager.GetCanvasAtPosition(position, null);
             commentView.SetParentTransform(canvas.transform);
             AppManager.Instance.GUIManager.ProgrammingCanvasContentGroup.blocksRaycasts = false;
             StretchableInstructionBlockView stretchableView = canvas.GetComponentInParent<StretchableInstructionBlockView>();

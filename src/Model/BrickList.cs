@@ -63,7 +63,7 @@ namespace Model
 							logger.Info("Reconnecting to brick: " + tempBrick.toString);
 							Managers.AppManager.Instance.BluetoothManager.BluetoothManagerWrapper.ConnectEV3(tempBrick);
 							},
-							checkmark: isActiveBrick));
+							selectOnCreate: isActiveBrick));
 						}
 					}
 
@@ -148,7 +148,7 @@ namespace Model
 					brickListAdornerOptions.Add(new AdornerListOption("Brick " + i, () =>
 						{
 						logger.Info("Reconnecting to brick: " + ind);
-						}, checkmark: isActiveBrick));
+						}, selectOnCreate: isActiveBrick));
 					}
 				AddConnectHelpDrillDown(ref brickListAdornerOptions);
 				}

@@ -112,9 +112,9 @@ namespace Model
             UpdateIsReachable();
             // A first inner block is attached to the owning block's inner attach point, so its
             // view is moved there whenever its predecessor changes.
-            if (IsFirstInnerOfScope)
+            if (IsFirstInnerOfScope && View != null)
             {
-                View.SetPosition(SetPositionOperation.WORLD, ParentInstruction.StretchableView.InnerAttachPoint.position);
+                View.SetPosition(BlockView.UPDATE_MODE_ALL, ParentInstruction.StretchableView.InnerAttachPoint.position);
             }
         }
         private void OnPostPreviousWireChanged()
@@ -159,7 +159,7 @@ namespace Model
             {
                 // After a split the detached strip is pushed right by STRIP_SPLIT_MOVE_OFFSET (50
                 // units) so the new wire between the two parts can be seen.
-                View.SetPosition(SetPositionOperation.WORLD, View.Position() + Vector3.right * (STRIP_SPLIT_MOVE_OFFSET));
+                View.SetPosition(BlockView.UPDATE_MODE_ALL, View.Position() + Vector3.right * (STRIP_SPLIT_MOVE_OFFSET));
             }
             if (PreviousWire != null) //that can happen when deleting blocks
             {

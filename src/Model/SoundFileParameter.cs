@@ -47,7 +47,7 @@ namespace Model
             }
 
             AdornerTypeDefinition = new AdornerTypeDefinition(AdornerType, null, AdornerSpawnDirection.Right, Definition.DisplayName(BuildConfigurationManager.Instance.LocalizationHelper),
-				Single.MinValue, Single.MaxValue, doesLockBlockView: true, canBeSetFromCandidateBlocks: false, showBlockIcon: false, listOptions: topLevelOptions);
+				Single.MinValue, Single.MaxValue, listAdornerOptions: topLevelOptions);
             AdornerTypeDefinition.ListAdornerShowIcons = false;
 		}
 

@@ -134,8 +134,7 @@ namespace Model
         {
             AdornerTypeDefinition = new AdornerTypeDefinition(AdornerType, 
                 spawnDirection: AdornerSpawnDirection.Down, minValue: float.MinValue, maxValue: float.MaxValue, 
-                intOnly: true, canBeUserEdited: true, canBeDisabled: false, canBeEnabled: false,
-                options: GetOptions(caseCount, view));
+                listAdornerOptions: GetOptions(caseCount, view));
         }
 
         /// <summary>

@@ -33,8 +33,14 @@ namespace Modi
 			catch (System.Exception e) {
 				logger.Error("Undo/Redo failed with exception: \n" + e);
 				// A failed undo or redo wipes the whole history so it cannot be replayed in a
-				// broken state.
+				// broken state; the canvas as it is now becomes the baseline of the next diff.
 				ActionManager.Instance.Clear();
+				try {
+					AppManager.Instance.PersistenceManager.UpdateSavedReference();
+				}
+				catch (System.Exception baselineException) {
+					logger.Error("Cannot take the undo baseline", baselineException);
+				}
 			}
 
 			AppManager.Instance.StartCoroutine(ExitUndoRedoModus());

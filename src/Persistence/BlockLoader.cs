@@ -79,7 +79,7 @@ namespace Persistence {
                     }
 
                     if (!setValue) {
-                        throw new ArgumentException("SetParameterValues: Can't convert " + parameterValue + " to SoundFileParameter value");
+                        throw new ArgumentException("SetParameterValues: Can't convert " + parameterValue + " to ImageFileParameter value");
                     }
                 }
 
@@ -96,7 +96,7 @@ namespace Persistence {
                     }
 
                     if (!setValue) {
-                        throw new ArgumentException("SetParameterValues: Can't convert " + parameterValue + " to ImageFileParameter value");
+                        throw new ArgumentException("SetParameterValues: Can't convert " + parameterValue + " to SoundFileParameter value");
                     }
                 }
 

@@ -191,17 +191,17 @@ namespace Persistence
     /// </summary>
     private void	CommonMotorTime(BaseMotorStep s, out float Seconds, out int BrakeAtEnd)
     {
-      Seconds = (float)((EV3Programs.Representation.TimeMotorDur)(s.duration.Value.dur)).seconds;
+      Seconds = (float)((TimeMotorDur)(s.duration.Value.dur)).seconds;
       BrakeAtEnd = this.ConvertBoolToEnum(s.off.Value.brake);
     }
     private void	CommonMotorDegrees(BaseMotorStep s, out float Degrees, out int BrakeAtEnd)
     {
-      Degrees = (float)((EV3Programs.Representation.DegreesMotorDur)(s.duration.Value.dur)).degrees;
+      Degrees = (float)((DegreesMotorDur)(s.duration.Value.dur)).degrees;
       BrakeAtEnd = this.ConvertBoolToEnum(s.off.Value.brake);
     }
     private void	CommonMotorRotations(BaseMotorStep s, out float Rotations, out int BrakeAtEnd)
     {
-      Rotations = (float)((EV3Programs.Representation.RotationsMotorDur)(s.duration.Value.dur)).rotations;
+      Rotations = (float)((RotationsMotorDur)(s.duration.Value.dur)).rotations;
       BrakeAtEnd = this.ConvertBoolToEnum(s.off.Value.brake);
     }
     private void DoSteeringPorts(MoveSteeringStep s, out string port1, out string port2)

@@ -11,6 +11,6 @@ namespace Persistence
         /// <summary>
         /// Converts both the instructions and comments.
         /// </summary>
-        string SerializeProgram(IEnumerable<Instruction> sequences, IEnumerable<Comment> comments);
+        string SerializeProgram(IEnumerable<Instruction> sequences, IEnumerable<Model.Comment> comments);
 	}
 }

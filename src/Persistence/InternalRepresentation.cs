@@ -40,8 +40,9 @@ namespace Persistence {
 		}
 
 		public override BlockDefs.IBlockModeDefinition GetBlockModeDefinition() {
-			// OFF is tested first, so an OFF color maps to the off mode whatever the pattern is.
-			if (color == BrickLEDColor.OFF) {
+			// BLACK, the colour the off mode is saved as, is tested first, so it maps to the off mode
+			// whatever the pattern is.
+			if (color == BrickLEDColor.BLACK) {
 				return BlockDefs.BlockDefs.m_LED_Off;
 			} else if (color == BrickLEDColor.GREEN && pattern == BrickLEDPattern.PULSE) {
 				// Green with the pulse pattern is shown as the reset mode rather than as an

@@ -49,9 +49,9 @@ namespace Persistence
             ExtraActions(diff);
         }
 
-        private static Dictionary<Scope, string> RememberMainStreetEnds(ModelDiff diff)
+        private static Dictionary<Model.Scope, string> RememberMainStreetEnds(ModelDiff diff)
         {
-            var acc = new Dictionary<Scope, string>();
+            var acc = new Dictionary<Model.Scope, string>();
             foreach (var item in diff.Predecessors)
             {
                 // Only entries with an old predecessor have a link that the deletion step will
@@ -69,7 +69,7 @@ namespace Persistence
             return acc;
         }
 
-        private static void RememberMainStreetEnd(Scope scope, Dictionary<Scope, string> acc)
+        private static void RememberMainStreetEnd(Model.Scope scope, Dictionary<Model.Scope, string> acc)
         {
             // Blocks that sit in no scope have no main street to remember.
             if (scope == null) return;
@@ -104,7 +104,7 @@ namespace Persistence
             ChangeCommentProperties(diff.Comments);
         }
 
-        private static void ApplyGraphChanges(ModelDiff diff, Dictionary<Scope, string> originalMainStreetEnds)
+        private static void ApplyGraphChanges(ModelDiff diff, Dictionary<Model.Scope, string> originalMainStreetEnds)
         {
             ReparentBlocks(diff.Parents); 
             ConnectBlocks(diff.Predecessors); 
@@ -182,6 +182,8 @@ namespace Persistence
             {
                 var tabChanges = item.Value;
                 var instr = GetInstructionIfPresent(item.Key);
+                if (instr == null)
+                    continue;
                 var switchInstr = (SwitchInstruction)instr;
                 // Descending order; remove highest index first
                 tabChanges.Sort(CompareTabChangeSort);
@@ -236,8 +238,10 @@ namespace Persistence
                 // recorded position later in the same apply.
                 var view = AppManager.Instance.ViewManager.InstantiateBlockFromId(default(Vector3), stepSpec.GetBlockDefinition(), item.Key);
                 var instr = view.Instruction;
-                // Passing false treats this as a fresh creation, not as loading a saved file.
-                LoaderUtil.ConfigureInstruction(instr, stepSpec, fromDeserialization: false); // not from deserialization because this is a Create-Transaction (which is the inverse of an Undo/Deletion)
+                // The inner scopes are loaded too: the diff carries them empty, so a created
+                // stretchable block gets its size and a case switch loses its default tabs before
+                // CreateSwitchTabs adds the recorded ones.
+                LoaderUtil.ConfigureInstruction(instr, stepSpec, ignoreChildren: false);
             }
         }
 
@@ -292,8 +296,9 @@ namespace Persistence
                     continue; // Only propagate when property was neither added nor removed
                 var stepSpec = item.Value.New;
                 var instr = GetInstruction(item.Key);
-                // Existing blocks are reconfigured in the same way as loading from a file.
-                LoaderUtil.ConfigureInstruction(instr, stepSpec, fromDeserialization: true);
+                // Existing blocks keep their inner blocks and tabs: the diff carries the inner
+                // scopes empty, and inner blocks have their own entries.
+                LoaderUtil.ConfigureInstruction(instr, stepSpec, ignoreChildren: true);
             }
         }
 
@@ -488,7 +493,7 @@ namespace Persistence
             }
         }
 
-        private static void AdjustMainStreets(Dictionary<string, List<MainStreetChange>> spec, Dictionary<Scope, string> originalMainStreetEnds)
+        private static void AdjustMainStreets(Dictionary<string, List<MainStreetChange>> spec, Dictionary<Model.Scope, string> originalMainStreetEnds)
         {
             foreach (var item in spec)
             {
@@ -599,7 +604,7 @@ namespace Persistence
         }
 
 
-        private static Scope GetScope(ParentScope spec)
+        private static Model.Scope GetScope(ParentScope spec)
         {
             if (spec == null)
                 return null;

@@ -223,13 +223,13 @@ namespace Persistence
 
     public class ProgramBuilderProgramSerializer : IProgramSerializer
     {
-        public string SerializeProgram(IEnumerable<Instruction> sequences, IEnumerable<Comment> comments)
+        public string SerializeProgram(IEnumerable<Instruction> sequences, IEnumerable<Model.Comment> comments)
         {
             var programSource = new UIProgramSource(sequences, comments);
             return programSource.RunThroughBuilder(new SerializingProgramBuilder());
         }
 
-        public string SerializeProgram(IEnumerable<Instruction> sequences, IEnumerable<Comment> comments, Dictionary<Instruction, bool> instructionSet)
+        public string SerializeProgram(IEnumerable<Instruction> sequences, IEnumerable<Model.Comment> comments, Dictionary<Instruction, bool> instructionSet)
         {
             var programSource = new UIProgramSource(sequences, comments, instructionSet);
             return programSource.RunThroughBuilder(new SerializingProgramBuilder());
@@ -238,7 +238,7 @@ namespace Persistence
         public string SerializeSingleInstruction(Instruction instruction)
         {
             var sequences = new List<Instruction>(1);
-            var comments = new List<Comment>(1);
+            var comments = new List<Model.Comment>(1);
             sequences.Add(instruction);
             return SerializeProgram(sequences, comments);
         }
@@ -248,7 +248,7 @@ namespace Persistence
         /// when it has no predecessor, or when its predecessor lies outside the selection. For
         /// example, selecting B and C from A→B→C gives one root, B.
         /// </summary>
-        public string SerializeProgramPart(IEnumerable<Instruction> instructions, IEnumerable<Comment> comments)
+        public string SerializeProgramPart(IEnumerable<Instruction> instructions, IEnumerable<Model.Comment> comments)
         {
             var instructionSet = new Dictionary<Instruction, bool>();
             foreach (var instruction in instructions)
@@ -280,14 +280,14 @@ namespace Persistence
     {
         public static ILog logger = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
         private readonly IEnumerable<Instruction> sequences;
-        private readonly IEnumerable<Comment> comments;
+        private readonly IEnumerable<Model.Comment> comments;
         private readonly Dictionary<Instruction, bool> instructionSet;
 
         /// <summary>
         /// A null instruction set is passed when a whole program is serialized rather than a
         /// selected part.
         /// </summary>
-        public UIProgramSource(IEnumerable<Instruction> sequences, IEnumerable<Comment> comments, Dictionary<Instruction, bool> instructionSet = null)
+        public UIProgramSource(IEnumerable<Instruction> sequences, IEnumerable<Model.Comment> comments, Dictionary<Instruction, bool> instructionSet = null)
         {
             this.sequences = sequences;
             this.comments = comments;

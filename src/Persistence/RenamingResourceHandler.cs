@@ -102,15 +102,13 @@ namespace Persistence
             {
                 resourceName = resourceName.Remove(resourceName.Length - match.Value.Length, match.Value.Length);
             }
-            else
+
+            // Two characters are reserved for " 1". For example, a 30-character name is cut to
+            // 22 characters.
+            var extraNeededChars = resourceName.Length + 2 - MaxNameLength;
+            if (extraNeededChars > 0)
             {
-                // Without a suffix, two characters are reserved for " 1". For example, a
-                // 30-character name is cut to 22 characters.
-                var extraNeededChars = resourceName.Length + 2 - MaxNameLength;
-                if (extraNeededChars > 0)
-                {
-                    resourceName = resourceName.Remove(MaxNameLength - 2, extraNeededChars);
-                }
+                resourceName = resourceName.Remove(MaxNameLength - 2, extraNeededChars);
             }
 
             var newName = resourceName;
@@ -121,7 +119,7 @@ namespace Persistence
                 // The stock check depends on checkStock. Only stock sound names are checked, even
                 // for images.
                 if (this.ResourceRenameDic.ContainsKey(newName) ||
-                   (AppManager.Instance.EV3ResourcesManager.IsStockSoundName(newName) && checkStock))
+                   (checkStock && AppManager.Instance.EV3ResourcesManager.IsStockSoundName(newName)))
                 {
                     // Suffixes are always added to the stripped or trimmed base, never to the
                     // previous attempt. With 22 characters left, " 10" and higher are too long, so

@@ -38,7 +38,7 @@ namespace Persistence {
 		}
 
 		public TProgram DoProgram(IEnumerable<Instruction> sequences,
-			IEnumerable<Comment> comments, 
+			IEnumerable<Model.Comment> comments, 
 			Dictionary<Model.Instruction, bool> instructionSet)
 		{
 			this.builder.OnBegin ();
@@ -71,7 +71,7 @@ namespace Persistence {
 
 		public void DoScope(TScope scope,
 			IEnumerable<Instruction> sequences,
-			IEnumerable<Comment> comments,
+			IEnumerable<Model.Comment> comments,
 			Dictionary<Model.Instruction, bool> instructionSet)
 		{
 			TSeq _0, _1;
@@ -82,7 +82,7 @@ namespace Persistence {
 
 		public void DoScope(TScope scope,
 			IEnumerable<Instruction> sequences,
-			IEnumerable<Comment> comments,
+			IEnumerable<Model.Comment> comments,
 			Instruction entrySequence, Instruction exitSequence,
 			out TSeq serEntrySeq, out TSeq serExitSeq, bool inConnectedScope,
 			Dictionary<Model.Instruction, bool> instructionSet)
@@ -107,7 +107,7 @@ namespace Persistence {
 
 			// Comments are added before any sequence. Comments that have no view are skipped by
 			// DoComment.
-			foreach(Comment comment in comments) {
+			foreach(Model.Comment comment in comments) {
 				DoComment (scope, comment);
 			}
 
@@ -248,7 +248,7 @@ namespace Persistence {
             return instructionSet == null || instructionSet.ContainsKey(instruction);
         }
 
-		private void DoComment(TScope scope, Comment comment)
+		private void DoComment(TScope scope, Model.Comment comment)
 		{
 			if (comment.View == null) {
 				return;
@@ -907,7 +907,7 @@ namespace Persistence {
 				case "IR-Beacon-Heading":  return builder.NewIRBeaconHeadingSource (InputPort (port), beaconId);
 				case "IR-Beacon-Proximity": return builder.NewIRBeaconProximitySource (InputPort (port), beaconId);
 				case "US-Distance": return builder.NewUltrasonicDistanceSource (InputPort (port), 
-						(System.Object)src == BlockDefs.BlockDefs.ams_USDistanceCentimeters ? LengthUnit.CM : LengthUnit.INCH);
+						(System.Object)src == BlockDefs.BlockDefs.ams_USDistanceCentimeters ? LengthUnit.Cm : LengthUnit.Inch);
 				case "Gyro-Angle": return builder.NewGyroAngleSource (InputPort (port));
 				case "Gyro-Rate": return builder.NewGyroRateSource (InputPort (port));
                 // Motor sources read their port as an output port, unlike the sensor sources

@@ -241,12 +241,12 @@ namespace Persistence
         }
 
         /// <summary>
-        /// Any unit other than Centimeters is treated as inches.
+        /// Any unit other than Cm is treated as inches.
         /// </summary>
         public AnalogMeasurementSource NewUltrasonicDistanceSource(InputPort port, LengthUnit unit)
         {
             IAnalogMeasurementSource source;
-            if (unit == LengthUnit.Centimeters)
+            if (unit == LengthUnit.Cm)
             {
                 source = BlockDefs.BlockDefs.ams_USDistanceCentimeters;
             }

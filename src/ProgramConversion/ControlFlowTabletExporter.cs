@@ -137,9 +137,9 @@ class ControlFlowTabletExporter : ControlFlowExporter
 		// The structure starts where the call block ends, pulled back by the 23-unit config height
 		// so the two blocks overlap. calcBlockWidth is only known after
 		// ExportStepModeAndParameters has run, so that call must come first.
-		wiringScope.AddBlock(s_node.SetBoundsRaw(x0 + calcBlockWidth - pcmc_cfg_h, stepY - 30, pcmc_w, height, pcmc_cfg_y0 - (stepY - 30)));
+		wiringScope.AddBlock(ExporterUtil.SetBoundsRaw(s_node, x0 + calcBlockWidth - pcmc_cfg_h, stepY - 30, pcmc_w, height, pcmc_cfg_y0 - (stepY - 30)));
 
-		wiringScope.AddBlock(pcmc_node.SetBoundsRaw(x0, y_seq - 138,
+		wiringScope.AddBlock(ExporterUtil.SetBoundsRaw(pcmc_node, x0, y_seq - 138,
 			calcBlockWidth + x_offsets, ExporterUtil.NI_NORMAL_BLOCK_HEIGHT, 91));
 
 		string testExpressionTerm, unusedTerm;

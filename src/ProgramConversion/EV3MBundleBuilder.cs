@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using System.Text;
 using UnityEngine;
@@ -49,23 +50,23 @@ public class EV3MBundleBuilder : BundleBuilder<byte[]>
 		float camX = x/ImportUtil.X_SCALE - Import.ImportCameraOffsetX;
 		float camY = y/ImportUtil.Y_SCALE - Import.ImportCameraOffsetY;
 		string viewStateStr = Exporter.ViewStateTemplate(resourceReader);
-		// The template holds "_" placeholders. Numbers are concatenated using the current
-		// culture's formatting.
-		viewStateStr = viewStateStr.Replace("ScrollHorizontalOffset=\"_\"", "ScrollHorizontalOffset=\"" + camX + "\"");
-		viewStateStr = viewStateStr.Replace("ScrollVerticalOffset=\"_\"", "ScrollVerticalOffset=\"" + camY + "\"");
-		viewStateStr = viewStateStr.Replace("Zoom=\"_\"", "Zoom=\"" + scale + "\"");
+		// The template holds "_" placeholders. Numbers are written in the invariant culture, which
+		// the importer reads them with.
+		viewStateStr = viewStateStr.Replace("ScrollHorizontalOffset=\"_\"", "ScrollHorizontalOffset=\"" + camX.ToString(CultureInfo.InvariantCulture) + "\"");
+		viewStateStr = viewStateStr.Replace("ScrollVerticalOffset=\"_\"", "ScrollVerticalOffset=\"" + camY.ToString(CultureInfo.InvariantCulture) + "\"");
+		viewStateStr = viewStateStr.Replace("Zoom=\"_\"", "Zoom=\"" + scale.ToString(CultureInfo.InvariantCulture) + "\"");
 		zipWriter.AddFile("Project.lvsuo", Encoding.UTF8.GetBytes(viewStateStr));
 	}
 
 	public void AddSound(string name, byte[] data)
 	{
-		// The name is used as the zip entry path as given.
-		zipWriter.AddFile(name, data);
+		// The name comes without its suffix, which the entry needs for the importer to find it.
+		zipWriter.AddFile(name + ".rsf", data);
 	}
 
 	public void AddImage(string name, byte[] data)
 	{
-		zipWriter.AddFile(name, data);
+		zipWriter.AddFile(name + ".rgf", data);
 	}
 
 	protected virtual void AddResources()

@@ -35,7 +35,7 @@ namespace ProgramConversion {
 			this.controlFlowExporter = new ControlFlowDesktopExporter(this.terminalExporter, this.stepExporter);
 			// Created once per builder, so the handler collects the resources of every program
 			// this builder exports.
-			this.renamingResourceHandler = new RenamingResourceHandler(hasLVAZ:false);
+			this.renamingResourceHandler = new RenamingResourceHandler(checkStock:false);
 		}
 		
 		public override void OnBegin() {

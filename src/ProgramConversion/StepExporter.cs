@@ -66,7 +66,7 @@ width, out string stepID, int xOffset = 0) {
     protected abstract string TargetValueForMode(IBlockModeDefinition modeDef);
 
     /// <summary>
-    /// Parameter values are written in the order of paramDefs, and CONST parameters also get a
+    /// Parameter values are written in the order of paramDefs, and NORMAL parameters also get a
     /// position on the block.
     /// </summary>
     public void ExportStepModeAndParameters(Step step, XmlElement destNode, out float widthByParams, int xOffset = 0) {
@@ -95,16 +95,16 @@ width, out string stepID, int xOffset = 0) {
         terminalExporter.CreateX3InputTerminal(destNode, portParamName, "Single", ev3PortNames);
       }
 
-      // The count starts at the total and drops for each non-CONST entry, so it ends as the number
-      // of CONST parameters.
+      // The count starts at the total and drops for each non-NORMAL entry, so it ends as the number
+      // of NORMAL parameters.
       int nonConstParamCount = paramValues.Length;
       foreach(IParameterDefinition paramDef in paramDefs) {
-        if(paramDef.Visibility() != ParameterVisibility.CONST) {
+        if(paramDef.Visibility() != ParameterVisibility.NORMAL) {
           --nonConstParamCount;
         }
       }
 
-      // This centres the CONST parameters, each about 41 wide: width 203 with 3 of them gives
+      // This centres the NORMAL parameters, each about 41 wide: width 203 with 3 of them gives
       // (int)(101.5 - 61.5) = 40.
       int paramX = (int)(0.5f * widthByParams - 20.5f * nonConstParamCount);
       if(widthByParams == 161) {
@@ -122,7 +122,7 @@ width, out string stepID, int xOffset = 0) {
         String niPName = paramDef.XmlID();
         string niPType = paramDef.ParameterType().VITypeName();
         string paramLie, paramCoord;
-        if(paramDef.Visibility() == ParameterVisibility.CONST) {
+        if(paramDef.Visibility() == ParameterVisibility.NORMAL) {
           // The lie point is the middle of this parameter's 41-wide slot, at the bottom edge 138.
           paramLie = "" + (paramX + 21) + " 138";
           paramX += 41;
@@ -189,13 +189,13 @@ width, out string stepID, int xOffset = 0) {
     }
 
     /// <summary>
-    /// CONST parameters count as visible; other parameters are counted as needing a text field.
+    /// NORMAL parameters count as visible; other parameters are counted as needing a text field.
     /// </summary>
     private static float BlockWidthByParams(IParameterDefinition[] paramDefs, IPortParameterDefinition portDef) {
       int count = 0;
       int invisibleCount = 0;
       foreach (IParameterDefinition param in paramDefs) {
-        if (param.Visibility() == ParameterVisibility.CONST) {
+        if (param.Visibility() == ParameterVisibility.NORMAL) {
           count++;
         } else {
           invisibleCount++;

@@ -329,7 +329,7 @@ namespace ProgramConversion
         private Step DoPlaySoundTone(Parameters parameters)
         {
             return builder.AddPlayToneStep(
-                frequencyHz: (float)GetParameter(parameters, "Frequency"),
+                freq: (float)GetParameter(parameters, "Frequency"),
                 duration: DoSoundDuration(parameters),
                 volume: DoSoundVolume(parameters),
                 playMode: DoSoundPlayMode(parameters));
@@ -348,7 +348,7 @@ namespace ProgramConversion
         {
             return builder.AddPlaySoundFileStep(
                 fileName: (String)GetParameter(parameters, "Name"),
-                file: new StockSound(),
+                soundType: new StockSound(),
                 volume: DoSoundVolume(parameters),
                 playMode: DoSoundPlayMode(parameters));
         }
@@ -365,7 +365,7 @@ namespace ProgramConversion
             String filenameHint = (String)GetParameter(parameters, "RecordedSound");
             return builder.AddPlaySoundFileStep(
                 fileName: filenameHint,
-                file: new CustomSound(soundData),
+                soundType: new CustomSound(soundData),
                 volume: DoSoundVolume(parameters),
                 playMode: DoSoundPlayMode(parameters));
         }
@@ -388,11 +388,11 @@ namespace ProgramConversion
         private Step DoDisplayFile(Parameters parameters)
         {
             return builder.AddDrawImageStep(
-                fileName: (string)GetParameter(parameters, "Filename"),
+                file: (string)GetParameter(parameters, "Filename"),
                 x: (int)GetParameter(parameters, "X"),
                 y: (int)GetParameter(parameters, "Y"),
                 clear: GetBoolParameter(parameters, "Clear Screen"),
-                invertColor: false); // unused by G-app
+                reverse: false); // unused by G-app
         }
 
         private Step DoDisplayString(Parameters parameters)
@@ -405,12 +405,12 @@ namespace ProgramConversion
 
             return builder.AddDrawTextStep(
                 text: (string)GetParameter(parameters, "Text"),
-                fontSize: (FontID)((int)GetParameter(parameters, "Size")),
+                font: (FontID)((int)GetParameter(parameters, "Size")),
                 unit: ScreenUnit.PIXELS,
                 x: (float)GetParameter(parameters, "X"),
                 y: (float)GetParameter(parameters, "Y"),
                 clear: GetBoolParameter(parameters, "Clear Screen"),
-                invertColor: GetBoolParameter(parameters, "Invert Color"));
+                reverse: GetBoolParameter(parameters, "Invert Color"));
         }
 
         private Step DoDisplayStringGrid(Parameters parameters)
@@ -419,12 +419,12 @@ namespace ProgramConversion
 
             return builder.AddDrawTextStep(
                 text: (string)GetParameter(parameters, "Text"),
-                fontSize: (FontID)((int)GetParameter(parameters, "Size")),
+                font: (FontID)((int)GetParameter(parameters, "Size")),
                 unit: ScreenUnit.GRID,
                 x: (float)GetParameter(parameters, "Column"),
                 y: (float)GetParameter(parameters, "Row"),
                 clear: GetBoolParameter(parameters, "Clear Screen"),
-                invertColor: GetBoolParameter(parameters, "Invert Color"));
+                reverse: GetBoolParameter(parameters, "Invert Color"));
         }
 
         private Step DoDisplayLine(Parameters parameters)
@@ -435,7 +435,7 @@ namespace ProgramConversion
                  x2: (float)GetParameter(parameters, "X2"),
                  y2: (float)GetParameter(parameters, "Y2"),
                  clear: GetBoolParameter(parameters, "Clear Screen"),
-                 invertColor: GetBoolParameter(parameters, "Invert Color"));
+                 reverse: GetBoolParameter(parameters, "Invert Color"));
         }
 
         private Step DoDisplayCircle(Parameters parameters)
@@ -443,10 +443,10 @@ namespace ProgramConversion
             return builder.AddDrawCircleStep(
                  x: (float)GetParameter(parameters, "X"),
                  y: (float)GetParameter(parameters, "Y"),
-                 radius: (float)GetParameter(parameters, "Radius"),
+                 r: (float)GetParameter(parameters, "Radius"),
                  fill: GetBoolParameter(parameters, "Fill"),
                  clear: GetBoolParameter(parameters, "Clear Screen"),
-                 invertColor: GetBoolParameter(parameters, "Invert Color"));
+                 reverse: GetBoolParameter(parameters, "Invert Color"));
         }
 
         private Step DoDisplayRect(Parameters parameters)
@@ -454,11 +454,11 @@ namespace ProgramConversion
             return builder.AddDrawRectangleStep(
                  x: (float)GetParameter(parameters, "X"),
                  y: (float)GetParameter(parameters, "Y"),
-                 width: (float)GetParameter(parameters, "Width"),
-                 height: (float)GetParameter(parameters, "Height"),
+                 w: (float)GetParameter(parameters, "Width"),
+                 h: (float)GetParameter(parameters, "Height"),
                  fill: GetBoolParameter(parameters, "Fill"),
                  clear: GetBoolParameter(parameters, "Clear Screen"),
-                 invertColor: GetBoolParameter(parameters, "Invert Color"));
+                 reverse: GetBoolParameter(parameters, "Invert Color"));
         }
 
         private Step DoDisplayPoint(Parameters parameters)
@@ -467,7 +467,7 @@ namespace ProgramConversion
                  x: (float)GetParameter(parameters, "X"),
                  y: (float)GetParameter(parameters, "Y"),
                  clear: GetBoolParameter(parameters, "Clear Screen"),
-                 invertColor: GetBoolParameter(parameters, "Invert Color"));
+                 reverse: GetBoolParameter(parameters, "Invert Color"));
         }
 
         private Step DoDisplayClear(Parameters parameters)
@@ -823,7 +823,7 @@ namespace ProgramConversion
             Sc scope = builder.CreateScope();
             // One sequence with no data wires serves as both entry and exit of an otherwise empty
             // scope.
-            Seq seq = builder.AddSequence(scope, dataWireSourceCount: 0, dataWireTargetCount: 0, dataOperation: null).value;
+            Seq seq = builder.AddSequence(scope, 0, 0, null, null).value;
             CSc body = builder.CreateConnectedScope(scope, seq, seq);
             return body;
         }

@@ -1,4 +1,5 @@
 using System.Xml;
+using BlockDefs;
 using Persistence;
 
 namespace ProgramConversion

@@ -459,7 +459,7 @@ namespace UI
 					{
 						blockView.PostFirstPlacement();
 					}
-					blockView.MarkAsDirtyForWiring(forceUpdate: true);
+					blockView.MarkAsDirtyForWiring(true);
 				}
 				else
 				{
@@ -484,7 +484,7 @@ namespace UI
 
 			if (overScopeLimit)
 			{
-				_.EditModus.ReplaceTopModus(new UndoRedoModus(disableVisuals: true));
+				_.EditModus.ReplaceTopModus(new UndoRedoModus(true));
 				ActionManager.Instance.ClearRedoStack();
 
 				AppManager.Instance.GUIManager.DialogController.DisplayNestingLevelErrorDialog(true);

@@ -1,6 +1,7 @@
 using Model;
 using Views;
 using Views.Ghosts;
+using SnapTarget = UI.Snap.SnapTarget;
 using UnityEngine;
 
 namespace UI

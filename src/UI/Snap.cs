@@ -1122,8 +1122,9 @@ namespace UI
 
                 if (bestSoFar != null)
                 {
-                    // An Unknown best candidate keeps the current target instead of discarding it.
-                    if (bestSoFar.SnapArea != SnapArea.Unknown)
+                    // A best candidate with no snap area (None) keeps the current target instead of
+                    // discarding it.
+                    if (bestSoFar.SnapArea != SnapArea.None)
                     {
                         PromoteCandidateToSnapTarget(showGhost, bestSoFar);
                     }

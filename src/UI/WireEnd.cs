@@ -101,7 +101,7 @@ namespace UI
             }
 
             ProgrammingCanvasModus modus;
-            if(!AppManager.UIMainModus.IsInProgrammingCanvasMode(out modus) && !modus.CanTransitionTo(typeof(WireModus)))
+            if(!AppManager.UIMainModus.IsInProgrammingCanvasMode(out modus) || !modus.CanTransitionTo(typeof(WireModus)))
             {
                 logger.Debug("OnWireButtonClick: Rejecting qua modus");
                 return;

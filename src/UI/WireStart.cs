@@ -71,7 +71,7 @@ namespace UI
             }
 
             ProgrammingCanvasModus modus;
-            if (!AppManager.UIMainModus.IsInProgrammingCanvasMode(out modus) && !modus.CanTransitionTo(typeof(SimplePopupModus)))
+            if (!AppManager.UIMainModus.IsInProgrammingCanvasMode(out modus) || !modus.CanTransitionTo(typeof(SimplePopupModus)))
             {
                 logger.Debug("OnWirePointerClick: Rejecting qua modus");
                 return;

@@ -78,7 +78,7 @@ namespace Utils
             return localPoint;
         }
 
-        public static void AdjustLocalPositionZ(Transform transform, float zPosition)
+        public static void AdjustLocalPositionZ(this Transform transform, float zPosition)
         {
             var pos = transform.localPosition;
             pos.z = zPosition;

@@ -85,7 +85,11 @@ namespace Views
       Vector2 HelpersOffset = Vector2.zero;
       switch (pivotDirection)
       {
+        // Controls outside the programming canvas and the available-bricks list (which BrickList
+        // already turns to Left where it would pass the screen's edge) open the same way.
         case Model.AdornerSpawnDirection.Down:
+        case Model.AdornerSpawnDirection.DownWorld:
+        case Model.AdornerSpawnDirection.AvailibleBricksOverflow:
           rt.pivot = new Vector2(0.5f, 1.0f);
           Triangle.localRotation = new Quaternion() { eulerAngles = new Vector3(0.0f, 0.0f, 0) };
           HelpersOffset = new Vector2(0f, -0.5f);
@@ -93,6 +97,7 @@ namespace Views
           CornerIndex2 = 3;
           break;
         case Model.AdornerSpawnDirection.Up:
+        case Model.AdornerSpawnDirection.UpWorld:
           rt.pivot = new Vector2(0.5f, 0.0f);
           Triangle.localRotation = new Quaternion() { eulerAngles = new Vector3(0.0f, 0.0f, 180.0f) };
           HelpersOffset = new Vector2(0f, 0.5f);

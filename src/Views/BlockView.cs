@@ -44,6 +44,19 @@ namespace Views
         /// </summary>
         public const int UPDATE_MODE_ALL_AFTER = 6;
 
+        /// <summary>
+        /// The update modes used by the snap preview, cast to int where a mode is taken. Snap
+        /// covers the offsets the ghost handler gives a candidate and everything after it, Ghost
+        /// clears the offsets of a ghost's owner strip, and All commits every offset, including
+        /// those given across the inner wires of a stretchable block.
+        /// </summary>
+        public enum DoTweenKeys
+        {
+            Snap = UPDATE_MODE_ALL,
+            Ghost = UPDATE_MODE_ALL,
+            All = UPDATE_MODE_ALL | UPDATE_MODE_INNER_WIRES,
+        }
+
         protected const float SnapColliderExtraWidth = 175f;
 
         /// <summary>
@@ -882,6 +895,18 @@ namespace Views
                 center.offset = new Vector2(coll.offset.x + 17.5f / 4, coll.offset.y);
                 center.size = new Vector2(coll.size.x - 183.74998f, coll.size.y);
             }
+        }
+
+        /// <summary>
+        /// World-space corners of the area this block covers when it looks for a snap target: its
+        /// bounds, widened on the right by the reach of its right snap collider, as the trigger
+        /// contacts of a dragged block would see them.
+        /// </summary>
+        public void GetCornersForSnap(out Vector2 min, out Vector2 max)
+        {
+            Rect bounds = Bounds;
+            min = new Vector2(bounds.xMin, bounds.yMin);
+            max = new Vector2(bounds.xMax + SnapColliderExtraWidth, bounds.yMax);
         }
 
         public Vector3 GetCenterWorldPosition()

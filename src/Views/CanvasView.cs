@@ -50,6 +50,7 @@ namespace Views
             DragAndDrop = GetComponent<DragAndDrop>();
             CutCopyDelete = GetComponent<CutCopyDeleteMenu>();
             CanvasViewRectTransform = GetComponent<RectTransform>();
+            GetComponent<LongPressPointerEventTrigger>().onLongPress.AddListener(HandleLongPress);
         }
 
         /// <summary>

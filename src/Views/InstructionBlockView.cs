@@ -186,8 +186,8 @@ namespace Views
 		    {
 
 		        RectTransform relativeRect = SpecialModeButton.transform as RectTransform;
-		        // Ports whose adorner type is None open nothing, and the mode stays unchanged.
-		        if (Instruction.ActiveMode.Port.AdornerType == AdornerType.None)
+		        // Ports whose adorner type is Unknown open nothing, and the mode stays unchanged.
+		        if (Instruction.ActiveMode.Port.AdornerType == AdornerType.Unknown)
 		        {
 		            return;
 		        }
@@ -400,7 +400,7 @@ namespace Views
 
 		public override void OnPostModeSizeChanged() {
 			base.OnPostModeSizeChanged();
-			SetPosition( VerticalSlot.eSubvariableDefault, Position());
+			SetPosition(UPDATE_MODE_ALL, Position());
 			ConfigureGhostSize();
 			UpdateButtonsBackgroundSize();
 		}

@@ -242,9 +242,10 @@ namespace Views
         /// </summary>
         public void DrillDown(BaseAdorner adorner)
         {
-            // A ConnectHelpAdorner target is reported as arriving from a named property; every
-            // drill-down uses a 0.2 second swipe to the left.
-            Container.SwitchToAdorner(adorner, animationTime: 0.2f, cameFromNamedProperty: adorner is ConnectHelpAdorner, animated: true, animationType: AdornerContainerAnimation.SwipeLeft);
+            // Every drill-down is pushed onto the history, so the Back button (DrillOut) returns to
+            // this list, and uses a 0.2 second swipe to the left. Only a ConnectHelpAdorner target
+            // resizes the panel, as DrillOut resizes only when leaving one.
+            Container.SwitchToAdorner(adorner, 0.2f, adorner is ConnectHelpAdorner, true, AdornerContainerAnimation.SwipeLeft);
         }
 
         /// <summary>

@@ -174,8 +174,8 @@ namespace Views
                         // UpdateOption's new value is used.
                         button.onClick.AddListener(() => ((Action)ReturnValue).Invoke());
                     }
-                    Text.color = Views.UI.Consts.GrayTextColor;
-                    IndexDisplay.color = Views.UI.Consts.GrayTextColor;
+                    Text.color = UI.Consts.GrayTextColor;
+                    IndexDisplay.color = UI.Consts.GrayTextColor;
                     SetToggleGraphic(false);
                 }
             }
@@ -241,25 +241,25 @@ namespace Views
                     // for display sync.
                     ListAdorner.ParameterRawValue = ReturnValue;
                 }
-                Text.color = Views.UI.Consts.BlueTextColor;
-                IndexDisplay.color = Views.UI.Consts.BlueTextColor;
+                Text.color = UI.Consts.BlueTextColor;
+                IndexDisplay.color = UI.Consts.BlueTextColor;
                 if (callAction && HasCloseOnClick)
                 {
                     // With close-on-select on and an Action value, DestroySelf is reached twice in
                     // one selection.
-                    ListAdorner.Container.DestroySelf(recordInUndoStack: false);
+                    ListAdorner.Container.DestroySelf();
                 }
                 if (callAction && ReturnValue is Action)
                 {
                     ((Action)ReturnValue).Invoke();
-                    ListAdorner.Container.DestroySelf(recordInUndoStack: false);
+                    ListAdorner.Container.DestroySelf();
                 }
                 
             }
             else
             {
-                Text.color = Views.UI.Consts.GrayTextColor;
-                IndexDisplay.color = Views.UI.Consts.GrayTextColor;
+                Text.color = UI.Consts.GrayTextColor;
+                IndexDisplay.color = UI.Consts.GrayTextColor;
             }
             SetToggleGraphic(isTrue);
 

@@ -12,7 +12,7 @@ namespace Views
         /// Hides the base ListAdorner property, so base-class code that reads ListAdorner does not
         /// see this field.
         /// </summary>
-        public ListAdornerMultiSelect ListAdorner;
+        public new ListAdornerMultiSelect ListAdorner;
         public void Initialize(ListAdornerMultiSelect listAdorner, AdornerListOption option, int index, bool hasIcons, bool hasIndex)
         {
             ListAdorner = listAdorner;
@@ -56,14 +56,14 @@ namespace Views
             if (isTrue)
             {
                 ListAdorner.AddParameterRawValue(ReturnValue);
-                Text.color = Views.UI.Consts.BlueTextColor;
-                IndexDisplay.color = Views.UI.Consts.BlueTextColor;
+                Text.color = UI.Consts.BlueTextColor;
+                IndexDisplay.color = UI.Consts.BlueTextColor;
             }
             else
             {
                 ListAdorner.RemoveParameterRawValue(ReturnValue);
-                Text.color = Views.UI.Consts.GrayTextColor;
-                IndexDisplay.color = Views.UI.Consts.GrayTextColor;
+                Text.color = UI.Consts.GrayTextColor;
+                IndexDisplay.color = UI.Consts.GrayTextColor;
             }
             SetToggleGraphic(isTrue);
 

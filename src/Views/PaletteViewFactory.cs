@@ -165,7 +165,7 @@ namespace Views
                 // yellow tab uses as background for Loop and Switch.
                 paletteView.SetIconSprite(Managers.AppManager.Instance.SpriteManager.Load(
                     blockDefinition.IconFileName() + "_Palette",
-                    Views.BaseSpriteManager.use4x));
+                    BaseSpriteManager.use4x));
             }
             // The highlight sprite is assigned directly to the image, with no setter method as for
             // background and icon.

@@ -124,7 +124,7 @@ namespace Views
                         for (int i = 1; i < setValues; i++)
                         {
                             iconFileName = enumParameterType.IconName(setValuesArray[i].imageSuffix + "_Selected");
-                            this.ExtraIconImages[i - 1].sprite = Managers.AppManager.Instance.SpriteManager.Load(iconFileName, Views.BaseSpriteManager.use4x);
+                            this.ExtraIconImages[i - 1].sprite = Managers.AppManager.Instance.SpriteManager.Load(iconFileName, BaseSpriteManager.use4x);
                         }
 
                         iconFileName = enumParameterType.IconName(setValuesArray[0].imageSuffix + "_Selected");
@@ -147,7 +147,7 @@ namespace Views
                         }
 
                         iconFileName = enumParameterType.IconName(values[i].imageSuffix + state);
-                        this.ExtraIconImages[i - 2].sprite = Managers.AppManager.Instance.SpriteManager.Load(iconFileName, Views.BaseSpriteManager.use4x);
+                        this.ExtraIconImages[i - 2].sprite = Managers.AppManager.Instance.SpriteManager.Load(iconFileName, BaseSpriteManager.use4x);
                     }
 
                     string state2 = "_Unselected";
@@ -185,7 +185,7 @@ namespace Views
                 iconFileName = "Identification_Note";
             }
 
-            this.IconImage.sprite = Managers.AppManager.Instance.SpriteManager.Load(iconFileName, Views.BaseSpriteManager.use4x);
+            this.IconImage.sprite = Managers.AppManager.Instance.SpriteManager.Load(iconFileName, BaseSpriteManager.use4x);
 
             // Maybe this is an input block that might need updating if some other input block has changed
             BlockDefs.FloatNumericParameterType floatParamType;
@@ -214,7 +214,7 @@ namespace Views
                             bool boolValue = value.AsBool();
                             string iconName = "ValueDisplay_Boolean";
                             iconName += boolValue == false ? "_False" : "_True";
-                            this.InputFieldImage.sprite = Managers.AppManager.Instance.SpriteManager.Load(iconName, Views.BaseSpriteManager.use4x);
+                            this.InputFieldImage.sprite = Managers.AppManager.Instance.SpriteManager.Load(iconName, BaseSpriteManager.use4x);
                         }
                         else if (this.Parameter is Model.EnumSetParameter)
                         {

@@ -32,7 +32,7 @@ namespace Views
         /// <param name="inputFieldBackgroundName">The name for the background sprite to set.</param>
         private void DecorateParameterBlockBackground(ParameterBlockView block, string inputFieldBackgroundName)
         {
-            block.InputFieldBackgroundImage.sprite = Managers.AppManager.Instance.SpriteManager.Load(inputFieldBackgroundName, Views.BaseSpriteManager.use4x);
+            block.InputFieldBackgroundImage.sprite = Managers.AppManager.Instance.SpriteManager.Load(inputFieldBackgroundName, BaseSpriteManager.use4x);
         }
 
         /// <summary>
@@ -62,9 +62,9 @@ namespace Views
 
             ParameterBlockView parameterBlockView = viewGameObject.GetComponent<ParameterBlockView>();
 
-            // Only VISIBLE parameters get a socket background and a highlight; special and other
+            // Only NORMAL parameters get a socket background and a highlight; special and other
             // views keep their prefab sprites.
-            if (visibility == BlockDefs.ParameterVisibility.VISIBLE)
+            if (visibility == BlockDefs.ParameterVisibility.NORMAL)
             {
                 BlockDefs.ParameterType pType = parameter.Definition.ParameterType();
                 string spriteName;
@@ -87,7 +87,7 @@ namespace Views
                     spriteName = "TerminalSocket_Numeric";
                 }
                 this.DecorateParameterBlockBackground(parameterBlockView, spriteName);
-                parameterBlockView.SelectedOverlayImage.sprite = Managers.AppManager.Instance.SpriteManager.Load("Terminal_Highlight", Views.BaseSpriteManager.use4x);
+                parameterBlockView.SelectedOverlayImage.sprite = Managers.AppManager.Instance.SpriteManager.Load("Terminal_Highlight", BaseSpriteManager.use4x);
             }
 
             // Set before Initialize, because UpdateParameterDisplay reads the View of sibling

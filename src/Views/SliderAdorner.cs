@@ -13,7 +13,7 @@ namespace Views {
 		public Slider slider;
 
 		private float oldRawValue;
-		public override void Initialize(Model.IAdornable iAdornable, Model.AdornerTypeDefinition adornerTypeDefinition, AdornerContainerView container)
+		public override void Initialize(IAdornable iAdornable, Model.AdornerTypeDefinition adornerTypeDefinition, AdornerContainerView container)
 		{
 			base.Initialize(iAdornable, adornerTypeDefinition, container);
 			

@@ -55,7 +55,7 @@ namespace Views {
 			set;
 		}
 
-		public override void Initialize(Model.IAdornable iAdornable, Model.AdornerTypeDefinition adornerTypeDefinition, AdornerContainerView container) {
+		public override void Initialize(IAdornable iAdornable, Model.AdornerTypeDefinition adornerTypeDefinition, AdornerContainerView container) {
 			base.Initialize(iAdornable, adornerTypeDefinition, container);
 
 			AdornerType = Model.AdornerType.SoundRecording;

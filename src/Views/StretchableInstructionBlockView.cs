@@ -451,7 +451,7 @@ namespace Views
 				    continue;
 			    }
 
-			    instruction.View.SetLocalOffset(Anchor.Position, offset);
+			    instruction.View.SetLocalOffset(UPDATE_MODE_ALL, offset);
 		    }
 
 		    // We can't do them in the same loop, because although we're not changing the set of instructions, we're changing the 
@@ -508,7 +508,7 @@ namespace Views
 			// attach point.
 			if (Instruction.NextInstruction != null)
 			{
-				Instruction.NextInstruction.View.SetPosition(Anchor.LeftAttachPoint, RightAttachPoint.transform.position);
+				Instruction.NextInstruction.View.SetPosition(UPDATE_MODE_ALL, RightAttachPoint.transform.position);
 			}
 		}
 
@@ -603,7 +603,7 @@ namespace Views
                 // This compares the new right edge with the committed MaxX, so the next block is
                 // moved by a local offset that can be reset later.
                 var offset = new Vector3((newBounds.xMax) - MaxX, 0, 0);
-                Instruction.View.SetLocalOffset(Anchor.RightAttachPoint, offset);
+                Instruction.View.SetLocalOffset(UPDATE_MODE_ALL_AFTER, offset);
             }
 
             UpdateOutline();
@@ -623,7 +623,7 @@ namespace Views
 
 			CommitBlockPushing();
 
-			AcceptVisualPosition(Anchor.Position);
+			AcceptVisualPosition(UPDATE_MODE_ALL);
 
 			UpdateColliders();
 	    }
@@ -1042,7 +1042,7 @@ namespace Views
 		        {
 			        // Visual offsets are dropped, which returns the views to their committed
 			        // positions.
-			        blockView.ResetLocalOffset(Anchor.Left);
+			        blockView.ResetLocalOffset(UPDATE_MODE_SELF);
 			        blockView.BlockViewContainer.ShapeCollider.enabled = true;
 		        }
 
@@ -1091,7 +1091,7 @@ namespace Views
                 var asBlockView = element as BlockView;
                 if (asBlockView != null)
                 {
-                    asBlockView.SetLocalOffset(Anchor.Left, offsetVector);
+                    asBlockView.SetLocalOffset(UPDATE_MODE_SELF, offsetVector);
                 }
 
                 var asCommentView = element as CommentView;
@@ -1166,7 +1166,7 @@ namespace Views
 				    var blockView = CurrentPushing[i][j] as BlockView;
 				    if (blockView != null)
 				    {
-					    blockView.AcceptVisualPosition(Anchor.Left);
+					    blockView.AcceptVisualPosition(UPDATE_MODE_SELF);
 				    }
 
 				    var commentView = CurrentPushing[i][j] as CommentView;
@@ -1364,7 +1364,7 @@ namespace Views
                 Instruction.NextInstruction.View.InternalSetStripPositionMaintainOffsets(RightAttachPoint.transform.position);
             }
 
-            Instruction.View.ResetLocalOffset(Anchor.RightAttachPoint);
+            Instruction.View.ResetLocalOffset(UPDATE_MODE_ALL_AFTER);
             if (Instruction.ParentInstruction != null)
             {
                 var parentView = (StretchableInstructionBlockView) Instruction.ParentInstruction.View;

@@ -10,7 +10,7 @@ namespace Views {
 		private float preferredHeight;
 		private Vector2 orgSize;
 
-		public override void Initialize(Model.IAdornable iAdornable, Model.AdornerTypeDefinition adornerTypeDefinition, AdornerContainerView container) {
+		public override void Initialize(IAdornable iAdornable, Model.AdornerTypeDefinition adornerTypeDefinition, AdornerContainerView container) {
 			base.Initialize(iAdornable, adornerTypeDefinition, container);
 			AdornerType = Model.AdornerType.Text;
 			SetLayoutParamsToRectTransform();

@@ -42,6 +42,24 @@ namespace TMPro
         }
 
         /// <summary>
+        /// Size a string needs within the given width: lines wrap at the characters that fit,
+        /// and each line is one font size high.
+        /// </summary>
+        public Vector2 GetPreferredValues(string text, float width, float height)
+        {
+            float charWidth = CharacterWidthPerFontSize * fontSize;
+            int perLine = Math.Max(1, (int)(width / charWidth));
+            int longest = 0;
+            int lines = 0;
+            foreach (string line in (text ?? string.Empty).Split('\n'))
+            {
+                longest = Math.Max(longest, Math.Min(line.Length, perLine));
+                lines += Math.Max(1, (line.Length + perLine - 1) / perLine);
+            }
+            return new Vector2(longest * charWidth, lines * fontSize);
+        }
+
+        /// <summary>
         /// Line facts for the current text; always reflects the text last set.
         /// </summary>
         public TMP_TextInfo textInfo

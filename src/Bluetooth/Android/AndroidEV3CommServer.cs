@@ -290,8 +290,8 @@ namespace Bluetooth.Android
             AndroidJavaObject ev3CommMessage = new AndroidJavaObject(
                 "com.lego.lms.ev3.comm.EV3DirectCommand", 
                 this.GetSeqNr(), 
-                lvSize, 
                 gvSize, 
+                lvSize, 
                 completionCommandByteCode,
                 reply);
 
@@ -355,8 +355,8 @@ namespace Bluetooth.Android
                 // Built with reply false, so no reply listener is tied to this sequence number.
                 AndroidJavaObject ev3DirectCommand = new AndroidJavaObject("com.lego.lms.ev3.comm.EV3DirectCommand", 
                                                     this.GetSeqNr(), 
-                                                    lvSize, 
                                                     gvSize, 
+                                                    lvSize, 
                                                     completionCommandByteCode,
                                                     false);
 

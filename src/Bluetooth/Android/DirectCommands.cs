@@ -516,8 +516,10 @@ namespace Bluetooth.Android
                 ins.Add(new SubInstruction(SubOpcode.PROGRAM_INFO_GET_PRGRESULT, slot, programResult));
 
                 // Appended after the result read, so the trace data's globals come after
-                // prgresult.
-                traceInterpreter.EmitGatheringCommand(ins, gvs, out traceVar);
+                // prgresult. Without an interpreter only the result is read.
+                traceVar = null;
+                if (traceInterpreter != null)
+                    traceInterpreter.EmitGatheringCommand(ins, gvs, out traceVar);
                 
                 return GetAssembledCmdBytes(gvs, lvs, ins, out lvSize, out gvSize);
             }
@@ -563,19 +565,19 @@ namespace Bluetooth.Android
         private static byte[] GetAssembledCmdBytes(EV3Programs.Compiler.SymbolicBytecode.GlobalVariableScope gvs, LocalVariableScope lvs,
             List<Instruction> ins, out int lvSize, out int gvSize)
         {
-            return CompilerAPI.AssembleDirectCommand(ins, gvs, lvs, out lvSize, out gvSize);
+            return CompilerAPI.AssembleDirectCommand(ins, gvs, lvs, out gvSize, out lvSize);
         }
 
         /// <summary>
         /// Wraps assembled bytecode in the framing of the Java EV3DirectCommand with a fresh
-        /// sequence number. The parameter order here is gvSize, lvSize, but the Java constructor
-        /// receives lvSize first.
+        /// sequence number. The Java constructor, like the brick's command header, takes the
+        /// global size first and the local size second.
         /// </summary>
         private static byte[] GetCmdBytes(byte[] directCommandBytecodes, int gvSize, int lvSize, out int seqNr)
         {
             seqNr = Managers.AppManager.Instance.BluetoothManager.BluetoothManagerWrapper.EV3CommServer.GetSeqNr();
             AndroidJavaObject ev3DirectMsgJNI = new AndroidJavaObject("com.lego.lms.ev3.comm.EV3DirectCommand",
-                new object[] { seqNr, lvSize, gvSize, directCommandBytecodes, true });
+                new object[] { seqNr, gvSize, lvSize, directCommandBytecodes, true });
             // The returned array is the complete packet handed to SendData.
             return ev3DirectMsgJNI.Call<byte[]>("getBytes");
         }

@@ -200,11 +200,11 @@ namespace Bluetooth.EV3
 				}
 			}
 
-            // The brick name is read from its offset in the payload up to the end, and trailing
-            // NUL bytes are trimmed. An offset past the payload length makes Substring throw.
+            // The brick name is read from its offset in the payload up to its first NUL byte, as
+            // the port bytes follow it. An offset past the payload length makes Substring throw.
             int address = DirectCommands.InputDeviceTypeAndModeCmd.BrickNameVar.address.GetAddress(); 
 			string asString = Encoding.ASCII.GetString(generalPayload);
-			string ev3Name = asString.Substring(address).TrimEnd('\0');
+			string ev3Name = asString.Substring(address).Split('\0')[0];
 			UpdateEV3Name(ev3Name);
 		}
 

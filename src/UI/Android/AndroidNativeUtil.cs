@@ -41,7 +41,7 @@ namespace UI.Android {
             // The native side returns a flat JSON object of string values; a key that is absent or
             // holds text that does not parse comes out as 0.
             var dimensions = JsonMapper.ToObject<System.Collections.Generic.Dictionary<string, string>>(json);
-            return new global::ScreenDimensions() {
+            return new UI.ScreenDimensions() {
                 WidthPixels = FloatFromDict("width", dimensions),
                 HeightPixels = FloatFromDict("height", dimensions),
                 WidthDpi = FloatFromDict("widthdpi", dimensions),
