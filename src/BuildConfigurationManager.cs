@@ -277,7 +277,7 @@ public class BuildConfigurationManager {
     {
         string fileNameUrl = null;
 
-        if (Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.WindowsEditor)
+        if (Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.LinuxEditor)
         {
             string absolutePathPrefix = string.Empty;
             if (Application.platform == RuntimePlatform.WindowsEditor)
