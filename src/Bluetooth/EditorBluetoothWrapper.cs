@@ -75,7 +75,9 @@ namespace Bluetooth {
 
         void IBluetoothManagerWrapper.StartScanningForEV3s () {
             logger.Debug ("startScanningForEV3s");
-
+            // The simulated bricks are found at once; the list is reported as the device's
+            // scanner reports it.
+            bluetoothManager.gameObject.SendMessage ("onListOfAvailableEV3sChanged", String.Empty);
         }
 
         void IBluetoothManagerWrapper.StopScanningForEV3s () {
@@ -294,6 +296,8 @@ namespace Bluetooth {
             SimulateValueOnConnectedDevice (portCDT, bluetoothManager.Brick.PortC);
             SimulateValueOnConnectedDevice (portDDT, bluetoothManager.Brick.PortD);
 
+            // The brick reports its name with every poll on the device.
+            bluetoothManager.Brick.BrickInformation.BrickName = bluetoothManager.Brick.Name;
         }
 
         private void SimulateValueOnConnectedDevice (DeviceTypes.IDeviceType dt, EV3.Port port) {
@@ -367,11 +371,17 @@ namespace Bluetooth {
     }
 
     /// <summary>
-    /// Singleton comm server that sends nothing. It only tracks the connected brick and a sequence
-    /// number, and raises the start and stop events for programs.
+    /// Singleton comm server standing in for the brick. It reads the frame of each direct command
+    /// and answers it, OK with a zeroed global area of the size asked, on the next frame through
+    /// the same notification as the device's replies; it keeps downloaded files per path. It runs
+    /// no bytecode.
     /// </summary>
     class EditorEV3CommServer : IEV3CommServer {
         private static readonly ILog logger = LogManager.GetLogger (MethodBase.GetCurrentMethod ().DeclaringType);
+
+        // Command types of the brick's frame (byte 4).
+        private const byte DIRECT_COMMAND_REPLY = 0x00;
+        private const byte DIRECT_COMMAND_NO_REPLY = 0x80;
 
         // Prevents a default instance of the EditorEV3CommServer class from being created.
         private EditorEV3CommServer () {
@@ -379,23 +389,45 @@ namespace Bluetooth {
         }
 
         private PBrick pBrick;
-        private int startCount = 0;
         private int seqNr;
+
+        /// <summary>
+        /// Matches the replies to the handlers registered under their sequence numbers, as on the
+        /// device.
+        /// </summary>
+        private readonly Bluetooth.Android.MessageReceiver receiver = new Bluetooth.Android.MessageReceiver ();
+
+        /// <summary>
+        /// Replies in the order their commands were sent, with the global area each one returns.
+        /// </summary>
+        private readonly List<KeyValuePair<int, byte[]>> replies = new List<KeyValuePair<int, byte[]>> ();
+
+        /// <summary>
+        /// The brick's files by full path, and its folders (paths ending in "/").
+        /// </summary>
+        private readonly Dictionary<string, byte[]> files = new Dictionary<string, byte[]> ();
+        private readonly HashSet<string> folders = new HashSet<string> ();
+
+        private Coroutine replier;
 
         void IEV3CommServer.StartEV3Server () {
             logger.Debug ("startEV3Server");
             // Takes the brick from the app's Brick, so that has to be set before the server
-            // starts; sequence numbers start again from 0.
+            // starts. Sequence numbers go on from the last connection, so a handler still waiting
+            // from then can never take a new reply.
             pBrick = AppManager.Instance.BluetoothManager.Brick.PBrick;
-            seqNr = 0;
+            StopReplying ();
+            replier = AppManager.Instance.BluetoothManager.StartCoroutine (SendReplies ());
         }
 
         void IEV3CommServer.Disconnect () {
             pBrick = null;
+            StopReplying ();
         }
 
         void IEV3CommServer.DisconnectHard () {
             pBrick = null;
+            StopReplying ();
         }
 
         void IEV3CommServer.SendDirectCommand (byte[] b, int gv, int lv, bool reply) {
@@ -408,69 +440,134 @@ namespace Bluetooth {
         void IEV3CommServer.Disconnect (String ev3Address) {
             if ((pBrick != null) && pBrick.Address.Equals (ev3Address)) {
                 pBrick = null;
+                StopReplying ();
             }
         }
 
+        /// <summary>
+        /// Reads the frame as the brick does: bytes 0-1 the length, 2-3 the sequence number, 4 the
+        /// command type, 5-6 the header with the global size in its low 10 bits and the local size
+        /// in its upper 6 bits, then the bytecode. A command that asks for a reply gets one.
+        /// </summary>
         void IEV3CommServer.SendData (byte[] buffer) {
-            seqNr++;
+            if (pBrick == null) {
+                logger.Info ("Not connected to brick - data will not be sent");
+                return;
+            }
+            if (buffer != null && buffer.Length >= 7 && buffer[4] == DIRECT_COMMAND_REPLY) {
+                int replySeqNr = buffer[2] | (buffer[3] << 8);
+                int globalSize = (buffer[5] | (buffer[6] << 8)) & 0x3FF;
+                replies.Add (new KeyValuePair<int, byte[]> (replySeqNr, new byte[globalSize]));
+            }
         }
 
+        /// <summary>
+        /// Each call takes the next number; the frame holds 16 bits of it.
+        /// </summary>
         int IEV3CommServer.GetSeqNr () {
-            return seqNr;
+            int nr = seqNr;
+            seqNr = (seqNr + 1) & 0xFFFF;
+            return nr;
         }
 
         void IEV3CommServer.DownloadFile (byte[] fileData, string filePath, byte[] completionByteCode, int lvSize, int gvSize) {
-            seqNr++;
+            Instance.DownloadFile (fileData, filePath);
+            // Like the device, the completion command follows the file and asks for no reply.
+            Instance.SendData (DirectCommand (Instance.GetSeqNr (), gvSize, lvSize, completionByteCode, false));
         }
 
         void IEV3CommServer.DownloadFile (byte[] fileData, String filePath) {
-            seqNr++;
+            if (pBrick == null) {
+                logger.Info ("Not connected to brick - cannot download file");
+                return;
+            }
+            files[filePath] = (byte[]) fileData.Clone ();
         }
 
         byte[] IEV3CommServer.UploadFile (String filePath) {
-            seqNr++;
-            return new byte[0];
+            byte[] data;
+            return files.TryGetValue (filePath, out data) ? (byte[]) data.Clone () : new byte[0];
         }
 
+        /// <summary>
+        /// Lists the files and folders right inside the folder path; folder names end in "/".
+        /// </summary>
         List<IEV3FileListElement> IEV3CommServer.ListFiles (string path) {
-            seqNr++;
-            return new List<IEV3FileListElement> ();
+            List<IEV3FileListElement> list = new List<IEV3FileListElement> ();
+            if (pBrick == null) {
+                logger.Info ("Not connected to brick - cannot list files");
+                return list;
+            }
+            string dir = path.EndsWith ("/") ? path : path + "/";
+            foreach (KeyValuePair<string, byte[]> file in files) {
+                string name = file.Key.StartsWith (dir) ? file.Key.Substring (dir.Length) : null;
+                if (!string.IsNullOrEmpty (name) && !name.Contains ("/")) {
+                    list.Add (new EditorEV3FileListElement (name, file.Value));
+                }
+            }
+            foreach (string folder in folders) {
+                string name = folder.StartsWith (dir) ? folder.Substring (dir.Length) : null;
+                if (!string.IsNullOrEmpty (name) && name.IndexOf ('/') == name.Length - 1) {
+                    list.Add (new EditorEV3FileListElement (name, null));
+                }
+            }
+            return list;
         }
 
         void IEV3CommServer.CreateDir (string path, MessageReplyHandler handler) {
-            // The handler gets the number from before the increment and is only logged, so it is
-            // never called.
-            RegisterReplyListener (seqNr++, handler);
+            if (pBrick == null) {
+                logger.Info ("Not connected to brick - cannot createDir");
+                return;
+            }
+            folders.Add (path.EndsWith ("/") ? path : path + "/");
+            SystemReply (handler);
         }
 
         void IEV3CommServer.DeleteFile (string path, MessageReplyHandler handler) {
-            RegisterReplyListener (seqNr++, handler);
-        }
-
-        int IEV3CommServer.StartProgram (string path, MessageReplyHandler handler) {
-            // Goes through Instance, which is this same singleton, so the handler overloads share
-            // one sequence counter.
-            return Instance.StartProgram (path);
+            if (pBrick == null) {
+                logger.Info ("Not connected to brick - cannot deleteFile");
+                return;
+            }
+            files.Remove (path);
+            folders.Remove (path.EndsWith ("/") ? path : path + "/");
+            SystemReply (handler);
         }
 
         int IEV3CommServer.StartProgram (string path, MessageReplyHandler handler, SingleStartInfo singleStartInfo,
             string startBlockID) {
-            return Instance.StartProgram (path);
+            if (pBrick == null) {
+                logger.Info ("Not connected to brick - cannot start Program");
+                return -1;
+            }
+            int startSeqNr;
+            Bluetooth.Android.DirectCommands.ProgramStart (path, out startSeqNr, handler, singleStartInfo, startBlockID);
+            return startSeqNr;
+        }
+
+        int IEV3CommServer.StartProgram (string path, MessageReplyHandler handler) {
+            return Instance.StartProgram (path, handler, null, null);
         }
 
         int IEV3CommServer.StartProgram (string path) {
-            NotificationCenter.Instance.OnExecutionWasStarted (EventArgs.Empty);
-            // Returns the number from before the increment, as the caller's request id.
-            return seqNr++;
+            return Instance.StartProgram (path, null);
         }
 
         int IEV3CommServer.StopProgram (MessageReplyHandler handler) {
-            return Instance.StopProgram ();
+            if (pBrick == null) {
+                logger.Info ("Not connected to brick - cannot stop program");
+                return -1;
+            }
+            int stopSeqNr = Instance.GetSeqNr ();
+            if (handler != null) {
+                RegisterReplyListener (stopSeqNr, handler);
+            }
+            byte[] stopUserSlot = { (byte) EV3Programs.Compiler.Constants.Opcode.PROGRAM_STOP, Bluetooth.Android.DirectCommands.ProgramStartCmd.USER_SLOT };
+            Instance.SendData (DirectCommand (stopSeqNr, 0, 0, stopUserSlot, handler != null));
+            return stopSeqNr;
         }
 
         int IEV3CommServer.StopProgram () {
-            NotificationCenter.Instance.OnExecutionWasStopped (EventArgs.Empty);
-            return seqNr++;
+            return Instance.StopProgram (null);
         }
 
         bool IEV3CommServer.IsConnected {
@@ -499,15 +596,82 @@ namespace Bluetooth {
 
         public int StartRestProgram (MessageReplyHandler handler, SingleStartInfo singleStartInfo,
             string startBlockID) {
-            return seqNr++;
+            if (pBrick == null) {
+                logger.Info ("Not connected to brick - cannot start Program");
+                return -1;
+            }
+            int restSeqNr;
+            Bluetooth.Android.DirectCommands.ProgramRestStart (out restSeqNr, handler, singleStartInfo, startBlockID);
+            return restSeqNr;
         }
 
         public void RegisterReplyListener (int seqNr, MessageReplyHandler handler) {
-            logger.Debug ("Registering " + handler + " for seqNr: " + seqNr);
+            receiver.RegisterReceiver (seqNr, handler);
         }
 
         public void RemoveReplyListener (int seqNr) {
-            logger.Debug ("Unregistering handler for seqNr: " + seqNr);
+            receiver.RemoveReceiver (seqNr);
+        }
+
+        /// <summary>
+        /// The frame of a direct command, as the device's command class builds it: the global size
+        /// goes in the low 10 bits of the header and the local size in the upper 6.
+        /// </summary>
+        public static byte[] DirectCommand (int seqNr, int gvSize, int lvSize, byte[] byteCode, bool reply) {
+            byte[] frame = new byte[7 + byteCode.Length];
+            int length = frame.Length - 2;
+            int header = (gvSize & 0x3FF) | (lvSize << 10);
+            frame[0] = (byte) length;
+            frame[1] = (byte) (length >> 8);
+            frame[2] = (byte) seqNr;
+            frame[3] = (byte) (seqNr >> 8);
+            frame[4] = reply ? DIRECT_COMMAND_REPLY : DIRECT_COMMAND_NO_REPLY;
+            frame[5] = (byte) header;
+            frame[6] = (byte) (header >> 8);
+            byteCode.CopyTo (frame, 7);
+            return frame;
+        }
+
+        /// <summary>
+        /// A system command answers with an empty payload, and only when a handler waits for it.
+        /// </summary>
+        private void SystemReply (MessageReplyHandler handler) {
+            if (handler != null) {
+                int replySeqNr = Instance.GetSeqNr ();
+                RegisterReplyListener (replySeqNr, handler);
+                replies.Add (new KeyValuePair<int, byte[]> (replySeqNr, new byte[0]));
+            }
+        }
+
+        /// <summary>
+        /// A brick that is gone answers nothing more.
+        /// </summary>
+        private void StopReplying () {
+            replies.Clear ();
+            if (replier != null) {
+                AppManager.Instance.BluetoothManager.StopCoroutine (replier);
+                replier = null;
+            }
+        }
+
+        /// <summary>
+        /// Once a frame, answers the commands sent before it; replies to commands sent from inside
+        /// a reply handler wait for the next frame. A handler that throws is logged, as the engine
+        /// logs a message that throws, and the other replies still go out.
+        /// </summary>
+        private IEnumerator SendReplies () {
+            while (true) {
+                yield return null;
+                List<KeyValuePair<int, byte[]>> due = new List<KeyValuePair<int, byte[]>> (replies);
+                replies.Clear ();
+                foreach (KeyValuePair<int, byte[]> reply in due) {
+                    try {
+                        NotificationCenter.Instance.OnMessageReplyReceived (new NotificationCenter.MessageReceivedEventArgs (reply.Key, reply.Value));
+                    } catch (Exception e) {
+                        logger.Error ("Reply handler for seqNr " + reply.Key + " failed", e);
+                    }
+                }
+            }
         }
     }
     /// <summary>

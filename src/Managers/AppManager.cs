@@ -100,7 +100,8 @@ namespace Managers
                 LogManager.AddAppender(tpaAppender);
             }
             
-            logger.Debug("Tablet screen info: " + AndroidNativeUtil.ScreenDimensions());
+            if (PlatformHelper.isAndroidPlatform())
+                logger.Debug("Tablet screen info: " + AndroidNativeUtil.ScreenDimensions());
             InitializeFlurry();
             Flurry.LogEvent("Application Finished Launching");
             SpawnPrefabs();

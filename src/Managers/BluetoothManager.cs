@@ -400,7 +400,13 @@ namespace Managers
 
 			StopPollingForEV3s();
 
-			PBrick pBrick = new AndroidPBrick(ev3Addr);
+			// Take the PBrick from the available EV3s or create an AndroidPBrick instance
+			PBrick pBrick = availableEV3s.ToList().Find(
+				delegate(PBrick pBrick2) { return pBrick2.Address.Equals(ev3Addr); });
+			if(pBrick == null)
+			{
+				pBrick = new AndroidPBrick(ev3Addr);
+			}
 			// The brick is set on the shared wrapper before the server starts and before listeners
 			// hear about the connection.
 			EV3Wrapper.Instance.PBrick = pBrick;

@@ -155,7 +155,7 @@ namespace Managers
             
             if(!currentLocale.Equals(lastLocale) || !fileExists)
             {
-                logger.Info("Locale changed, is now " + currentLocale + ", last download was for " + lastLocale + " and a file" + (fileExists == false ? "was not" : "was") + " in the file system, clearing cache and re-downloading" );
+                logger.Info("Locale changed, is now " + currentLocale + ", last download was for " + lastLocale + " and a file " + (fileExists == false ? "was not" : "was") + " in the file system, clearing cache and re-downloading" );
                 
                 ClearAssetsExceptBuildInstructions();
 

@@ -102,7 +102,7 @@ namespace Managers
 					// when the run completes.
 					if (singleStartIds.Contains(startInstruction.Id))
 						return;
-				
+					singleStartIds.Add(startInstruction.Id);
 
 					// The brick's reply to the start command triggers the first status query;
 					// ProgramStatusHandler then keeps re-querying while the brick reports BUSY.

@@ -449,7 +449,7 @@ namespace Managers
                         bytesToDownload += assetBytes.Length;
                         filteredAssets.Add(fqPath, assetBytes); 
                     } 
-                    else if (customSound && FileShouldBeDownloaded(resourcePath, assetBytes, existingFilesOnBrick))
+                    else if (customSound && FileShouldBeDownloaded(resourcePath + ".rsf", assetBytes, existingFilesOnBrick))
                     {
                         // Custom sounds are keyed by their renamed file name with ".rsf" added,
                         // not by asset.fileName, so they are compared and stored under that name.

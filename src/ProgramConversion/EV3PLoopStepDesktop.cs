@@ -1,5 +1,3 @@
-using System;
-using System.Globalization;
 using System.Xml;
 using Persistence;
 using EV3Programs.Representation;
@@ -9,34 +7,12 @@ using StretchableDimensions = EV3Programs.Representation.StretchableDimensions;
 namespace ProgramConversion
 {
 /// <summary>
-/// Desktop loop: the loop carries a caption band above its body and a wider left frame; its
-/// built-in index and stop-condition calls sit in BuiltInMethod holders named by their call type,
-/// and the iteration and condition nodes are placed from the loop's own bounds. The internal wires
-/// are hidden and direct, as on the tablet.
+/// Desktop loop: laid out as on the tablet, with its nodes in the VirtualInstrument namespace;
+/// iteration and stop-condition nodes use fixed bounds, and the internal wires are hidden and
+/// direct.
 /// </summary>
 public class EV3PLoopStepDesktop : EV3PLoopStep
 {
-	/// <summary>
-	/// Height of the caption band above the body, which shows the loop's name; the same height as a
-	/// switch's case tab.
-	/// </summary>
-	private const int CAPTION_HEIGHT = (int)ControlFlowExporter.CommonBranchStep.TAB_HEIGHT;
-	/// <summary>
-	/// Extra room at the left of the body, the same 23 units that a sequence hands every block as
-	/// its xOffset (see EV3PSequence.Build).
-	/// </summary>
-	private const int LEFT_FRAME_WIDTH = 23;
-	/// <summary>
-	/// Name a loop interrupt would use to address the loop. The app has no interrupt block, so
-	/// every loop keeps the first name.
-	/// </summary>
-	private const string INTERRUPT_NAME = "01";
-	/// <summary>
-	/// Size of the iteration and condition nodes, and their inset from the loop's bottom corners.
-	/// </summary>
-	private const float NODE_SIZE = 15f;
-	private const float NODE_INSET = 5f;
-
 	public EV3PLoopStepDesktop(Condition until_cond, StretchableDimensions dims,
 			EV3PConnectedScope bodyScope,
 			TerminalExporter terminalExporter, StepExporter stepExporter,
@@ -45,35 +21,27 @@ public class EV3PLoopStepDesktop : EV3PLoopStep
 	{
 	}
 
-	protected override int VerticalOffset { get { return CAPTION_HEIGHT; } }
-	protected override int ExtraLoopWidth { get { return LEFT_FRAME_WIDTH; } }
-
-	/// <summary>
-	/// The iteration node sits in the bottom left corner of the loop.
-	/// </summary>
 	protected override string AddIterationNode(EV3PProgram program, XmlElement loopElement)
 	{
 		var liNode = ExporterUtil.AddChild(loopElement, "ConfigurableWhileLoopIteration", NS.D_VIRT_NS);
 		var liID = program.AssignID(liNode);
-		float w, h;
-		LoopSize(loopElement, out w, out h);
-		liNode.SetAttribute("Bounds", f2s(NODE_INSET) + " " + f2s(h - NODE_SIZE - NODE_INSET) + " " + f2s(NODE_SIZE) + " " + f2s(NODE_SIZE));
+		// The iteration count node is fixed at (5,180), 15x15.
+		liNode.SetAttribute("Bounds", "5 180 15 15");
 		return liID;
 	}
 
-	/// <summary>
-	/// The condition node sits in the bottom right corner of the loop.
-	/// </summary>
 	protected override string AddConditionNode(EV3PProgram program, XmlElement loopElement)
 	{
 		var scNode = ExporterUtil.AddChild(loopElement, "ConfigurableWhileLoopCondition", NS.D_VIRT_NS);
 		var scID = program.AssignID(scNode);
-		float w, h;
-		LoopSize(loopElement, out w, out h);
-		scNode.SetAttribute("Bounds", f2s(w - NODE_SIZE - NODE_INSET) + " " + f2s(h - NODE_SIZE - NODE_INSET) + " " + f2s(NODE_SIZE) + " " + f2s(NODE_SIZE));
+		// The stop condition node is fixed at (80,189), 15x15.
+		scNode.SetAttribute("Bounds", "80 189 15 15");
 		return scID;
 	}
 
+	/// <summary>
+	/// The condition result drives the loop's Input, through a wire appended to the loop element.
+	/// </summary>
 	protected override void MakeConditionConnector(string scID, string wlcID, XmlElement loopElement, EV3PProgram program)
 	{
 		var scConn = new SimpleConnector(scID, "Result");
@@ -83,6 +51,9 @@ public class EV3PLoopStepDesktop : EV3PLoopStep
 		wire.WireDirectly();
 	}
 
+	/// <summary>
+	/// Iteration count flows from the built-in index call's Output to the loop iteration node.
+	/// </summary>
 	protected override void MakeIterationCountConnector(string liID, string wliID, XmlElement loopElement, EV3PProgram program)
 	{
 		Connector wliConn = new SimpleConnector(wliID, "Output");
@@ -93,33 +64,34 @@ public class EV3PLoopStepDesktop : EV3PLoopStep
 	}
 
 	/// <summary>
-	/// The index call is found through the CallType of its holder, so the loop element needs no
-	/// ID reference to it.
+	/// The loop references its built-in index and stop-condition calls by ID through these
+	/// attributes.
 	/// </summary>
 	protected override void MakeIndexReference(XmlElement loopElement, string liID)
 	{
+		loopElement.SetAttribute("BuiltInMethodLoopIndex", liID);
+	}
+
+	protected override void MakeStopConditionReference(XmlElement loopElement, string scID)
+	{
+		loopElement.SetAttribute("BuiltInMethodStopCondition", scID);
 	}
 
 	/// <summary>
-	/// Likewise for the stop-condition call.
+	/// No extra while-loop attributes, as on the tablet.
 	/// </summary>
-	protected override void MakeStopConditionReference(XmlElement loopElement, string scID)
-	{
-	}
-
 	protected override void AddExtraWhileLoopNodeAttributes(XmlElement loopElement)
 	{
-		loopElement.SetAttribute("InterruptName", INTERRUPT_NAME);
 	}
 
 	protected override XmlElement AddLoopIndexNode(XmlElement loopElement)
 	{
-		return AddBuiltInMethod(loopElement, "LoopIndex");
+		return ExporterUtil.AddChild(loopElement, "BuiltInConfigurableMethodCallLoopIndex", NS.D_VIRT_NS);
 	}
 
 	protected override XmlElement AddStopConditionNode(XmlElement loopElement)
 	{
-		return AddBuiltInMethod(loopElement, "StopCondition");
+		return ExporterUtil.AddChild(loopElement, "BuiltInConfigurableMethodCallStopCondition", NS.D_VIRT_NS);
 	}
 
 	/// <summary>
@@ -136,33 +108,6 @@ public class EV3PLoopStepDesktop : EV3PLoopStep
 		string loopElementID, float y0, float width)
 	{
 		return controlFlowExporter.CreateOutputConnector(program, loopElement, loopElementID, y0, width);
-	}
-
-	/// <summary>
-	/// Adds a BuiltInMethod holder of the given call type and returns the method call inside it,
-	/// which receives the ID, bounds, target and terminals.
-	/// </summary>
-	private XmlElement AddBuiltInMethod(XmlElement loopElement, string callType)
-	{
-		XmlElement holder = ExporterUtil.AddChild(loopElement, "ConfigurableWhileLoop.BuiltInMethod", NS.D_VIRT_NS);
-		holder.SetAttribute("CallType", callType);
-		return ExporterUtil.AddChild(holder, "ConfigurableMethodCall", NS.D_VIRT_NS);
-	}
-
-	/// <summary>
-	/// Width and height from the loop's Bounds "x y w h", which Build sets before it adds the
-	/// nodes.
-	/// </summary>
-	private static void LoopSize(XmlElement loopElement, out float w, out float h)
-	{
-		string[] bounds = loopElement.GetAttribute("Bounds").Split(' ');
-		w = float.Parse(bounds[2], NumberFormatInfo.InvariantInfo);
-		h = float.Parse(bounds[3], NumberFormatInfo.InvariantInfo);
-	}
-
-	private static string f2s(float v)
-	{
-		return Convert.ToString(v, NumberFormatInfo.InvariantInfo);
 	}
 }
 

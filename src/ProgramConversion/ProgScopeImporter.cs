@@ -10,6 +10,7 @@ namespace ProgramConversion {
 		where Seq : class
 			where Dur : struct {
 		private const float SEQUENCE_IN_HOTSPOT_Y = 94;
+		private const float NORMAL_BLOCK_HEIGHT = 276;
 	private readonly ProgramBuilder<CSc, Sc, Seq, Step, Dur, Cond, Branch, ASrc, DSrc, Prg>
 	builder;
 	private readonly StepImporter<CSc, Sc, Seq, Step, Dur, Cond, Branch, ASrc, DSrc, Prg>
@@ -241,9 +242,10 @@ namespace ProgramConversion {
 		CommentColor colorStr = DoCommentColor((string)comment.Element(X3Name("p.CommentColor")));
 		string textStr = DoCommentText((string)comment.Element(X3Name("p.Text")));
 		Console.WriteLine("DB| Comment: " + b + " / " + colorStr + " : <" + textStr + ">");
-		// The y value is the bottom edge minus three times 94. For example, origin.y 100 with h 50
-		// gives 100 + 50 - 282 = -132.
-		builder.AddComment(scopeInfo.scope, (int)b.origin.x, (int)(b.origin.y + b.h - SEQUENCE_IN_HOTSPOT_Y * 3.0f), (int)b.w, (int)b.h, colorStr, textStr, null);
+		// The y value is the top edge minus a normal block height (276), as the exporter places a
+		// comment one block height above its y. For example, origin.y 100 with h 50 gives
+		// 100 + 50 - 276 = -126.
+		builder.AddComment(scopeInfo.scope, (int)b.origin.x, (int)(b.origin.y + b.h - NORMAL_BLOCK_HEIGHT), (int)b.w, (int)b.h, colorStr, textStr, null);
 	}
 	private string SequenceID(BlockInfo block) {
 		return "seq" + block.id;
@@ -356,8 +358,8 @@ namespace ProgramConversion {
 		}
 	}
 	/// <summary>
-	/// Only a fully quoted value is unquoted, and only then is a literal backslash-n turned into a
-	/// newline.
+	/// Only a fully quoted value is unquoted, and only then are the exporter's escapes undone: a
+	/// literal backslash-n becomes a newline and a backslash-quote a quote.
 	/// </summary>
 	private static string DoCommentText(string v) {
 		Console.WriteLine("DB| DoCommentText: v='" + v + "'");
@@ -365,7 +367,7 @@ namespace ProgramConversion {
 		Match match = Regex.Match(v, "^\"(.*)\"$");
 		if (match.Success) {
 			v = match.Groups [1].Value;
-			v = v.Replace("\\n", "\n");
+			v = v.Replace("\\n", "\n").Replace("\\\"", "\"");
 		}
 		return v;
 	}

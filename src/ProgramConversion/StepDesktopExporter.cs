@@ -1,3 +1,4 @@
+using System.IO;
 using System.Xml;
 using BlockDefs;
 using Persistence;
@@ -12,15 +13,6 @@ namespace ProgramConversion
 /// </summary>
 internal class StepDesktopExporter : StepExporter
 {
-	/// <summary>
-	/// The tablet start block is a custom GVI; the desktop start block is a library method.
-	/// </summary>
-	private const string TABLET_START_BLOCK_GVI = "X3CustomDfirSimple_2A058539-ED76-4476-93FE-CCE8AA559C5A_StartBlock.gvi";
-	private const string DESKTOP_START_BLOCK_TARGET = "X3.Lib:StartBlockTest";
-
-	private const string TABLET_SUFFIX = ".gvi";
-	private const string DESKTOP_SUFFIX = ".vix";
-
 	private readonly NamespacesDesktop NS;
 
 	public StepDesktopExporter(TerminalDesktopExporter terminalExporter)
@@ -59,7 +51,7 @@ internal class StepDesktopExporter : StepExporter
 
 	protected override bool IsStartBlock(string gviName)
 	{
-		return gviName == DESKTOP_START_BLOCK_TARGET;
+		return gviName == "X3CustomDfirSimple_2A058539-ED76-4476-93FE-CCE8AA559C5A_StartBlock.vix";
 	}
 
 	protected override bool IsTimeCompare(string gviName)
@@ -68,17 +60,12 @@ internal class StepDesktopExporter : StepExporter
 	}
 
 	/// <summary>
-	/// "MotorUnlimited.gvi" becomes "MotorUnlimited.vix"; the start block gets the desktop start
-	/// target. A name without the .gvi suffix is kept as it is.
+	/// The mode's GVI name with the .vix extension: "MotorUnlimited.gvi" becomes
+	/// "MotorUnlimited.vix".
 	/// </summary>
 	protected override string TargetValueForMode(IBlockModeDefinition modeDef)
 	{
-		string gviName = modeDef.GVIName();
-		if (gviName == TABLET_START_BLOCK_GVI)
-			return DESKTOP_START_BLOCK_TARGET;
-		if (gviName.EndsWith(TABLET_SUFFIX, System.StringComparison.Ordinal))
-			return gviName.Substring(0, gviName.Length - TABLET_SUFFIX.Length) + DESKTOP_SUFFIX;
-		return gviName;
+		return Path.ChangeExtension(modeDef.GVIName(), ".vix");
 	}
 }
 

@@ -746,9 +746,10 @@ namespace ProgramConversion
             // calculation. Example: total origin y 0, block origin y 40 gives hbot = 276 - 40 =
             // 236.
             float hbot = NORMAL_BLOCK_HEIGHT + (totalBounds.origin.y - blockBounds.origin.y);
-            // The case tab strip is taken off the top part. Example: totalBounds.h = 500 and hbot
-            // = 236 give htop = 500 - 236 - 60 = 204.
-            float htop = totalBounds.h - hbot - CASE_TAB_HEIGHT;
+            // The case tab strip is taken off the top part of the structure itself; the total
+            // also spans the paired block below it. Example: blockBounds.h = 500 and hbot = 236
+            // give htop = 500 - 236 - 60 = 204.
+            float htop = blockBounds.h - hbot - CASE_TAB_HEIGHT;
 
             return new StretchableDimensions(totalBounds.w, htop, hbot);
         }

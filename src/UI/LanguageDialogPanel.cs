@@ -42,6 +42,7 @@ namespace UI
 				listItem.transform.SetParent (ScrollRect.content.transform, false);
 
 				//update info to ensure we're pointing at what we want
+				listItem.panel = this;
 				listItem.locale = languages [i];
 				// Passing true for the current locale makes that item select itself and set
 				// newLocale.

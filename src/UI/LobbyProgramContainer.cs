@@ -1029,10 +1029,15 @@ namespace UI
             // Throws KeyNotFoundException if currentName has no button.
             ProgramButton programButton = programButtonsById[currentName];
             programButtonsById.Remove(currentName);
+            if (!AppManager.Instance.UserProgramManager.RenameUserProgram(currentName, newName))
+            {
+                // A refused name (e.g. the same name once trimmed) leaves the program's button.
+                programButtonsById.Add(currentName, programButton);
+                return;
+            }
             // This passes the ProgramButton component, not its GameObject.
             GameObject.Destroy(programButton);
 
-            AppManager.Instance.UserProgramManager.RenameUserProgram(currentName, newName);
             SetActivePage(activePage);
         }
 

@@ -571,11 +571,16 @@ namespace Bluetooth.Android
         /// <summary>
         /// Wraps assembled bytecode in the framing of the Java EV3DirectCommand with a fresh
         /// sequence number. The Java constructor, like the brick's command header, takes the
-        /// global size first and the local size second.
+        /// global size first and the local size second. Off Android there is no Java side, and the
+        /// editor's simulated brick frames the command the same way.
         /// </summary>
         private static byte[] GetCmdBytes(byte[] directCommandBytecodes, int gvSize, int lvSize, out int seqNr)
         {
             seqNr = Managers.AppManager.Instance.BluetoothManager.BluetoothManagerWrapper.EV3CommServer.GetSeqNr();
+            if (!PlatformHelper.isAndroidPlatform())
+            {
+                return EditorEV3CommServer.DirectCommand(seqNr, gvSize, lvSize, directCommandBytecodes, true);
+            }
             AndroidJavaObject ev3DirectMsgJNI = new AndroidJavaObject("com.lego.lms.ev3.comm.EV3DirectCommand",
                 new object[] { seqNr, gvSize, lvSize, directCommandBytecodes, true });
             // The returned array is the complete packet handed to SendData.

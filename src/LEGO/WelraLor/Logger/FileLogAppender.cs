@@ -18,7 +18,7 @@ namespace LEGO.WelraLor.Logger
 		{
             FilePath = UnityEngine.Application.persistentDataPath + "/EV3Log.txt";
 			// Append mode keeps earlier sessions' entries. The stream stays open for the
-			// appender's lifetime and is only flushed and closed by the finalizer.
+			// appender's lifetime and is closed by the finalizer.
 			logFile = new StreamWriter(File.Open(FilePath, FileMode.Append));
 		}
 
@@ -40,6 +40,7 @@ namespace LEGO.WelraLor.Logger
 			// separated by an empty line. The date is day-first.
 			string output =  string.Format ("[{0}]\t{1:d/M/yy HH:mm:ss.fff}\t{2}\n", message.ClassName, DateTime.Now, message.Text);
 			logFile.WriteLine (output);
+			logFile.Flush ();
 		}
 	}
 }
