@@ -158,8 +158,8 @@ public class LobbyOverlay : BaseOverlay
     {
         base.LocalizeText();
         
-        // This collapse text is always overwritten by the expand text below, so the drawer label
-        // ends up the same in either mode.
+        // The drawer label offers to collapse an expanded lobby and to expand a slim one.
+        ExpandCollapse.text = locHelper.OverlayStringDescription("Lobby_DrawerExpand");
         if (!programContainer.IsSlimMode)
         {
             ExpandCollapse.text = locHelper.OverlayStringDescription("Lobby_DrawerCollapse");
@@ -168,6 +168,5 @@ public class LobbyOverlay : BaseOverlay
         TapToOpen.text = locHelper.OverlayStringDescription("Lobby_TapToOpen");
         ReptarText.text = locHelper.OverlayStringDescription("Lobby_TapToOpen");
         TapToRename.text = locHelper.OverlayStringDescription("Lobby_TapToRename");
-        ExpandCollapse.text = locHelper.OverlayStringDescription("Lobby_DrawerExpand");
     }
 }

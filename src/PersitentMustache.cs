@@ -45,7 +45,8 @@ public class PersitentMustache : MonoBehaviour
 
     private bool checkMode()
     {
-        // Casts without a check, so outside ProgrammingCanvasModus this throws.
-        return (AppManager.UIMainModus.Modus as ProgrammingCanvasModus).EditModus.Modus is HardwarePageModus;
+        ProgrammingCanvasModus programmingCanvasModus;
+        return AppManager.UIMainModus.IsInProgrammingCanvasMode(out programmingCanvasModus)
+            && programmingCanvasModus.EditModus.Modus is HardwarePageModus;
     }
  }

@@ -20,9 +20,9 @@ public class UIScalerDevSettings : MonoBehaviour
 
     public void OnInputFieldChange(string value)
     {
-        // Skips the slider write when the text already matches, avoiding a loop between the two
-        // controls.
-        if (value != InputField.text)
+        // Skips the slider write when the text already matches the slider, avoiding a loop between
+        // the two controls.
+        if (value != Slider.value.ToString())
         {
             // float.Parse throws on text that is not a number, such as an empty field.
             Slider.value = float.Parse(value);

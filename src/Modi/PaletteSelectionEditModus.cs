@@ -117,8 +117,8 @@ namespace Modi
 
 
 		/// <summary>
-		/// Destroys the hidden view only if nobody took it. Comment views are destroyed through
-		/// their parent object.
+		/// Destroys the hidden view only if nobody took it. A block goes with its container; a
+		/// comment view sits directly on the canvas content, so only its own object goes.
 		/// </summary>
 		public override void OnLeave()
 		{
@@ -131,7 +131,7 @@ namespace Modi
 				Object.DestroyImmediate(hiddenInstantiateBlockView.BlockViewContainer.gameObject);
 			}
 			else if (hiddenInstantiateCommentView != null) {
-				Object.DestroyImmediate(hiddenInstantiateCommentView.transform.parent.gameObject);
+				Object.DestroyImmediate(hiddenInstantiateCommentView.gameObject);
 			}
 			if (paletteDragIcon != null) {
 				paletteDragIcon.DestroySelf();

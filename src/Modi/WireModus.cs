@@ -157,15 +157,15 @@ namespace Modi
         .setEaseType(GoEaseType.CubicOut))
         .autoRemoveOnComplete = true;
 
-      // The nubs are only added after this check; with no candidates the overlay is shown and the
-      // mode pops itself with no nubs made.
+      // The nubs are only added after this check; with no candidates the mode pops itself with no
+      // nubs made, and the overlay then takes its place.
       var possibles = WireManager.GetWiringCandidates(this.WireStart.Instruction, this.WireStart.IsInner);
 
       if (possibles.Count == 0) {
-        AppManager.Instance.GUIManager.ShowWiringOverlay();
         ProgrammingCanvasModus pcModus;
         AppManager.UIMainModus.IsInProgrammingCanvasMode(out pcModus);
         pcModus.EditModus.PopModus();
+        AppManager.Instance.GUIManager.ShowWiringOverlay();
         return;
       }
 

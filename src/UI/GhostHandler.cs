@@ -135,7 +135,7 @@ namespace UI
                                     && (snapTarget.Candidate.Instruction.PreviousWire == null || snapTarget.Candidate.Instruction.PreviousWire.Origin == snapTarget.SnapGroup.RightPivot.BlockView.Instruction);
 
             referenceGhost = leftGhostToRight ? snapTarget.RightGhost : snapTarget.LeftGhost;
-            referenceGhost.PlaceGhost(snapTarget.Candidate, leftGhostToRight ? GhostSide.Left : GhostSide.Right);
+            referenceGhost.PlaceGhost(snapTarget.Candidate, leftGhostToRight ? GhostSide.Left : GhostSide.Replace);
 
             // When left is ghost is at right, candidate doesnt need to move
             if (!leftGhostToRight)

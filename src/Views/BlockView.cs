@@ -344,10 +344,9 @@ namespace Views
 
             foreach (var iter in AppManager.Instance.PersistenceManager.FindSequences())
             {
-                // This uses XOR, not OR, so hasSiblings ends up true only when an odd number of
-                // sequences qualify. A sequence qualifies when it is not this block and is either
-                // not the start block or has something connected after it.
-                hasSiblings ^= (iter.NextInstruction != null || !(iter.View is StartBlockView)) && iter.View != this;
+                // A sequence qualifies when it is not this block and is either not the start block
+                // or has something connected after it.
+                hasSiblings |= (iter.NextInstruction != null || !(iter.View is StartBlockView)) && iter.View != this;
             }
 
             // FirstBlockPlaced is set once per canvas mode, so later drops do not trigger the hint

@@ -1,10 +1,10 @@
-// Stand-in for UnityEngine.Screen and Resolution (Unity engine): a fixed tablet-sized screen that a host may change.
+// Stand-in for UnityEngine.Screen and Resolution (Unity engine): a fixed tablet-sized screen.
 namespace UnityEngine
 {
     public static class Screen
     {
-        private static int s_Width = 1024;
-        private static int s_Height = 768;
+        private const int s_Width = 1024;
+        private const int s_Height = 768;
 
         public static int width
         {
@@ -23,14 +23,6 @@ namespace UnityEngine
         public static Resolution currentResolution
         {
             get { return new Resolution { width = s_Width, height = s_Height }; }
-        }
-
-        /// <summary>Sets the screen size (a host program may call it before building its objects).</summary>
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            s_Width = width;
-            s_Height = height;
-            fullScreen = fullscreen;
         }
     }
 

@@ -1,0 +1,35 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    public class DevSettingsScreenTests
+    {
+        [Fact]
+        public void TypedHeightThresholdMovesTheSliderAndTheThreshold()
+        {
+            float threshold = UIScaleController.HeightThreshold;
+            GameObject go = new GameObject("UIScalerDevSettings");
+            UIScalerDevSettings settings = go.AddComponent<UIScalerDevSettings>();
+            settings.InputField = go.AddComponent<InputField>();
+            settings.Slider = go.AddComponent<Slider>();
+            settings.Slider.maxValue = 10;
+            settings.InputField.onValueChanged.AddListener(settings.OnInputFieldChange);
+            settings.Slider.onValueChanged.AddListener(settings.OnSliderChange);
+            try
+            {
+                settings.InputField.text = "6";
+
+                Assert.Equal(6f, settings.Slider.value);
+                Assert.Equal(6f, UIScaleController.HeightThreshold);
+                Assert.Equal("6", settings.InputField.text);
+            }
+            finally
+            {
+                UIScaleController.HeightThreshold = threshold;
+                Object.DestroyImmediate(go);
+            }
+        }
+    }
+}
