@@ -5,9 +5,9 @@ using EV3Programs.Representation;
 namespace ProgramConversion
 {
 /// <summary>
-/// Desktop variant of the control-flow exporter: loops, if/then switches and multiway switches are
-/// built with the desktop step classes, and every element they write, selectors and sequence nodes
-/// included, goes in the VirtualInstrument namespace.
+/// Desktop variant of the control-flow exporter: if/then switches and multiway switches are built
+/// with the desktop branch classes, loops with the loop step the tablet uses, and every element they
+/// write, selectors and sequence nodes included, goes in the VirtualInstrument namespace.
 /// </summary>
 class ControlFlowDesktopExporter : ControlFlowExporter
 {
@@ -21,7 +21,7 @@ class ControlFlowDesktopExporter : ControlFlowExporter
 		StretchableDimensions dims,
 		EV3PConnectedScope bodyScope)
 	{
-		return new EV3PLoopStepDesktop(until_cond, dims, bodyScope, terminalExporter, stepExporter, this, NS);
+		return new EV3PLoopStepTablet(until_cond, dims, bodyScope, terminalExporter, stepExporter, this, NS);
 	}
 
 	public override ExporterInternalStep ExportIfThenSwitch(

@@ -9,7 +9,8 @@ namespace ProgramConversion
 {
 /// <summary>
 /// Tablet loop: iteration and stop-condition nodes use fixed bounds, and the internal wires are
-/// hidden and direct.
+/// hidden and direct. Its nodes go in the while loop's namespace, so the desktop export lays out
+/// its loops with this class too.
 /// </summary>
 public class EV3PLoopStepTablet : EV3PLoopStep
 {
@@ -23,7 +24,7 @@ public class EV3PLoopStepTablet : EV3PLoopStep
 
 	protected override string AddIterationNode(EV3PProgram program, XmlElement loopElement)
 	{
-		var liNode = ExporterUtil.AddChild(loopElement, "ConfigurableWhileLoopIteration", NS.X3_NS);
+		var liNode = ExporterUtil.AddChild(loopElement, "ConfigurableWhileLoopIteration", NS.WhileLoopNamespace);
 		var liID = program.AssignID(liNode);
 		// The iteration count node is fixed at (5,180), 15x15.
 		liNode.SetAttribute("Bounds", "5 180 15 15");
@@ -32,7 +33,7 @@ public class EV3PLoopStepTablet : EV3PLoopStep
 
 	protected override string AddConditionNode(EV3PProgram program, XmlElement loopElement)
 	{
-		var scNode = ExporterUtil.AddChild(loopElement, "ConfigurableWhileLoopCondition", NS.X3_NS);
+		var scNode = ExporterUtil.AddChild(loopElement, "ConfigurableWhileLoopCondition", NS.WhileLoopNamespace);
 		var scID = program.AssignID(scNode);
 		// The stop condition node is fixed at (80,189), 15x15.
 		scNode.SetAttribute("Bounds", "80 189 15 15");
@@ -86,12 +87,12 @@ public class EV3PLoopStepTablet : EV3PLoopStep
 
 	protected override XmlElement AddLoopIndexNode(XmlElement loopElement)
 	{
-		return ExporterUtil.AddChild(loopElement, "BuiltInConfigurableMethodCallLoopIndex", NS.X3_NS);
+		return ExporterUtil.AddChild(loopElement, "BuiltInConfigurableMethodCallLoopIndex", NS.WhileLoopNamespace);
 	}
 
 	protected override XmlElement AddStopConditionNode(XmlElement loopElement)
 	{
-		return ExporterUtil.AddChild(loopElement, "BuiltInConfigurableMethodCallStopCondition", NS.X3_NS);
+		return ExporterUtil.AddChild(loopElement, "BuiltInConfigurableMethodCallStopCondition", NS.WhileLoopNamespace);
 	}
 
 	/// <summary>
