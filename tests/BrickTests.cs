@@ -148,6 +148,29 @@ namespace Tests
         }
 
         [Fact]
+        public void AfterADisconnectNoBrickIsListedAndThePortsStayEmpty()
+        {
+            BluetoothManager bm = AppManager.Instance.BluetoothManager;
+            var poller = new GameObject("Poller").AddComponent<DetailsAndDevicesPoller>();
+            EngineLoop.RunFrame();
+            // Connected afresh, so the simulation's next update falls after the poller clears
+            // the ports on the disconnect below.
+            bm.BluetoothManagerWrapper.DisconnectEV3();
+            EngineLoop.RunFrames(20);
+            bm.StartPollingForEV3s();
+            bm.ConnectPBrick("Foo (Type: EV3): FooAddress");
+            Assert.Single(bm.ConnectedEV3s);
+
+            bm.BluetoothManagerWrapper.DisconnectEV3();
+            EngineLoop.RunFrames(60);
+
+            EV3Wrapper brick = EV3Wrapper.Instance;
+            Assert.Empty(bm.ConnectedEV3s);
+            Assert.All(new[] { brick.Port1, brick.Port2, brick.Port3, brick.Port4, brick.PortA, brick.PortB, brick.PortC, brick.PortD }, p => Assert.Null(p.DeviceType));
+            UnityEngine.Object.DestroyImmediate(poller.gameObject);
+        }
+
+        [Fact]
         public void DownloadsTheProgramThenOnlyWhatChanged()
         {
             Comm.DeleteFile(ProgDir + "Robot.rbf", null);
@@ -173,6 +196,57 @@ namespace Tests
         private static IEnumerable<string> Sent()
         {
             return logged.Where(m => m.StartsWith("Downloading ")).Select(m => m.Split('\'')[1]);
+        }
+
+        /// <summary>
+        /// Downloads the canvas program with the blocks added after its sound block and returns
+        /// the brick's files; the blocks are taken off and the files deleted again.
+        /// </summary>
+        private static Dictionary<string, byte[]> DownloadWith(params Model.Instruction[] added)
+        {
+            Model.Instruction last = start.NextInstruction.NextInstruction;
+            foreach (Model.Instruction ins in added)
+            {
+                ins.SetToNextOf(last);
+                last = ins;
+            }
+            try
+            {
+                DownloadAndRunManager.Instance.Download();
+                return Comm.ListFiles(ProgDir).ToDictionary(f => f.Name, f => Comm.UploadFile(ProgDir + f.Name));
+            }
+            finally
+            {
+                added[0].DisconnectFromGraph();
+                foreach (IEV3FileListElement file in Comm.ListFiles(ProgDir))
+                {
+                    Comm.DeleteFile(ProgDir + file.Name, null);
+                }
+            }
+        }
+
+        [Fact]
+        public void ARecordedSoundReachesTheBrickWithItsHeader()
+        {
+            Model.Instruction sound = Model.InstructionFactory.Instance.CreateInstruction(BlockDefShortcuts.Instance.Sound, "b5");
+            sound.RawValue = BlockDefs.BlockDefs.m_Sound_Record.UniqueID();
+            sound.ActiveMode.Parameters[0].RawValue = new BlockDefs.SoundRecordValue("Beep", new byte[] { 0x80, 0x81, 0x82, 0x83 });
+
+            Assert.Equal(TestPrograms.CustomSoundRsf, DownloadWith(sound)["Beep.rsf"]);
+        }
+
+        [Fact]
+        public void TheDisplayBlocksDefaultImageAndAChosenStockSoundAreDownloaded()
+        {
+            Model.Instruction sound = Model.InstructionFactory.Instance.CreateInstruction(BlockDefShortcuts.Instance.Sound, "b5");
+            var file = (Model.SoundFileParameter)sound.ActiveMode.Parameters[0];
+            file.RawValue = file.AllowedValues.First(v => v.ToString() == "Hello");
+            Model.Instruction display = Model.InstructionFactory.Instance.CreateInstruction(BlockDefShortcuts.Instance.Display, "b6");
+
+            Dictionary<string, byte[]> files = DownloadWith(sound, display);
+
+            Assert.Equal(new byte[] { 0x01, 0x00, 0x00, 0x00, 0x1F, 0x40, 0x00, 0x00 }, files["Hello.rsf"]);
+            Assert.Equal(new byte[] { 1, 1, 0 }, files["MINDSTORMS.rgf"]);
         }
 
         [Fact]
@@ -258,6 +332,48 @@ namespace Tests
             poller.SetActive(false);
             poller.AddComponent<DetailsAndDevicesPoller>().ResponseHandler(0, payload);
             Assert.Equal("Robo", EV3Wrapper.Instance.BrickInformation.BrickName);
+        }
+
+        [Fact]
+        public void TheNameEditorRenamesTheBrickAndRefusesAnInvalidName()
+        {
+            var holder = new GameObject("NameEditor");
+            var bar = new GameObject("EditBar");
+            bar.SetActive(false);
+            bar.transform.SetParent(holder.transform);
+            var go = new GameObject("BrickNameEditor");
+            go.SetActive(false);
+            go.transform.SetParent(holder.transform);
+            go.AddComponent<Image>();
+            var editor = go.AddComponent<UI.BrickNameEditor>();
+            editor.customInputField = go.AddComponent<UI.CustomInputField>();
+            editor.customInputField.textComponent = new GameObject("Text").AddComponent<Text>();
+            editor.displayText = new GameObject("Display").AddComponent<Text>();
+            editor.errorText = new GameObject("Error").AddComponent<TextMeshProUGUI>();
+            editor.editBar = bar.AddComponent<EditBar>();
+            editor.editBar.defaultTopBar = new GameObject("TopBar");
+            string name = EV3Wrapper.Instance.Name;
+            go.SetActive(true);
+            try
+            {
+                editor.customInputField.text = "Robo 1";
+                Assert.False(editor.IsValid);
+                Assert.EndsWith("0123456789_-", editor.errorText.text);
+
+                editor.customInputField.text = "Robo_1";
+                editor.customInputField.ActivateInputField();
+                editor.customInputField.Deselect();
+                EngineLoop.RunFrame();
+
+                Assert.True(editor.IsValid);
+                Assert.Equal("Robo_1", EV3Wrapper.Instance.BrickInformation.BrickName);
+                Assert.Equal("Robo_1", EV3Wrapper.Instance.Name);
+            }
+            finally
+            {
+                EV3Wrapper.Instance.Name = name;
+                UnityEngine.Object.DestroyImmediate(holder);
+            }
         }
 
         [Fact]

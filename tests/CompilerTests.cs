@@ -24,6 +24,15 @@ namespace Tests
         }
 
         [Fact]
+        public void APlayToneInRepeatModeSoundsWhateverItsDuration()
+        {
+            Func<string, byte[]> repeat = dur => CompilerAPI.CompileJson(TestPrograms.Full.Replace(
+                @"""dur"":0.5,""vol"":50,""mode"":""wait""", @"""dur"":" + dur + @",""vol"":50,""mode"":""repeat"""), new KeepNameRenamer()).rbf;
+
+            Assert.Equal(repeat("1"), repeat("0"));
+        }
+
+        [Fact]
         public void RefusesAnInvalidProgram()
         {
             // Steering and tank steps need two different ports.

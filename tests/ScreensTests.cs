@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -30,6 +31,23 @@ namespace Tests
                 UIScaleController.HeightThreshold = threshold;
                 Object.DestroyImmediate(go);
             }
+        }
+    }
+
+    public class SoundRecorderTests
+    {
+        [Theory]
+        [InlineData(-1f, 0, 1)]
+        [InlineData(1f, 254, 255)]
+        public void AFullScaleRecordingStaysAtTheEndOfTheByteRange(float sample, int low, int high)
+        {
+            var go = new GameObject("Recorder");
+            go.SetActive(false);
+            AudioRecorder recorder = go.AddComponent<AudioRecorder>();
+            recorder.Record = AudioClip.Create(string.Empty, 1000, 1, 8000, false);
+            recorder.Record.SetData(Enumerable.Repeat(sample, 1000).ToArray(), 0);
+
+            Assert.All(recorder.GetAudioData(), b => Assert.InRange(b, low, high));
         }
     }
 }

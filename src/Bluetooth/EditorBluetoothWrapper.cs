@@ -131,8 +131,8 @@ namespace Bluetooth {
             // still sees the previous brick.
             bluetoothManager.gameObject.SendMessage ("onPBrickConnected", pBrick.Address);
             connectedPBrick = pBrick;
-            // connections is static, so bricks stay in it across wrapper instances and are never
-            // taken out by DisconnectEV3.
+            // connections is static, so bricks stay in it across wrapper instances until
+            // DisconnectEV3 takes them out.
             if (!connections.Contains (pBrick)) {
                 connections.AddLast (pBrick);
             }
@@ -155,6 +155,8 @@ namespace Bluetooth {
             AppManager.Instance.BluetoothManager.Brick.PBrick = null;
 
             EditorEV3CommServer.Instance.Disconnect ();
+            // The simulated server holds one brick at a time, so none is left connected.
+            connections.Clear ();
             bluetoothManager.gameObject.SendMessage ("onPBrickDisconnected", address);
         }
 
@@ -193,15 +195,11 @@ namespace Bluetooth {
         // Only in Editor
 
         private void StopSimulatingDevices () {
-            // SimulateDevices still runs after the coroutine stops, so the ports get one last
-            // update from the current port devices.
             if (coroutine != null) {
                 bluetoothManager.StopCoroutine (coroutine);
                 coroutine = null;
                 logger.Info ("Stopped coroutine for simulating Sensors and Actions");
             }
-
-            SimulateDevices ();
         }
 
         private void StartSimulatingDevices () {

@@ -35,8 +35,8 @@ namespace UI
       base.Awake();
       // Allowed names are one or more ASCII letters, digits, hyphens or underscores, with no
       // spaces.
-      regexValidation = "^[A-Za-z0-9\\-\\_]+$";
-      regexIllegalChars = @"[^A-Za-z0-9\-\_]";
+      regexValidation = "^[A-Za-z0-9\\-_]+$";
+      regexIllegalChars = @"[^A-Za-z0-9\-_]";
     }
 
     /// <summary>

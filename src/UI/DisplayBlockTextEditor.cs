@@ -19,9 +19,9 @@ namespace UI
 		{
 			// Base Awake runs first here, so these patterns are assigned after it.
 			base.Awake();
-			regexValidation = @"^[a-zA-Z0-9\s\_\~\!\@\#\$\%\^\&\*\+\=\-\(\)\{\}\[\]\:\;\.\,\<\>\?\/\`\u0022\u005C]*$";
+			regexValidation = @"^[a-zA-Z0-9\s_\~\!\@\#\$\%\^\&\*\+\=\-\(\)\{\}\[\]\:\;\.\,\<\>\?\/\`\u0022\u005C]*$";
 			// The negated form of the validation set, matching any single character outside it.
-			regexIllegalChars = @"[^a-zA-Z0-9\s\_\~\!\@\#\$\%\^\&\*\+\=\-\(\)\{\}\[\]\:\;\.\,\<\>\?\/\`\u0022\u005C]";
+			regexIllegalChars = @"[^a-zA-Z0-9\s_\~\!\@\#\$\%\^\&\*\+\=\-\(\)\{\}\[\]\:\;\.\,\<\>\?\/\`\u0022\u005C]";
 		}
 		
 		protected override void ApplyEdit()

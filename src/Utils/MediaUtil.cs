@@ -87,13 +87,7 @@ namespace Utils
                 // of the two previous samples.
                 result += dcfilter * (over + over - prev);
                 float total = result + d + (noiseshape * (randPrev - randCurrent));
-                returnAudio[i] = (byte)(offset * total);
-
-                // check for negative values 
-                if (total < 0)
-                {
-                    returnAudio[i]--;
-                }
+                returnAudio[i] = (byte)Mathf.Clamp(offset * total, 0, 255);
 
                 prev = over;
                 // This is the quantization error of this sample, carried into the next two

@@ -200,9 +200,14 @@ namespace EV3Programs.Compiler
                 float volume, SoundPlayMode playMode)
             {
                 // Only custom sounds carry their own data, so only they get a name from the
-                // renamer; built-in sounds keep the name they were given.
+                // renamer; built-in sounds keep the name they were given. The custom sound gets
+                // its RSF header back before naming, so the named file is a whole sound file.
                 if(soundType is CustomSound)
-                    fileName = resourceRenamer.DetermineSoundFileName(fileName, ((CustomSound)soundType).SoundData);
+                {
+                    byte[] data = ((CustomSound)soundType).SoundData;
+                    Utils.MediaUtil.AddRSFHeader(ref data);
+                    fileName = resourceRenamer.DetermineSoundFileName(fileName, data);
+                }
                 return new PlaySoundFileStep(fileName, soundType, volume, playMode);
             }
 

@@ -453,9 +453,9 @@ namespace EV3Programs.Compiler.Translation
 
             private void PlayFrequencyCommon(Operand freqOp, float duration, float volume, SoundPlayMode playMode)
             {
-                // A zero or negative duration emits nothing at all, in every play mode, even
-                // Repeat.
-                if (duration <= 0.0f)
+                // A zero or negative duration emits nothing in the modes that use it; Repeat
+                // ignores the duration.
+                if (duration <= 0.0f && playMode != SoundPlayMode.Repeat)
                 {
                     return;
                 }
