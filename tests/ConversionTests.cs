@@ -18,6 +18,35 @@ namespace Tests
             .Replace(@"""mtype"":""Touch""", @"""mtype"":""Color""")
             .Replace(@"""text"":""Drive""", @"""text"":""Say \""hi\""\nthen drive""");
 
+        /// <summary>
+        /// A loop holding a Record sound never recorded; touch, brick-button and IR-compare switches
+        /// in a row, a block after them; a loose switch on the canvas.
+        /// </summary>
+        private const string Switches = @"{
+ ""sequences"":[
+  {""id"":""s1"",""x0"":0,""y0"":0,""steps"":[
+    {""id"":""b1"",""stype"":""Start""},
+    {""id"":""b2"",""stype"":""Loop"",""until"":{""ctype"":""Count"",""count"":2},""w"":900,""htop"":40,""hbot"":40,
+       ""body"":{""entry"":{""id"":""s2"",""x0"":0,""y0"":0,""steps"":[{""id"":""b3"",""stype"":""Play-Sound-File"",""file"":""My Sound"",""type"":{""sndtype"":""custom"",""soundData"":""AQAAAB9AAAA=""},""vol"":100,""mode"":""wait""}]},""exit_from"":""s2""}},
+    {""id"":""b4"",""stype"":""If-Switch"",""cond"":{""ctype"":""Discrete"",""source"":{""mtype"":""Touch"",""port"":""1""},""is_in"":[1]},""w"":900,""htop"":40,""hbot"":40,
+       ""then"":{""entry"":{""id"":""s3"",""x0"":0,""y0"":0,""steps"":[{""id"":""b5"",""stype"":""Draw-Clear""}]},""exit_from"":""s3""},
+       ""else"":{""entry"":{""id"":""s4"",""x0"":0,""y0"":0,""steps"":[{""id"":""b6"",""stype"":""Draw-Clear""}]},""exit_from"":""s4""}},
+    {""id"":""b7"",""stype"":""Case-Switch"",""disc"":{""mtype"":""Pressed-Brick-Button""},""default"":1,""w"":900,""htop"":40,""hbot"":40,
+       ""cases"":[{""when"":0,""then"":{""entry"":{""id"":""s5"",""x0"":0,""y0"":0,""steps"":[{""id"":""b8"",""stype"":""Draw-Clear""}]},""exit_from"":""s5""}},
+                {""when"":1,""then"":{""entry"":{""id"":""s6"",""x0"":0,""y0"":0,""steps"":[{""id"":""b9"",""stype"":""Draw-Clear""}]},""exit_from"":""s6""}}]},
+    {""id"":""b10"",""stype"":""If-Switch"",""cond"":{""ctype"":""Absolute"",""source"":{""mtype"":""IR-Proximity"",""port"":""4""},""comparison"":""<"",""threshold"":50},""w"":900,""htop"":40,""hbot"":40,
+       ""then"":{""entry"":{""id"":""s7"",""x0"":0,""y0"":0,""steps"":[{""id"":""b11"",""stype"":""Draw-Clear""}]},""exit_from"":""s7""},
+       ""else"":{""entry"":{""id"":""s8"",""x0"":0,""y0"":0,""steps"":[{""id"":""b12"",""stype"":""Draw-Clear""}]},""exit_from"":""s8""}},
+    {""id"":""b13"",""stype"":""Draw-Clear""}
+  ]},
+  {""id"":""s9"",""x0"":0,""y0"":-1500,""steps"":[
+    {""id"":""b14"",""stype"":""If-Switch"",""cond"":{""ctype"":""Discrete"",""source"":{""mtype"":""Touch"",""port"":""2""},""is_in"":[1]},""w"":900,""htop"":40,""hbot"":40,
+       ""then"":{""entry"":{""id"":""s10"",""x0"":0,""y0"":0,""steps"":[{""id"":""b15"",""stype"":""Draw-Clear""}]},""exit_from"":""s10""},
+       ""else"":{""entry"":{""id"":""s11"",""x0"":0,""y0"":0,""steps"":[{""id"":""b16"",""stype"":""Draw-Clear""}]},""exit_from"":""s11""}}
+  ]}
+ ]
+}";
+
         private const string PF = "http://www.ni.com/PlatformFramework";
         private const string X3 = "http://www.ni.com/X3";
 
@@ -98,7 +127,7 @@ namespace Tests
                 Dictionary<string, byte[]> b = TestPrograms.Entries(second.Bytes);
                 Assert.Equal(TestPrograms.CustomSoundRsf, b["Hello.rsf"]);
                 Assert.Equal("{\"x0\":12.5,\"y0\":-3,\"scale\":1.5}", Encoding.UTF8.GetString(b["Viewstate"]));
-                Assert.Equal(WithoutSwitchWidth(a["Program.ev3j"]), WithoutSwitchWidth(b["Program.ev3j"]));
+                Assert.Equal(Encoding.UTF8.GetString(a["Program.ev3j"]), Encoding.UTF8.GetString(b["Program.ev3j"]));
                 Assert.Contains(@"""y0"":200,""w"":120,""h"":60,""color"":""yellow"",""text"":""Say \""hi\""\nthen drive""", ProgramJson(second));
                 Assert.Empty(CompilerAPI.CompileEV3A(second.Bytes, new KeepNameRenamer()).warnings);
             }
@@ -108,10 +137,22 @@ namespace Tests
             }
         }
 
-        /// <summary>The export draws a switch 50 units wider than the program gives it, so it comes back wider.</summary>
-        private static string WithoutSwitchWidth(byte[] json)
+        [Fact]
+        public void SwitchesAndAnUnrecordedSoundComeBackTheSame()
         {
-            return Regex.Replace(Encoding.UTF8.GetString(json), @"""w"":\d+\.0(?=,""htop"":\d+\.0,""hbot"":\d+\.0,""default"")", "");
+            UserProgramManager manager = Manager();
+            string path = UserProgramManager.ExportUserProgramToEV3Format(new UserProgram("Switches", TestPrograms.PackEV3A(Switches)), true);
+            UserProgram first = manager.GetUserProgramForEV3M("Switches", new MemoryStream(File.ReadAllBytes(path)));
+            path = UserProgramManager.ExportUserProgramToEV3Format(first, true);
+            UserProgram second = manager.GetUserProgramForEV3M("Switches", new MemoryStream(File.ReadAllBytes(path)));
+
+            string json = ProgramJson(first);
+            Assert.Equal(json, ProgramJson(second));
+            // The loop and every switch keep their width, the block after the switches stays in
+            // their sequence, and the sound keeps its empty recording.
+            Assert.Equal(5, Regex.Matches(json, @"""w"":900\.0,").Count);
+            Assert.DoesNotContain("wire_from", json);
+            Assert.Contains(@"""type"":{""soundData"":""AQAAAB9AAAA="",""sndtype"":""custom""}", json);
         }
 
         [Fact]

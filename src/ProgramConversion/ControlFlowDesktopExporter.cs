@@ -126,20 +126,18 @@ class ControlFlowDesktopExporter : ControlFlowExporter
 			s_node.SetAttribute("DataType", dt);
 		}
 
-		// The tab band on top of the cases and fixed margins of 50 around them.
+		// The tab band on top of the cases; x_offsets widens the paired call block.
 		height = height_subtractant + CommonBranchStep.TAB_HEIGHT;
 		float x_offsets = 50;
-		width += x_offsets;
-
-		// The structure leaves CONDITION_WIDTH units for the method-call part at its left.
-		float pcmc_w = width - CommonBranchStep.CONDITION_WIDTH;
 
 		float pcmc_cfg_y0 = structure_y0 + 0.5f*ExporterUtil.NI_NORMAL_BLOCK_HEIGHT + 53.5f;
 		float pcmc_cfg_h = 23;
 		Step st = commBranchStep.StepForModeAndParameters();
 		float calcBlockWidth;
 		stepExporter.ExportStepModeAndParameters(st, pcmc_node, out calcBlockWidth, xOffset);
-		// calcBlockWidth is only known after ExportStepModeAndParameters has run.
+		// calcBlockWidth is only known after ExportStepModeAndParameters has run. The structure
+		// ends at width.
+		float pcmc_w = width - calcBlockWidth + pcmc_cfg_h;
 		float structureTop = stepY - CommonBranchStep.TAB_HEIGHT;
 		wiringScope.AddBlock(ExporterUtil.SetBoundsRaw(s_node, x0 + calcBlockWidth - pcmc_cfg_h, structureTop, pcmc_w, height, pcmc_cfg_y0 - structureTop));
 

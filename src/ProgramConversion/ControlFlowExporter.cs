@@ -104,7 +104,6 @@ namespace ProgramConversion
         {
 
             public const float SELECTOR_DISTANCE_FROM_BOTTOM = 9f;
-            public const float CONDITION_WIDTH = 135f;
             public const float TAB_HEIGHT = 30f;
 
             protected int selected_case;

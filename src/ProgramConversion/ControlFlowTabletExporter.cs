@@ -119,15 +119,10 @@ class ControlFlowTabletExporter : ControlFlowExporter
 			s_node.SetAttribute("DataType", dt);
 		}
 
-		// Adds 30 to the stretch height and 50 to the width as fixed margins around the cases; the
-		// same x_offsets also widens the paired call block.
+		// Adds 30 to the stretch height for the tab band above the cases; x_offsets widens the
+		// paired call block.
 		height = height_subtractant + 30;
 		float x_offsets = 50;
-		width += x_offsets;
-
-		// Structure width leaves 135 units for the method-call part at its left. For example, a
-		// width of 300 gives pcmc_w of 165.
-		float pcmc_w = width - 135;
 
 		float pcmc_cfg_y0 = structure_y0 + 0.5f*ExporterUtil.NI_NORMAL_BLOCK_HEIGHT + 53.5f;
 		float pcmc_cfg_h = 23;
@@ -135,8 +130,9 @@ class ControlFlowTabletExporter : ControlFlowExporter
 		float calcBlockWidth;
 		stepExporter.ExportStepModeAndParameters(st, pcmc_node, out calcBlockWidth);
 		// The structure starts where the call block ends, pulled back by the 23-unit config height
-		// so the two blocks overlap. calcBlockWidth is only known after
+		// so the two blocks overlap, and ends at width. calcBlockWidth is only known after
 		// ExportStepModeAndParameters has run, so that call must come first.
+		float pcmc_w = width - calcBlockWidth + pcmc_cfg_h;
 		wiringScope.AddBlock(ExporterUtil.SetBoundsRaw(s_node, x0 + calcBlockWidth - pcmc_cfg_h, stepY - 30, pcmc_w, height, pcmc_cfg_y0 - (stepY - 30)));
 
 		wiringScope.AddBlock(ExporterUtil.SetBoundsRaw(pcmc_node, x0, y_seq - 138,

@@ -75,11 +75,14 @@ namespace ProgramConversion {
 						throw new System.IO.IOException("Block is paired with two structures: id='" + block.id + "'");
 					}
 					structure.pairedBlock = block;
-					Console.WriteLine("Rewiring #" + predecessorById[block.id] + " -> #" + block.id + " -> #" + structId);
+					string pred;
+					predecessorById.TryGetValue(block.id, out pred);
+					Console.WriteLine("Rewiring #" + pred + " -> #" + block.id + " -> #" + structId);
 					// The structure takes over the paired block's incoming wire, so a chain A -> P
-					// -> S becomes A -> S. The paired block must have an incoming wire, or this
-					// indexer throws.
-					predecessorById[structId] = predecessorById[block.id];
+					// -> S becomes A -> S. An unwired paired block leaves the structure unwired.
+					if (pred != null) {
+						predecessorById[structId] = pred;
+					}
 					structure.SetInputsFrom(block);
 					structure.SetOriginFromAdjustingSize(block);
 					predecessorById.Remove(block.id);

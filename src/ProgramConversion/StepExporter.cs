@@ -301,8 +301,8 @@ width, out string stepID, int xOffset = 0) {
             // The xOffset argument is not passed on; the sound step is always laid out with offset
             // 0.
             var stepNode = base.Build(program, wiringScope, x0, y_seq, out width, out inConn, out outConn, 0);
-            // An empty sound array adds no sound attributes.
-            if (soundData.Length > 0) {
+            // An empty recording is written too, as the header alone.
+            if (soundData != null) {
                 // Add attributes SoundData and SoundDataHash.
                 var headerBytes = soundData;
                 // The header is added to the byte array before encoding, and the hash is taken
