@@ -103,9 +103,6 @@ namespace ProgramConversion
         internal abstract class CommonBranchStep : ExporterInternalStep
         {
 
-            public const float SELECTOR_DISTANCE_FROM_BOTTOM = 9f;
-            public const float TAB_HEIGHT = 30f;
-
             protected int selected_case;
             protected int default_case;
 
@@ -138,9 +135,7 @@ namespace ProgramConversion
                 this.stepExporter = stepExporter;
                 this.terminalExporter = terminalExporter;
                 this.controlFlowExporter = controlFlowExporter;
-                // Always uses the tablet namespaces and ignores the ones given to the enclosing
-                // exporter.
-                this.NS = new NamespacesTablet();
+                this.NS = controlFlowExporter.NS;
             }
 
             public override abstract XmlElement[] Build(EV3PProgram program, IWiringScope wiringScope, float x0, float y_seq, out float width, out Connector inConn, out Connector outConn, int xOffset = 0);
@@ -165,7 +160,7 @@ namespace ProgramConversion
 
             public SubConnector CreateSelector(XmlElement parent, string parentID, EV3PProgram program, float ypos)
             {
-                XmlElement el = program.CreateElement("CaseStructure.Selector", NS.LV_NS);
+                XmlElement el = program.CreateElement("CaseStructure.Selector", NS.SelectorNamespace);
                 string elID = program.AssignID(el);
 
                 // The height comes from ypos, and x, width and height are fixed at 5, 15 and 13.
@@ -246,7 +241,7 @@ namespace ProgramConversion
 
         protected virtual Connector CreateScopeEntryConnector(EV3PProgram program, XmlElement parentNode, float h, out WiringBlockInfo blockInfo)
         {
-            XmlElement el = ExporterUtil.AddChild(parentNode, "SequenceNode", NS.X3_NS);
+            XmlElement el = ExporterUtil.AddChild(parentNode, "SequenceNode", NS.BlockNamespace);
             string elID = program.AssignID(el);
 
             terminalExporter.CreateSequenceOutTerminal(el, "6 8.5", "Output", 0);
@@ -260,7 +255,7 @@ namespace ProgramConversion
 
         protected virtual Connector CreateScopeExitConnector(EV3PProgram program, XmlElement parentNode, float w, float h, out WiringBlockInfo blockInfo)
         {
-            XmlElement el = ExporterUtil.AddChild(parentNode, "SequenceNode", NS.X3_NS);
+            XmlElement el = ExporterUtil.AddChild(parentNode, "SequenceNode", NS.BlockNamespace);
             string elID = program.AssignID(el);
 
             terminalExporter.CreateSequenceInTerminal(el, "0 8.5", "Input", 0);

@@ -12,7 +12,15 @@ namespace ProgramConversion
 class ControlFlowTabletExporter : ControlFlowExporter
 {
 	public ControlFlowTabletExporter(TerminalTabletExporter terminalExporter, StepTabletExporter stepExporter)
-		: base(terminalExporter, stepExporter, new NamespacesTablet())
+		: this(terminalExporter, stepExporter, new NamespacesTablet())
+	{
+	}
+
+	/// <summary>
+	/// The desktop exporter lays out the same elements in its own namespace set.
+	/// </summary>
+	protected ControlFlowTabletExporter(TerminalExporter terminalExporter, StepExporter stepExporter, Namespaces NS)
+		: base(terminalExporter, stepExporter, NS)
 	{
 	}
 
@@ -58,7 +66,7 @@ class ControlFlowTabletExporter : ControlFlowExporter
 			// the owning exporter; the cast yields null unless that exporter is a
 			// ControlFlowTabletExporter.
 			return (controlFlowExporter as ControlFlowTabletExporter).BuildBranchStep(
-				this, program, wiringScope, x0, y_seq, out width, out inConn, out outConn);
+				this, program, wiringScope, x0, y_seq, out width, out inConn, out outConn, xOffset);
 		}
 
 		protected override string BuildCaseTab(EV3PConnectedScope scope, string pattern, XmlElement parent, Connector _selectorConn,
@@ -83,7 +91,7 @@ class ControlFlowTabletExporter : ControlFlowExporter
 			out float width, out Connector inConn, out Connector outConn, int xOffset = 23)
 		{
 			return (controlFlowExporter as ControlFlowTabletExporter).BuildBranchStep(
-				this, program, wiringScope, x0, y_seq, out width, out inConn, out outConn);
+				this, program, wiringScope, x0, y_seq, out width, out inConn, out outConn, xOffset);
 		}
 		protected override string BuildCaseTab(EV3PConnectedScope scope, string pattern, XmlElement parent, Connector _selectorConn,
 			IWiringScope wiringScope, float x_offset, float y_offset, float width, float height)
@@ -94,12 +102,13 @@ class ControlFlowTabletExporter : ControlFlowExporter
 	}
 
 	/// <summary>
-	/// Emits a case structure paired with a method call that carries the mode and parameters.
+	/// Emits a case structure paired with a method call that carries the mode and parameters. The
+	/// paired call's parameter terminals are moved right by xOffset.
 	/// Returns the structure, the call and the hidden selector wire, in that order.
 	/// </summary>
 	public XmlElement[] BuildBranchStep(ControlFlowExporter.CommonBranchStep commBranchStep,
 		EV3PProgram program, IWiringScope wiringScope, float x0, float y_seq, out float width,
-		out Connector inConn, out Connector outConn)
+		out Connector inConn, out Connector outConn, int xOffset)
 	{
 		float height_subtractant, stepY, height;
 		ExporterUtil.CalculateStretchableBounds(commBranchStep.dims, y_seq, out width, out stepY, out height_subtractant);
@@ -109,9 +118,9 @@ class ControlFlowTabletExporter : ControlFlowExporter
 
 		// Initial position of the switching structure.
 		float structure_y0 = case_y0 - 148;
-		XmlElement s_node = program.CreateElement("ConfigurableCaseStructure", NS.X3_NS);
+		XmlElement s_node = program.CreateElement("ConfigurableCaseStructure", NS.BlockNamespace);
 		string structureID = program.AssignID(s_node);
-		XmlElement pcmc_node = program.CreateElement("PairedConfigurableMethodCall", NS.X3_NS);
+		XmlElement pcmc_node = program.CreateElement("PairedConfigurableMethodCall", NS.BlockNamespace);
 		string pcmcID = program.AssignID(pcmc_node);
 
 		string dt = commBranchStep.SelectorDatatype();
@@ -128,7 +137,7 @@ class ControlFlowTabletExporter : ControlFlowExporter
 		float pcmc_cfg_h = 23;
 		Step st = commBranchStep.StepForModeAndParameters();
 		float calcBlockWidth;
-		stepExporter.ExportStepModeAndParameters(st, pcmc_node, out calcBlockWidth);
+		stepExporter.ExportStepModeAndParameters(st, pcmc_node, out calcBlockWidth, xOffset);
 		// The structure starts where the call block ends, pulled back by the 23-unit config height
 		// so the two blocks overlap, and ends at width. calcBlockWidth is only known after
 		// ExportStepModeAndParameters has run, so that call must come first.
@@ -171,7 +180,7 @@ class ControlFlowTabletExporter : ControlFlowExporter
 	/// </summary>
 	public override Connector CreateInputConnector(EV3PProgram program, XmlElement parentNode, string parentID, float y0)
 	{
-		XmlElement sbuNode = ExporterUtil.AddChild(parentNode, "SequenceBorderNode", NS.X3_NS);
+		XmlElement sbuNode = ExporterUtil.AddChild(parentNode, "SequenceBorderNode", NS.BlockNamespace);
 		string scopeID = program.AssignID(sbuNode);
 		sbuNode.SetAttribute("Direction", "Input");
 		sbuNode.SetAttribute("Docking", "Left");
@@ -181,7 +190,7 @@ class ControlFlowTabletExporter : ControlFlowExporter
 
 	public override Connector CreateOutputConnector(EV3PProgram program, XmlElement parentNode, string parentID, float y0, float w)
 	{
-		XmlElement soutNode = ExporterUtil.AddChild(parentNode, "SequenceBorderNode", NS.X3_NS);
+		XmlElement soutNode = ExporterUtil.AddChild(parentNode, "SequenceBorderNode", NS.BlockNamespace);
 		string soutID = program.AssignID(soutNode);
 		soutNode.SetAttribute("Direction", "Output");
 		soutNode.SetAttribute("Docking", "Right");
@@ -194,7 +203,7 @@ class ControlFlowTabletExporter : ControlFlowExporter
 	private string BuildCaseTab(EV3PConnectedScope scope, string pattern, XmlElement parent, Connector selectorConn, IWiringScope wiringScope, float x_offset, float y_offset, float width, float height)
 	{
 		EV3PProgram program = scope.Scope.Program;
-		XmlElement caseNode = ExporterUtil.AddChild(parent, "ConfigurableCaseStructure.Case", NS.X3_NS);
+		XmlElement caseNode = ExporterUtil.AddChild(parent, "ConfigurableCaseStructure.Case", NS.BlockNamespace);
 		string caseID = program.AssignID(caseNode);
 
 		// Each case is 161 units narrower than the structure and starts at x 34, leaving room for

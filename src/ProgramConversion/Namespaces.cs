@@ -37,5 +37,8 @@ namespace ProgramConversion {
 			}
 		}
 		public abstract string WhileLoopNamespace { get; }
+		public abstract string BlockNamespace { get; }
+		public abstract string TerminalNamespace { get; }
+		public abstract string SelectorNamespace { get; }
 	}
 }

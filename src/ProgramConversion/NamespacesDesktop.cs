@@ -12,6 +12,9 @@ public class NamespacesDesktop : Namespaces
 	/// element of the block diagram.
 	/// </summary>
 	public override string WhileLoopNamespace { get { return D_VIRT_NS; } }
+	public override string BlockNamespace { get { return D_VIRT_NS; } }
+	public override string TerminalNamespace { get { return D_VIRT_NS; } }
+	public override string SelectorNamespace { get { return D_VIRT_NS; } }
 }
 
 }

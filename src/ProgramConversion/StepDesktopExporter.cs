@@ -1,38 +1,18 @@
 using System.IO;
-using System.Xml;
 using BlockDefs;
-using Persistence;
 
 namespace ProgramConversion
 {
 
 /// <summary>
-/// Maps steps to desktop element names: StartBlock, ConfigurableWaitFor, or ConfigurableMethodCall
-/// for everything else, all in the VirtualInstrument namespace. Desktop targets name .vix files
-/// where the tablet names .gvi files.
+/// Maps steps to the tablet's element names, all in the VirtualInstrument namespace. Desktop
+/// targets name .vix files where the tablet names .gvi files.
 /// </summary>
-internal class StepDesktopExporter : StepExporter
+internal class StepDesktopExporter : StepTabletExporter
 {
-	private readonly NamespacesDesktop NS;
-
 	public StepDesktopExporter(TerminalDesktopExporter terminalExporter)
-		: base(terminalExporter)
+		: base(terminalExporter, new NamespacesDesktop())
 	{
-		NS = new NamespacesDesktop();
-	}
-
-	protected override XmlElement CreateStepElement(Step step, EV3PProgram program)
-	{
-		string elementName;
-		if (step is StartStep)
-			elementName = "StartBlock";
-		else if (step is WaitStep)
-			elementName = "ConfigurableWaitFor";
-		else
-			elementName = "ConfigurableMethodCall";
-
-		XmlElement element = program.CreateElement(elementName, NS.D_VIRT_NS);
-		return element;
 	}
 
 	/// <summary>

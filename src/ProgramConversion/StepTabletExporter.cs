@@ -11,12 +11,20 @@ namespace ProgramConversion
 /// </summary>
 internal class StepTabletExporter : StepExporter
 {
-	private readonly NamespacesTablet NS;
+	private readonly Namespaces NS;
 
 	public StepTabletExporter(TerminalTabletExporter terminalExporter)
+		: this(terminalExporter, new NamespacesTablet())
+	{
+	}
+
+	/// <summary>
+	/// The desktop exporter writes the same elements in its own namespace set.
+	/// </summary>
+	protected StepTabletExporter(TerminalExporter terminalExporter, Namespaces NS)
 		: base(terminalExporter)
 	{
-		NS = new NamespacesTablet();
+		this.NS = NS;
 	}
 
 	protected override XmlElement CreateStepElement(Step step, EV3PProgram program)
@@ -29,7 +37,7 @@ internal class StepTabletExporter : StepExporter
 		else
 			elementName = "ConfigurableMethodCall";
 
-		XmlElement element = program.CreateElement(elementName, NS.X3_NS);
+		XmlElement element = program.CreateElement(elementName, NS.BlockNamespace);
 		return element;
 	}
 

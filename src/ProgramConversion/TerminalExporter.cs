@@ -31,18 +31,25 @@ public abstract class TerminalExporter
 		CreateX3InputTerminal(parentNode, "InterruptsToListenFor_16B03592_CD76_4D58_8DC3_E3C3091E327A", "Int32", null);
 	}
 
+	/// <summary>
+	/// Whether configurable terminals carry the bounds their callers give.
+	/// </summary>
+	protected virtual bool WritesTerminalBounds { get { return false; } }
+
 	public virtual void CreateX3Terminal(XmlElement parentNode, string direction, string name, string datatype, string value, string hotspot=null, string bounds=null)
 	{
-		XmlElement tNode = ExporterUtil.AddChild(parentNode, "ConfigurableTerminal", NS.X3_NS);
+		XmlElement tNode = ExporterUtil.AddChild(parentNode, "ConfigurableTerminal", NS.BlockNamespace);
 		// ConfiguredValue is omitted when value is null, so output terminals carry no value.
 		if (value != null)
 			tNode.SetAttribute("ConfiguredValue", value);
 		tNode.SetAttribute("DataType",  datatype);
 		tNode.SetAttribute("Direction", direction);
-		// A missing hotspot defaults to "0 0". The bounds argument is accepted here but never
-		// written.
+		// A missing hotspot defaults to "0 0". Bounds are written only where the format keeps
+		// them.
 		tNode.SetAttribute("Hotspot",   hotspot == null ? "0 0" : hotspot);
 		tNode.SetAttribute("Id",        name);
+		if (bounds != null && WritesTerminalBounds)
+			tNode.SetAttribute("Bounds", bounds);
 		tNode.SetAttribute("Usage",     "Optional");
 	}
 
@@ -59,7 +66,7 @@ public abstract class TerminalExporter
 
 	public virtual void CreatePFTerminal(XmlElement parentNode, string direction, string name, string datatype, string hotspot, string bounds=null)
 	{
-		XmlElement tNode = ExporterUtil.AddChild(parentNode, "Terminal", NS.PF_NS);
+		XmlElement tNode = ExporterUtil.AddChild(parentNode, "Terminal", NS.TerminalNamespace);
 		tNode.SetAttribute("DataType",  datatype);
 		tNode.SetAttribute("Direction", direction);
 		tNode.SetAttribute("Hotspot",   hotspot);
