@@ -128,13 +128,10 @@ public class ScopeClickHandler : MonoBehaviour, IPointerDownHandler, IBeginDragH
 			popup.transform.position = worldp;
 			popup.Initialize (UI.Dialogs.CopyPastePopup.PopupMode.Paste, null, copyModus);
 			
-			// When the scope sits inside both a loop and a switch, the switch's scope wins because
-			// it is assigned last.
-			if (GetComponentInParent<Views.LoopInstructionBlockView> () != null) {
-				popup.CallingScopeView = GetComponentInParent<Views.LoopInstructionBlockView> ().ActiveScopeView;
-			}
-			if (GetComponentInParent<Views.SwitchInstructionBlockView> () != null) {
-				popup.CallingScopeView = GetComponentInParent<Views.SwitchInstructionBlockView> ().ActiveScopeView;
+			// The nearest enclosing loop or switch is the paste target.
+			Views.StretchableInstructionBlockView owner = GetComponentInParent<Views.StretchableInstructionBlockView> ();
+			if (owner != null) {
+				popup.CallingScopeView = owner.ActiveScopeView;
 			}
 		} 
 		// if clicked with paste modus active, revert

@@ -332,9 +332,10 @@ namespace Undo {
             }
 
             Vector3 newPos = newVersion == null ? Vector3.zero : newVersion.View.RelativePosition;
-            // New coordinates are rounded so that sub-pixel drift is not recorded as a move. For
-            // example, 120.4 and 120 compare as equal.
-            Persistence.Position newPosP = (newVersion == null) ? null : new Persistence.Position(Mathf.Round(newPos.x), Mathf.Round(newPos.y));
+            // New coordinates are truncated to whole units, as the saved JSON stores them, so
+            // that sub-pixel drift is not recorded as a move. For example, 120.6 and 120 compare
+            // as equal.
+            Persistence.Position newPosP = (newVersion == null) ? null : new Persistence.Position((int)newPos.x, (int)newPos.y);
             // The old position is the xpos and ypos of the sequence, not of the step, which is why
             // the old sequence is needed whenever there is an old version.
             Persistence.Position oldPosP = (oldSequence == null) ? null : new Persistence.Position(oldSequence.xpos, oldSequence.ypos);

@@ -455,6 +455,7 @@ namespace Views
             if (!enable && resizer != null)
             {
                 Destroy(resizer.gameObject);
+                resizer = null;
             }
             else if (enable && resizer == null)
             {
@@ -465,8 +466,9 @@ namespace Views
         public override void SetHighlight(bool enable)
         {
             base.SetHighlight(enable);
-            // Resize handles appear only when this comment is the sole selected item.
-            if (SelectManager.Count == 1)
+            // Resize handles appear only when this comment is the sole selected item, and go
+            // whenever it is deselected.
+            if (!enable || SelectManager.Count == 1)
             {
                 EnableResizeButtons(enable);
             }

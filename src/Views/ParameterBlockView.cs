@@ -105,11 +105,12 @@ namespace Views
                 {
                     int setValues = enumSetParameter.CountSetValues();
 
-                    // With no colour selected, the main icon is hidden; the note name set here
-                    // only gives the Load call below a name.
+                    // With no colour selected, the main icon is hidden and the extra icons are
+                    // removed; the note name set here only gives the Load call below a name.
                     if (setValues == 0)
                     {
                         this.IconImage.gameObject.SetActive(false);
+                        CreateRequiredIconImages(0);
                         iconFileName = "Identification_Note";
                     }
                     else

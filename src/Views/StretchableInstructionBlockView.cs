@@ -402,11 +402,12 @@ namespace Views
 		public void EnableResizeButtons(bool enable)
 		{
             // Resize handles exist only while highlighted. Destroy is deferred until the end of
-            // the frame, and the reference is not cleared here, so enabling again in the same
-            // highlight cycle will not create a second resizer.
+            // the frame, so the reference is cleared here: enabling again in the same frame
+            // creates a new resizer.
             if (!enable && resizer != null)
 			{
                 Object.Destroy(resizer.gameObject);
+                resizer = null;
 			}
 			else if (enable && resizer == null)
 			{
