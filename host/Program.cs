@@ -15,7 +15,8 @@ namespace Host
     {
         /// <summary>
         /// The main scene's manager prefabs, one manager component each, in the order of AppManager's
-        /// list: the managers that need no scene object come first.
+        /// list: the managers that need no scene object come first, then GUIManager, which finds the
+        /// scene's canvases, then those that need what it sets.
         /// </summary>
         private static readonly Type[] ManagerPrefabs =
         {
@@ -24,8 +25,8 @@ namespace Host
             typeof(PersistenceManager), typeof(UserProgramManager), typeof(InstructionManager),
             typeof(SelectionManager), typeof(ClipboardManager), typeof(BlockViewContainerFactory),
             typeof(InstructionBlockViewFactory), typeof(ParameterBlockViewFactory), typeof(BlockModeViewFactory),
-            typeof(PaletteViewFactory), typeof(AdornerViewFactory), typeof(ViewManager), typeof(WireManager),
-            typeof(ModiInputManager), typeof(LobbyManager), typeof(GUIManager)
+            typeof(PaletteViewFactory), typeof(ViewManager), typeof(WireManager), typeof(ModiInputManager),
+            typeof(GUIManager), typeof(AdornerViewFactory), typeof(LobbyManager)
         };
 
         private static void Main(string[] args)

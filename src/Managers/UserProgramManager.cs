@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using LEGO.WelraLor.Logger;
+using Modi;
 using Persistence;
 using Undo;
 using UnityEngine;
@@ -270,9 +271,11 @@ namespace Managers
 
         /// <summary>
         /// Writes a copy of the program under a free name derived from its name (e.g. "Robot"
-        /// gives "Robot 1") and lists it without updating the lobby pages.
+        /// gives "Robot 1") and lists it without updating the lobby pages. A copy whose name would
+        /// pass 24 characters is refused.
         /// </summary>
-        /// <returns>The copy, or null if the program is unknown or could not be copied.</returns>
+        /// <returns>The copy, or null if the program is unknown, the copy's name is too long or it
+        /// could not be copied.</returns>
         public UserProgram DuplicateUserProgram(string name)
         {
             UserProgram original = GetSavedUserProgram(name);
@@ -283,6 +286,11 @@ namespace Managers
             }
 
             string copyName = FreeProgramName(name);
+            if (copyName.Length > 24)
+            {
+                logger.Warn("Cannot duplicate user program '" + name + "': the name '" + copyName + "' is longer than 24 characters");
+                return null;
+            }
             try
             {
                 UserProgram copy = new UserProgram(copyName, new byte[0]);
@@ -437,9 +445,11 @@ namespace Managers
         }
 
         /// <summary>
-        /// Stores the canvas in the current program and writes it if it changed (a new program is
-        /// always written and listed), then empties the canvas and the undo history. A program that
-        /// failed to load is not written.
+        /// Brings the canvas edit modus back to idle, so that it cleans up first (a palette entry's
+        /// hidden preview, an open parameter editor's undo record), then stores the canvas in the
+        /// current program and writes it if it changed (a new program is always written and
+        /// listed), then empties the canvas and the undo history. A program that failed to load is
+        /// not written.
         /// </summary>
         public void CloseCurrentProgram()
         {
@@ -447,6 +457,12 @@ namespace Managers
             if (userProgram == null)
             {
                 return;
+            }
+
+            ProgrammingCanvasModus programmingCanvasModus;
+            if (AppManager.UIMainModus.IsInProgrammingCanvasMode(out programmingCanvasModus) && !programmingCanvasModus.IsIdle)
+            {
+                programmingCanvasModus.EditModus.ReplaceTopModus(new IdleEditModus());
             }
 
             if (currentProgramLoadFailed)

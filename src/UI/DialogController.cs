@@ -122,14 +122,15 @@ namespace UI
 		/// <param name="dialogTypeToReplace">Dialog type to replace.</param>
 		public void ReplaceDialogTypeInStack(WebURLStackItem webURLStackItem, WebDialog.DialogType dialogTypeToReplace) {
 			// ToArray lists the top element first, while the Stack constructor pushes in array
-			// order, so rebuilding from this array reverses the stack; e.g. top-to-bottom A,B,C
-			// comes back as C,B,A.
+			// order, so the array is reversed before the stack is rebuilt from it; e.g.
+			// top-to-bottom A,B,C stays A,B,C.
 			WebURLStackItem[] array = webURLsStack.ToArray ();
 			for (int arrayIndex = 0; arrayIndex < array.Length; arrayIndex++) {
 				// Only the first match from the top is replaced; if no item has that type, the new
 				// item goes on top instead.
 				if (array [arrayIndex].DialogType == dialogTypeToReplace) {
 					array [arrayIndex] = webURLStackItem;
+					Array.Reverse (array);
 					webURLsStack.Clear ();
 					webURLsStack = new Stack<WebURLStackItem> (array);
 					return;

@@ -141,10 +141,10 @@ namespace UI
         /// </summary>
         private void Start()
         {
-            // Both handlers run on every rescale. DoProgramListUpdate is registered first, so it
-            // lays out with heights from the previous UpdatePageListHeights call.
-            UIScaleController.onRescaled += DoProgramListUpdate;
+            // Both handlers run on every rescale. UpdatePageListHeights is registered first, so
+            // DoProgramListUpdate lays out with the heights of this rescale.
             UIScaleController.onRescaled += UpdatePageListHeights;
+            UIScaleController.onRescaled += DoProgramListUpdate;
 
             FindObjectOfType<UserProgramManager>().onProgramAdded += CreateUserProgramButton;
             FindObjectOfType<UserProgramManager>().onProgramSaved += UserProgramUpdated;

@@ -140,8 +140,9 @@ namespace UI.Dialogs
         }
 
         /// <summary>
-        /// A closed PDF dialog opens another PDF dialog on pdfURL, which OpenLocalPDF may have just
-        /// changed. Any other type shows the top of the URL stack, if any.
+        /// A dialog closed as a PDF dialog (OpenLocalPDF sets that type and pdfURL; the close
+        /// button and a failed load clear the type) opens another PDF dialog on pdfURL. Any other
+        /// type shows the top of the URL stack, if any.
         /// </summary>
         public override void OnFullyClosed()
         {
@@ -554,7 +555,9 @@ namespace UI.Dialogs
             }
             else 
             {
-                // A failed load closes the dialog and clears the whole URL stack.
+                // A failed load closes the dialog and clears the whole URL stack. The type is
+                // cleared as the close button does, so a PDF that fails does not reopen itself.
+                type = DialogType.None;
                 Hide(animateHide: true, clearWebURLsStack: true);
             }            
         }
