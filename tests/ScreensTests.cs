@@ -1,5 +1,19 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using EV3Programs.Representation;
+using Managers;
+using Modi;
+using Persistence;
+using TMPro;
+using UI;
+using UI.Dialogs;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Views;
 using Xunit;
 
 namespace Tests
@@ -30,6 +44,236 @@ namespace Tests
                 UIScaleController.HeightThreshold = threshold;
                 Object.DestroyImmediate(go);
             }
+        }
+    }
+
+    /// <summary>
+    /// The programming canvas, lobby and dialog screens. The main scene would supply the app's
+    /// managers and the screens' objects; here they are made in place, and the app other tests
+    /// use is put back afterwards.
+    /// </summary>
+    public class LobbyAndDialogScreenTests : System.IDisposable
+    {
+        private readonly AppManager previousApp = AppManager.Instance;
+        private readonly UIMainModus previousModus = AppManager.UIMainModus;
+        private readonly GameObject scene = new GameObject("Scene", typeof(RectTransform));
+        private readonly AppManager app;
+        private readonly GUIManager gui;
+
+        public LobbyAndDialogScreenTests()
+        {
+            GameObject appObject = Child("AppManager");
+            appObject.SetActive(false);
+            app = appObject.AddComponent<AppManager>();
+            Set(typeof(AppManager), "Instance", app);
+            Set(typeof(AppManager), "UIMainModus", null);
+            // A simulated brick that other tests connected keeps polling the app's Bluetooth manager.
+            Set(app, "BluetoothManager", previousApp != null ? previousApp.BluetoothManager : null);
+            gui = Manager<GUIManager>();
+            Set(gui, "ProgrammingCanvasContent", Child("ProgrammingCanvasContent"));
+            Set(gui, "DialogCanvas", Child("DialogCanvas"));
+            foreach (string group in new[] { "ProgrammingCanvasContentGroup", "PaletteCanvasGroup", "PaletteTopCanvasGroup",
+                                             "PortViewCanvasGroup", "AdornerCanvasGroup", "DialogCanvasGroup" })
+            {
+                Set(gui, group, Child(group).AddComponent<CanvasGroup>());
+            }
+            Manager<UserProgramManager>().Initialize();
+            Child("MainCamera").AddComponent<Camera>().gameObject.tag = "MainCamera";
+        }
+
+        public void Dispose()
+        {
+            foreach (UserProgram program in app.UserProgramManager.GetSortedList())
+            {
+                app.UserProgramManager.RemoveUserProgram(program.Name);
+            }
+            Object.DestroyImmediate(scene);
+            foreach (UniWebView webView in Object.FindObjectsOfType<UniWebView>())
+            {
+                Object.DestroyImmediate(webView.gameObject);
+            }
+            Set(typeof(AppManager), "Instance", previousApp);
+            Set(typeof(AppManager), "UIMainModus", previousModus);
+        }
+
+        [Fact]
+        public void BackToTheLobbyAfterAPaletteTapSavesNoPreview()
+        {
+            Manager<SpriteManager>().Initialize();
+            Manager<PersistenceManager>();
+            Manager<InstructionManager>();
+            Manager<SelectionManager>().Initialize();
+            Manager<ViewManager>();
+            Manager<CanvasContentSizeManager>();
+            // Start: the canvas size manager takes the main camera.
+            EngineLoop.RunFrame();
+            GameObject comment = Prefab("Comment");
+            comment.AddComponent<BoxCollider2D>();
+            CommentView commentView = comment.AddComponent<CommentView>();
+            commentView.BackgroundImage = comment.AddComponent<Image>();
+            commentView.ShapeCollider = comment.GetComponent<BoxCollider2D>();
+            Child("Text", comment).AddComponent<TextMeshProUGUI>();
+            Child("InputField", comment).AddComponent<InputField>();
+            Manager<InstructionBlockViewFactory>().CommentViewPrefab = comment;
+            GameObject portView = Child("PortViewCanvas");
+            portView.tag = "PortViewCanvas";
+            Child("Workspace", portView);
+            GameObject tabs = Child("PaletteTabs");
+            tabs.SetActive(false);
+            tabs.AddComponent<CanvasGroup>();
+            gui.PaletteTabs = tabs.AddComponent<PaletteTabs>();
+            gui.PaletteTabs.buttons = new[] { tabs.AddComponent<Button>(), tabs.AddComponent<Button>(), tabs.AddComponent<Button>() };
+            tabs.SetActive(true);
+            GameObject popover = Child("PalettePopover");
+            popover.SetActive(false);
+            gui.PalettePopover = popover.AddComponent<PalettePopover>();
+            CommentPaletteView entry = Child("CommentEntry").AddComponent<CommentPaletteView>();
+            entry.HighlightImage = Child("Highlight").AddComponent<Image>();
+            entry.FadeImage = Child("Fade").AddComponent<Image>();
+            entry.InitializeComment(new Persistence.Comment(0, 0, 200, 100, CommentColor.Yellow, "Note", null));
+            var canvasModus = new ProgrammingCanvasModus("Robot");
+            var mainModus = (UIMainModus)RuntimeHelpers.GetUninitializedObject(typeof(UIMainModus));
+            typeof(ExclusiveState<MainModus>).GetField("modusStack", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(mainModus, new Stack<MainModus>(new MainModus[] { canvasModus }));
+            Set(typeof(AppManager), "UIMainModus", mainModus);
+            UserProgram program = app.UserProgramManager.CreateNewUserProgramFromByteArray(TestPrograms.PackEV3A(
+                @"{""comments"":[{""color"":""green"",""text"":""Drive"",""id"":""c1"",""x0"":10,""y0"":200,""w"":120,""h"":60}],""sequences"":[]}"), "Robot");
+            app.UserProgramManager.SaveUserProgram(program);
+            Assert.Equal(UserProgramManager.ProgramLoadResult.Success, app.UserProgramManager.LoadProgram(program));
+
+            entry.OnPointerDown(new PointerEventData(EventSystem.current));
+            Assert.IsType<PaletteSelectionEditModus>(canvasModus.EditModus.Modus);
+            app.UserProgramManager.CloseCurrentProgram();
+
+            Persistence.Program saved = PersistenceUtil.ParseEV3A(new MemoryStream(File.ReadAllBytes(program.Path)));
+            Assert.Equal(new[] { "Drive" }, saved.rootScope.comments.Select(c => c.text));
+        }
+
+        [Fact]
+        public void BackReopensTheWebPageThatWasOnTop()
+        {
+            DialogController dialogs = Dialogs();
+            // Pages as their web dialogs record them on loading: a tutorial, the help, another help page.
+            dialogs.ReplaceDialogTypeInStack(Page("tutorial.html", WebDialog.DialogType.Tutorials), WebDialog.DialogType.Tutorials);
+            dialogs.ReplaceDialogTypeInStack(Page("help.html", WebDialog.DialogType.Helper), WebDialog.DialogType.Helper);
+            dialogs.ReplaceDialogTypeInStack(Page("help.html#motors", WebDialog.DialogType.Helper), WebDialog.DialogType.Helper);
+
+            dialogs.ShowWebURLFromStack();
+
+            UniWebView webView = dialogs.CurrentPanel.GetComponentInChildren<WebDialog>().UniWebView;
+            Assert.True(EngineLoop.RunFramesUntil(() => webView.currentUrl != dialogs.emptyPageURLPath, 100));
+            Assert.Equal("help.html#motors", webView.currentUrl);
+            Assert.Equal("tutorial.html", dialogs.PeekWebURLsStack().WebURL);
+        }
+
+        [Fact]
+        public void APdfPageThatFailsToLoadClosesOnce()
+        {
+            DialogController dialogs = Dialogs();
+            dialogs.DisplayPDFWebDialog("file:///instructions/robot.html");
+            UniWebView webView = dialogs.CurrentPanel.GetComponentInChildren<WebDialog>().UniWebView;
+            Assert.True(EngineLoop.RunFramesUntil(() => webView.currentUrl == "file:///instructions/robot.html", 100));
+
+            // The web view reports the page as not loaded.
+            var loadComplete = (UniWebView.LoadCompleteDelegate)typeof(UniWebView)
+                .GetField("OnLoadComplete", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(webView);
+            loadComplete(webView, false, "not found");
+            EngineLoop.RunFrames(60);
+
+            Assert.Null(dialogs.CurrentPanel);
+        }
+
+        [Fact]
+        public void ARescaleLaysTheOneRowLobbyListOutWithTheNewHeights()
+        {
+            Manager<SpriteManager>().Initialize();
+            (scene.transform as RectTransform).sizeDelta = new Vector2(1024, 768);
+            GameObject lobby = Child("LobbyProgramContainer");
+            lobby.SetActive(false);
+            lobby.AddComponent<ScrollRect>().content = Child("Content").transform as RectTransform;
+            LobbyProgramContainer container = lobby.AddComponent<LobbyProgramContainer>();
+            container.lobbyBackgroundRectTransform = Child("LobbyBackground").transform as RectTransform;
+            container.logoRectTransform = Child("Logo").transform as RectTransform;
+            container.programBackgroundRectTransform = Child("ProgramBackground").transform as RectTransform;
+            container.programBackgroundRectTransform.sizeDelta = new Vector2(1024, 600);
+            container.pageDotRoot = Child("PageDots").transform as RectTransform;
+            container.lessButton = Child("Less");
+            container.moreButton = Child("More");
+            container.pagePrefab = Prefab("Page").AddComponent<GridLayoutGroup>().transform as RectTransform;
+            container.newProgramButtonPrefab = Prefab("NewProgram");
+            container.newProgramButtonPrefab.AddComponent<Image>();
+            Child("Button", container.newProgramButtonPrefab).AddComponent<Image>().gameObject.AddComponent<Button>();
+            Child("Text", container.newProgramButtonPrefab).AddComponent<TextMeshProUGUI>();
+            lobby.SetActive(true);
+            container.PopulateUserPrograms(app.UserProgramManager.GetSortedList());
+            EngineLoop.RunFrame();
+            Assert.Equal(110f, (lobby.transform as RectTransform).sizeDelta.y);
+
+            // The scalers give the lobby a new size, then the rescale is announced.
+            container.programBackgroundRectTransform.sizeDelta = new Vector2(1024, 500);
+            ((UIScaleController.OnRescaled)typeof(UIScaleController)
+                .GetField("onRescaled", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))();
+
+            Assert.Equal(110f, (lobby.transform as RectTransform).sizeDelta.y);
+        }
+
+        private T Manager<T>() where T : Component
+        {
+            T manager = Child(typeof(T).Name).AddComponent<T>();
+            Set(app, typeof(T).Name, manager);
+            return manager;
+        }
+
+        /// <summary>
+        /// The dialog controller with the prefabs of its panel and web dialog, once its web view has
+        /// loaded its first page.
+        /// </summary>
+        private DialogController Dialogs()
+        {
+            GameObject panel = Prefab("BaseDialog");
+            panel.AddComponent<DialogPanel>();
+            GameObject web = Prefab("WebDialog");
+            web.AddComponent<VerticalLayoutGroup>();
+            WebDialog webDialog = web.AddComponent<WebDialog>();
+            webDialog.HeaderText = Child("Header", web).AddComponent<TextMeshProUGUI>();
+            webDialog.RightText = Child("Right", web).AddComponent<TextMeshProUGUI>();
+            webDialog.LeftText = Child("Left", web).AddComponent<TextMeshProUGUI>();
+            webDialog.BackButton = Child("Back", web);
+            webDialog.ContentContainer = Child("Content", web);
+            webDialog.TutorialsBackground = Child("TutorialsBackground", web);
+            webDialog.loader = Child("Loader", web);
+            gui.DialogController = Child("DialogController").AddComponent<DialogController>();
+            gui.DialogController.BackgroundImage = Child("Background").AddComponent<CanvasGroup>();
+            gui.DialogController.BaseDialogPrefab = panel;
+            gui.DialogController.WebDialogContainer = web;
+            EngineLoop.RunFrame();
+            return gui.DialogController;
+        }
+
+        private static DialogController.WebURLStackItem Page(string url, WebDialog.DialogType type)
+        {
+            return new DialogController.WebURLStackItem { WebURL = url, DialogType = type };
+        }
+
+        private GameObject Child(string name, GameObject parent = null)
+        {
+            GameObject child = new GameObject(name, typeof(RectTransform));
+            child.transform.SetParent((parent ?? scene).transform);
+            return child;
+        }
+
+        /// <summary>A prefab: it waits under an inactive holder.</summary>
+        private GameObject Prefab(string name)
+        {
+            GameObject holder = Child("Prefabs");
+            holder.SetActive(false);
+            return Child(name, holder);
+        }
+
+        private static void Set(object target, string property, object value)
+        {
+            System.Type type = target as System.Type ?? target.GetType();
+            type.GetProperty(property).SetValue(target is System.Type ? null : target, value);
         }
     }
 }

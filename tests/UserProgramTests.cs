@@ -108,6 +108,18 @@ namespace Tests
         }
 
         [Fact]
+        public void RefusesACopyWhoseNameWouldPass24Characters()
+        {
+            Save("Robot with a long name");
+            Save("Robot with longer names");
+
+            Assert.Equal("Robot with a long name 1", manager.DuplicateUserProgram("Robot with a long name").Name);
+            Assert.Null(manager.DuplicateUserProgram("Robot with longer names"));
+            Assert.False(File.Exists(UserProgramManager.PathForProgramName("Robot with longer names 1")));
+            Assert.Equal(3, NewManager().GetSortedList().Count);
+        }
+
+        [Fact]
         public void DeletesTheFileAndItsKey()
         {
             UserProgram program = Save("Robot");

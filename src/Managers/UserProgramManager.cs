@@ -271,11 +271,10 @@ namespace Managers
 
         /// <summary>
         /// Writes a copy of the program under a free name derived from its name (e.g. "Robot"
-        /// gives "Robot 1") and lists it without updating the lobby pages. A copy whose name would
-        /// pass 24 characters is refused.
+        /// gives "Robot 1") and lists it without updating the lobby pages.
         /// </summary>
-        /// <returns>The copy, or null if the program is unknown, the copy's name is too long or it
-        /// could not be copied.</returns>
+        /// <returns>The copy, or null if the program is unknown, the copy's name would pass 24
+        /// characters or it could not be copied.</returns>
         public UserProgram DuplicateUserProgram(string name)
         {
             UserProgram original = GetSavedUserProgram(name);
@@ -445,11 +444,9 @@ namespace Managers
         }
 
         /// <summary>
-        /// Brings the canvas edit modus back to idle, so that it cleans up first (a palette entry's
-        /// hidden preview, an open parameter editor's undo record), then stores the canvas in the
-        /// current program and writes it if it changed (a new program is always written and
-        /// listed), then empties the canvas and the undo history. A program that failed to load is
-        /// not written.
+        /// Stores the canvas in the current program and writes it if it changed (a new program is
+        /// always written and listed), then empties the canvas and the undo history. A program that
+        /// failed to load is not written.
         /// </summary>
         public void CloseCurrentProgram()
         {
@@ -459,6 +456,8 @@ namespace Managers
                 return;
             }
 
+            // The edit modus cleans up on leaving (a palette entry's hidden preview, a parameter
+            // editor's undo record), so it goes back to idle before the canvas is stored.
             ProgrammingCanvasModus programmingCanvasModus;
             if (AppManager.UIMainModus.IsInProgrammingCanvasMode(out programmingCanvasModus) && !programmingCanvasModus.IsIdle)
             {
