@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using LEGO.WelraLor.Logger;
+using Modi;
 using Persistence;
 using Undo;
 using UnityEngine;
@@ -272,7 +273,8 @@ namespace Managers
         /// Writes a copy of the program under a free name derived from its name (e.g. "Robot"
         /// gives "Robot 1") and lists it without updating the lobby pages.
         /// </summary>
-        /// <returns>The copy, or null if the program is unknown or could not be copied.</returns>
+        /// <returns>The copy, or null if the program is unknown, the copy's name would pass 24
+        /// characters or it could not be copied.</returns>
         public UserProgram DuplicateUserProgram(string name)
         {
             UserProgram original = GetSavedUserProgram(name);
@@ -283,6 +285,11 @@ namespace Managers
             }
 
             string copyName = FreeProgramName(name);
+            if (copyName.Length > 24)
+            {
+                logger.Warn("Cannot duplicate user program '" + name + "': the name '" + copyName + "' is longer than 24 characters");
+                return null;
+            }
             try
             {
                 UserProgram copy = new UserProgram(copyName, new byte[0]);
@@ -447,6 +454,14 @@ namespace Managers
             if (userProgram == null)
             {
                 return;
+            }
+
+            // The edit modus cleans up on leaving (a palette entry's hidden preview, a parameter
+            // editor's undo record), so it goes back to idle before the canvas is stored.
+            ProgrammingCanvasModus programmingCanvasModus;
+            if (AppManager.UIMainModus.IsInProgrammingCanvasMode(out programmingCanvasModus) && !programmingCanvasModus.IsIdle)
+            {
+                programmingCanvasModus.EditModus.ReplaceTopModus(new IdleEditModus());
             }
 
             if (currentProgramLoadFailed)
