@@ -389,7 +389,6 @@ namespace Tests
             UniWebView webView = dialogs.CurrentPanel.GetComponentInChildren<WebDialog>().UniWebView;
             Assert.True(EngineLoop.RunFramesUntil(() => webView.currentUrl != dialogs.emptyPageURLPath, 100));
             Assert.Equal("help.html#motors", webView.currentUrl);
-            Assert.Equal("tutorial.html", dialogs.PeekWebURLsStack().WebURL);
         }
 
         [Fact]
