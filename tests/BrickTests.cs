@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Bluetooth;
 using Bluetooth.Android;
 using Bluetooth.EV3;
@@ -16,6 +15,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.TestEnvironment;
 
 namespace Tests
 {
@@ -54,12 +54,6 @@ namespace Tests
             get { return AppManager.Instance.BluetoothManager.BluetoothManagerWrapper.EV3CommServer; }
         }
 
-        private static void Set(object target, string property, object value)
-        {
-            Type type = target as Type ?? target.GetType();
-            type.GetProperty(property).SetValue(target is Type ? null : target, value);
-        }
-
         private static void App()
         {
             if (AppManager.Instance != null)
@@ -84,12 +78,7 @@ namespace Tests
             Block(BlockDefShortcuts.Instance.Sound, "b3", Block(BlockDefShortcuts.Instance.LED, "b2", start));
             secondStart = Block(BlockDefShortcuts.Instance.Start, "b4", null);
 
-            // The canvas is shown: the main modus is the programming canvas.
-            var modus = (UIMainModus)RuntimeHelpers.GetUninitializedObject(typeof(UIMainModus));
-            var stack = new Stack<MainModus>();
-            stack.Push(new ProgrammingCanvasModus("Robot"));
-            typeof(ExclusiveState<MainModus>).GetField("modusStack", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(modus, stack);
-            Set(typeof(AppManager), "UIMainModus", modus);
+            ShowCanvas(new ProgrammingCanvasModus("Robot"));
 
             LogManager.RootLevel = LogLevel.Debug;
             LogManager.AddAppender(new ListAppender());

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using BlockDefs;
 using EV3Programs.Representation;
 using Managers;
@@ -17,6 +16,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Views;
 using Xunit;
+using static Tests.TestEnvironment;
 using Object = UnityEngine.Object;
 
 namespace Tests
@@ -138,22 +138,6 @@ namespace Tests
             GameObject child = new GameObject(name, typeof(RectTransform));
             child.transform.SetParent(parent.transform);
             return child;
-        }
-
-        private static void Set(object target, string member, object value)
-        {
-            Type type = target as Type ?? target.GetType();
-            object owner = target is Type ? null : target;
-            const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
-            PropertyInfo property = type.GetProperty(member, flags);
-            if (property != null)
-            {
-                property.SetValue(owner, value);
-            }
-            else
-            {
-                type.GetField(member, flags).SetValue(owner, value);
-            }
         }
 
         private Views.CommentView Comment(string id)
@@ -358,10 +342,7 @@ namespace Tests
             entry.FadeImage = Child("Fade").AddComponent<Image>();
             entry.InitializeComment(new Persistence.Comment(0, 0, 200, 100, CommentColor.Yellow, "Note", null));
             var canvasModus = new ProgrammingCanvasModus("Robot");
-            var mainModus = (UIMainModus)RuntimeHelpers.GetUninitializedObject(typeof(UIMainModus));
-            typeof(ExclusiveState<MainModus>).GetField("modusStack", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(mainModus, new Stack<MainModus>(new MainModus[] { canvasModus }));
-            Set(typeof(AppManager), "UIMainModus", mainModus);
+            ShowCanvas(canvasModus);
             UserProgram program = app.UserProgramManager.CreateNewUserProgramFromByteArray(TestPrograms.PackEV3A(
                 @"{""comments"":[{""color"":""green"",""text"":""Drive"",""id"":""c1"",""x0"":10,""y0"":200,""w"":120,""h"":60}],""sequences"":[]}"), "Robot");
             app.UserProgramManager.SaveUserProgram(program);
@@ -493,12 +474,6 @@ namespace Tests
             GameObject holder = Child("Prefabs");
             holder.SetActive(false);
             return Child(name, holder);
-        }
-
-        private static void Set(object target, string property, object value)
-        {
-            System.Type type = target as System.Type ?? target.GetType();
-            type.GetProperty(property).SetValue(target is System.Type ? null : target, value);
         }
     }
 }
