@@ -52,6 +52,7 @@ public class AudioRecorder : MonoBehaviour
 
     private string Device;
     private float timer;
+    private bool recordingStarted;
 
     private void Awake()
     {
@@ -90,6 +91,10 @@ public class AudioRecorder : MonoBehaviour
             {
                 Stop();
             }
+        }
+        else if (recordingStarted)
+        {
+            Stop();
         }
         else if (IsPlayback)
         {
@@ -138,7 +143,14 @@ public class AudioRecorder : MonoBehaviour
             floatData[i] = data[i] / (float)dec - 1f;
         }
 
-        // A clip created from empty data has zero samples.
+        // Empty data leaves no clip, since a clip cannot have zero samples.
+        if (floatData.Length == 0)
+        {
+            Record = null;
+            Length = maxLength;
+            Position = 0;
+            return;
+        }
         Record = AudioClip.Create(string.Empty, floatData.Length, 1, sampleRate, false);
         Record.SetData(floatData, 0);
         Length = Record.length;
@@ -158,13 +170,15 @@ public class AudioRecorder : MonoBehaviour
         {
             Length = maxLength;
             Record = Microphone.Start(Device, false, maxLength, sampleRate);
+            recordingStarted = Record != null;
         }
     }
 
     public void Stop()
     {
-        if(IsRecording)
+        if(IsRecording || recordingStarted)
         {
+            recordingStarted = false;
             Microphone.End(Device);
             byte[] resultData = GetAudioData();
             // Silence is trimmed before the data is handed to the adorner and reloaded, so the
