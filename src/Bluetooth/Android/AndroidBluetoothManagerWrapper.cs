@@ -15,8 +15,8 @@ namespace Bluetooth.Android
         private static readonly ILog logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         private static bool bluetoothEnabled;
-        private static AndroidJavaObject bluetoothManager = _getJavaObject;
         private static AndroidJavaClass bluetoothManagerClass = new AndroidJavaClass("com.lego.lms.ev3.retail.bluetooth.BluetoothManager");
+        private static AndroidJavaObject bluetoothManager = _getJavaObject;
 
         public AndroidBluetoothManagerWrapper()
         {
@@ -460,14 +460,16 @@ namespace Bluetooth.Android
                 if (bluetoothManager == null)
                 {
                     bool completed = false;
+                    AndroidJavaObject manager = null;
+                    AndroidJavaClass managerClass = bluetoothManagerClass;
                     // DoOnUiThread only posts work. The wait below polls the completed flag for up
                     // to 2000 ms, and if it times out the returned manager can still be null.
                     DoOnUiThread(delegate
                     {
                         try
                         {
-                            bluetoothManager = bluetoothManagerClass.CallStatic<AndroidJavaObject>("getDefaultManager");
-                            bluetoothManager.Call("setBtStateChangedListener", new BluetoothStateListener());
+                            manager = managerClass.CallStatic<AndroidJavaObject>("getDefaultManager");
+                            manager.Call("setBtStateChangedListener", new BluetoothStateListener());
                         }
                         finally
                         {
@@ -477,6 +479,7 @@ namespace Bluetooth.Android
                     Func<bool> actionDelegate = () => completed;
 
                     WaitForCompletionUsingSleep(actionDelegate, 2000);
+                    bluetoothManager = manager;
                 }
                 return bluetoothManager;
             }
