@@ -298,7 +298,10 @@ public class BuildConfigurationManager {
         else
         {
             fileNameUrl = Application.streamingAssetsPath + "/" + relativePath;
+            if (!fileNameUrl.Contains("://"))
+                fileNameUrl = "file://" + fileNameUrl;
 
+            if (Application.platform == RuntimePlatform.Android)
             using (AndroidJavaClass UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
                 // get the current Android activity
