@@ -25,10 +25,17 @@ public abstract class GuiUtil
 		graphicItem.color = alphaColor;
 	}
 	public static void SetGraphicAlphaTMPro(TextMeshProUGUI graphicItem, float alpha){
-		Color alphaColor = graphicItem.colorGradient.topLeft;
-		alphaColor.a = alpha;
-		// Replaces the whole gradient with one colour, so other corners' colours are lost.
-		graphicItem.colorGradient = new VertexGradient(alphaColor);
+		if(!graphicItem.enableVertexGradient){
+			SetGraphicAlpha(graphicItem, alpha);
+			return;
+		}
+		VertexGradient gradient = graphicItem.colorGradient;
+		gradient.topLeft.a = alpha;
+		gradient.topRight.a = alpha;
+		gradient.bottomLeft.a = alpha;
+		gradient.bottomRight.a = alpha;
+		// Keeps each corner's colour and only changes its alpha.
+		graphicItem.colorGradient = gradient;
 	}
 	public static void SetGraphicAlpha(Transform t, float alpha){
 		MaskableGraphic[] items = t.GetComponentsInChildren<MaskableGraphic>();

@@ -23,6 +23,8 @@ namespace TMPro
 
         public float fontSize { get; set; } = 36f;
 
+        public bool enableVertexGradient { get; set; }
+
         public VertexGradient colorGradient { get; set; } = new VertexGradient(Color.white);
 
         /// <summary>
