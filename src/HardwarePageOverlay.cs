@@ -171,8 +171,8 @@ public class HardwarePageOverlay : BaseOverlay
         float nx1 = xMid + (N.anchoredPosition.x + N.rect.xMin);
         float nx2 = xMid + (N.anchoredPosition.x + N.rect.xMax);
 
-        float ny1 = (N.anchoredPosition.y + N.rect.yMin) - yMid;
-        float ny2 = (N.anchoredPosition.y + N.rect.yMax) - yMid;
+        float ny1 = yMid + (N.anchoredPosition.y + N.rect.yMin);
+        float ny2 = yMid + (N.anchoredPosition.y + N.rect.yMax);
 
         //Position the middle boxes
         BGLeftMid.anchoredPosition = new Vector2(0, ny1);
