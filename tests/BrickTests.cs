@@ -137,6 +137,25 @@ namespace Tests
         }
 
         [Fact]
+        public void StoppedScansLeaveNoResetDialogHandlerBehind()
+        {
+            BluetoothManager bm = AppManager.Instance.BluetoothManager;
+            bm.StopPollingForEV3s();
+            Func<int> handlers = () => ((Delegate)typeof(NotificationCenter).GetField("ScanForEV3sCouldNotBeStarted",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(NotificationCenter.Instance))
+                ?.GetInvocationList().Count(d => d.Target == bm) ?? 0;
+            int before = handlers();
+
+            for (int i = 0; i < 2; i++)
+            {
+                bm.StartPollingForEV3s();
+                bm.StopPollingForEV3s();
+            }
+
+            Assert.Equal(before, handlers());
+        }
+
+        [Fact]
         public void AfterADisconnectNoBrickIsListedAndThePortsStayEmpty()
         {
             BluetoothManager bm = AppManager.Instance.BluetoothManager;

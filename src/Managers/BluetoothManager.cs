@@ -77,6 +77,7 @@ namespace Managers
 				// with a live handle.
 				if (this.coroutine != null) {
 					StopCoroutine(this.coroutine);
+					NotificationCenter.Instance.ScanForEV3sCouldNotBeStarted -= ShowResetDialog;
 					this.coroutine = null;
 				}
 				polling = false;
