@@ -131,11 +131,10 @@ namespace Managers
                 // already loading config from
                 return;
             }
-            isDownloading = true;
-
             // New endpoint requires a localized URL and a redirect
             if(!string.IsNullOrEmpty(BuildConfigurationManager.Instance.Locale))
             {
+                isDownloading = true;
                 string localizedConfigurationURL = ConfigEndPointURL.Replace(localeReplace, URLHelper.GetLanguageCodeID(BuildConfigurationManager.Instance.Locale));
                 logger.Info("Starting download from localized endpoint URL: " + localizedConfigurationURL);
                 StartCoroutine(URLHelper.FollowURLRedirects(localizedConfigurationURL, OnRedirectedURL));
@@ -378,9 +377,9 @@ namespace Managers
                 if (string.IsNullOrEmpty (www.error))
                 {
                     //Remove old assets
-                    if(Directory.Exists(assetDestFolderPath))
+                    if(File.Exists(assetDestPath))
                     {
-                        Directory.Delete(assetDestFolderPath, true);
+                        File.Delete(assetDestPath);
                     }
 
                     Directory.CreateDirectory(assetDestFolderPath);
