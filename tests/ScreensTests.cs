@@ -228,6 +228,19 @@ namespace Tests
         }
 
         [Fact]
+        public void ASelectedBlockIsHeldOnce()
+        {
+            Model.Instruction start = Model.InstructionFactory.Instance.CreateInstruction(BlockDefShortcuts.Instance.Start, "start");
+            Model.Instruction wait = Model.InstructionFactory.Instance.CreateInstruction(BlockDefShortcuts.Instance.Wait, "wait");
+            wait.SetToNextOf(start);
+            var selection = new Model.InstructionTreeSelection(start);
+
+            selection.Add(wait);
+
+            Assert.Equal(new[] { start, wait }, selection.Instructions);
+        }
+
+        [Fact]
         public void RecordingAnUnchangedBlockAtAFractionalPositionGivesNoUndoStep()
         {
             Model.Instruction start = Model.InstructionFactory.Instance.CreateInstruction(BlockDefShortcuts.Instance.Start, "start");

@@ -96,7 +96,6 @@ namespace Model
 			if( !Root.IsTransitivePredecessorOf( node ) )
 				throw new Exception( "root not pred of ins!" );
 
-			instructions.Add( node );
 			DoAdd( node );
 
 		}
