@@ -68,9 +68,9 @@ namespace Model
 				{
 					case PortParameterCardinality.ONE_INPUT_PORT:
 						// Only the first character is used, so "1" gives "Port1". A default value
-						// that already starts with "Port" would give "PortP", and Enum.Parse would
-						// throw.
-						string inputString = "Port" + stringValue.Substring(0,1);
+						// that already starts with "Port" has that prefix skipped first, so "Port1"
+						// also gives "Port1".
+						string inputString = "Port" + (stringValue.StartsWith("Port") ? stringValue.Substring(4, 1) : stringValue.Substring(0,1));
 						InputPort = (InputPort)System.Enum.Parse(typeof(InputPort), inputString);
 						break;
 						
