@@ -272,11 +272,13 @@ namespace Model
 				ModelInvariants.Mark(this);
 				ModelInvariants.Mark(new[] {firstInnerInstruction, value});
 
+				bool wasFirstInner = false;
 				if (value.ContainingScope == this)
 				{
 					if (firstInnerInstruction == value)
 					{
 						firstInnerInstruction = null;
+						wasFirstInner = true;
 					}
 				}
 				else if (value.ContainingScope != null)
@@ -286,6 +288,12 @@ namespace Model
 
 				value.InternalSetContainingScope(this);
 				innerSequences.Add(value);
+
+				if (wasFirstInner)
+				{
+					value.InternalDemoteFromFirstInner();
+					ResetMainStreetEnd();
+				}
 			}
 			ModelInvariants.Unsuspend();
 		}
