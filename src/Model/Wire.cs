@@ -179,10 +179,20 @@ namespace Model
             {
                 targetInstruction.PreviousWire = null;
 
+                if (!IsInnerWire)
+                {
+                    originInstruction.InternalRemoveFromNextWires(this);
+                }
+
                 targetInstruction = value;
 
 
                 IsInnerWire = CalcIsInnerWire();
+
+                if (!IsInnerWire)
+                {
+                    originInstruction.InternalAddToNextWires(this);
+                }
 
                 targetInstruction.PreviousWire = this;
 
