@@ -35,8 +35,7 @@ namespace Modi
             ProgrammingCanvasModus programmingCanvasModus;
             AppManager.UIMainModus.IsInProgrammingCanvasMode(out programmingCanvasModus);
             programmingCanvasModus.EditModus.PopModus();
-            programmingCanvasModus.EditModus.Modus.HandlePointerUpEvent(touchCount, p1, p2);
-            return programmingCanvasModus.EditModus.Modus;
+            return programmingCanvasModus.EditModus.Modus.HandlePointerUpEvent(touchCount, p1, p2);
         }
     }
 }
