@@ -39,6 +39,7 @@ public class OverlayController : MonoBehaviour
     UIScaler scaler;
 
     BaseOverlay toInit;
+    bool isHiding;
     /// <summary>
     /// Initialize runs one LateUpdate after loading, so the rescale and the new overlay's layout
     /// settle before positions are read.
@@ -196,15 +197,17 @@ public class OverlayController : MonoBehaviour
     public void HideOverlay()
     {
         // Nothing is open, so no fade runs and the mode is not popped.
-        if (currentOverlay == null)
+        if (currentOverlay == null || isHiding)
         {
             return;
         }
+        isHiding = true;
 
         // The controller is deactivated only after the fade-out ends. Until then it stays active,
-        // so Escape can start this again while the fade is running.
+        // so Escape can still call this while the fade is running; such calls are ignored.
         Go.to(CanvasGroup, .2f, new GoTweenConfig().floatProp("alpha", 0, false).onComplete( (tween) =>
         {
+            isHiding = false;
             Cleanup();
             MainModus m = AppManager.UIMainModus.Modus;
 
