@@ -601,10 +601,10 @@ namespace Persistence {
 		public readonly Dictionary<string, ParentChange>      CommentParents = new Dictionary<string, ParentChange>();
 
 		/// <summary>
-		/// CommentParents is not checked here, so a diff whose only entries are comment parent
-		/// changes still reports empty.
+		/// CommentParents is checked here too, so a diff whose only entries are comment parent
+		/// changes does not report empty.
 		/// </summary>
-		public bool IsEmpty => Blocks.Count == 0 && Wires.Count == 0 && Tabs.Count == 0 && Predecessors.Count == 0 && Parents.Count == 0 && MainStreets.Count == 0 && Positions.Count == 0 && Comments.Count == 0 && Sizes.Count == 0;
+		public bool IsEmpty => Blocks.Count == 0 && Wires.Count == 0 && Tabs.Count == 0 && Predecessors.Count == 0 && Parents.Count == 0 && MainStreets.Count == 0 && Positions.Count == 0 && Comments.Count == 0 && Sizes.Count == 0 && CommentParents.Count == 0;
 	}
 
 	// block changes (Step -> Step)
