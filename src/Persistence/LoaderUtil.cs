@@ -264,8 +264,14 @@ namespace Persistence
                     {
                         // Case numbers are 1-based; with 3 branches, DefaultCaseNr 2 selects
                         // Tabs[1]. When there are no branches, neither tab is set.
-                        switchIns.DefaultTab = switchIns.Tabs[switchStep.DefaultCaseNr - 1];
-                        switchIns.ActiveTab = switchIns.Tabs[switchStep.SelectedCaseNr - 1];
+                        if (switchStep.DefaultCaseNr <= switchIns.Tabs.Count)
+                        {
+                            switchIns.DefaultTab = switchIns.Tabs[switchStep.DefaultCaseNr - 1];
+                        }
+                        if (switchStep.SelectedCaseNr <= switchIns.Tabs.Count)
+                        {
+                            switchIns.ActiveTab = switchIns.Tabs[switchStep.SelectedCaseNr - 1];
+                        }
                     }
                 }
             }
