@@ -298,9 +298,8 @@ width, out string stepID, int xOffset = 0) {
         }
 
         public override XmlElement[] Build(EV3PProgram program, IWiringScope wiringScope, float x0, float y_seq, out float width, out Connector inConn, out Connector outConn, int xOffset = 0) {
-            // The xOffset argument is not passed on; the sound step is always laid out with offset
-            // 0.
-            var stepNode = base.Build(program, wiringScope, x0, y_seq, out width, out inConn, out outConn, 0);
+            // The xOffset argument is passed on to the regular step layout.
+            var stepNode = base.Build(program, wiringScope, x0, y_seq, out width, out inConn, out outConn, xOffset);
             // An empty recording is written too, as the header alone.
             if (soundData != null) {
                 // Add attributes SoundData and SoundDataHash.
