@@ -48,6 +48,7 @@ public class TopBarElementFader : MonoBehaviour
         // hidden object only the start alpha is applied.
         if (gameObject.activeSelf)
         {
+            StopAllCoroutines();
             StartCoroutine(FadeToAlphaIEnumerator(startAlpha, targetAlpha, activate));
         }
     }

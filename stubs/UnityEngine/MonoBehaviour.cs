@@ -138,6 +138,11 @@ namespace UnityEngine
             EngineLoop.StopCoroutines(this, c => c == routine);
         }
 
+        public void StopAllCoroutines()
+        {
+            EngineLoop.StopCoroutines(this, null);
+        }
+
         // ---- Invoke ----
 
         /// <summary>Calls the named method (private ones too) after the given game time.</summary>
