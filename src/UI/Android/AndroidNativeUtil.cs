@@ -60,13 +60,13 @@ namespace UI.Android {
         }
 
         /// <summary>
-        /// Returns 0 when neither format parses, including for a null string. "1,5" fails the first
-        /// format only if the group separator rule rejects it, so it can be read as 15 rather than
-        /// 1.5.
+        /// Returns 0 when neither format parses, including for a null string. The first format
+        /// allows no group separator, so "1,5" fails it and is read as 1.5 by the second.
         /// </summary>
         private static float TryParseAsFloat(string numberString) {
             float number;
-            if (!float.TryParse(numberString, NumberStyles.Number, DecimalSeparatorFormat, out number) &&
+            if (!float.TryParse(numberString, NumberStyles.Number & ~NumberStyles.AllowThousands,
+                    DecimalSeparatorFormat, out number) &&
                 !float.TryParse(numberString, NumberStyles.Number, CommaSeparatorFormat, out number)) {
                 number = 0f;
             }
