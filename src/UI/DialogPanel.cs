@@ -107,6 +107,8 @@ namespace UI
 			}
 			else
 			{
+				(transform as RectTransform).localPosition = Vector3.zero;
+				guiManager.DialogController.BackgroundImage.alpha = 1f;
 				baseDialog.OnFullyOpened();
 			}
 		}
