@@ -119,7 +119,7 @@ namespace UI
 				var firstChild = ScrollRect.content.GetComponentInChildren <DetectedDevice> ();
 				// Each row is minHeight plus 1 for the divider, e.g. 3 bricks at 80 give 3 * 81 =
 				// 243.
-				float contentSize = UnityEngine.Mathf.Max (minItemsInContentList, availableEV3s.Count) * (firstChild.GetComponent <UnityEngine.UI.LayoutElement> ().minHeight + 1/*For the divider*/);
+				float contentSize = UnityEngine.Mathf.Max (minItemsInContentList, detectedDevices.Count) * (firstChild.GetComponent <UnityEngine.UI.LayoutElement> ().minHeight + 1/*For the divider*/);
 				ScrollRect.content.sizeDelta = new UnityEngine.Vector2 (ScrollRect.content.sizeDelta.x, contentSize);
 			}
 		}
