@@ -254,7 +254,7 @@ namespace UI
                     Instruction candidateScopeMainstreetEnd = candidateSourceVisibleScope.MainStreetEnd;
 
                     // No need to check everything being zero if this is not true
-                    if (candidateSourceVisibleScope != leftPivotIns.ContainingScope)
+                    if (leftPivotIns != null && candidateSourceVisibleScope != leftPivotIns.ContainingScope)
                     {
                         // Wires into or out of a scope other than the candidate's do not occupy
                         // the inside position, so their counts are cleared.
