@@ -358,13 +358,10 @@ public class EditBar : MonoBehaviour
 	{
 		gameObject.SetActive (true);
 		fullyLoaded = false;
-		// Both onComplete callbacks run when the tween finishes, so the default bar is hidden and
-		// cancel is enabled together.
+		// The default bar is hidden and cancel is enabled together when the tween finishes.
 		Go.to (editBarCanvas, 0.4f, new GoTweenConfig ().floatProp ("alpha", 1f, false).setEaseType (GoEaseType.CubicOut)
 			.onComplete(delegate(AbstractGoTween tween) {
 				defaultTopBar.SetActive(false);
-			} )
-			.onComplete (delegate (AbstractGoTween a) {
 				fullyLoaded = true;
 			})
 		);

@@ -70,10 +70,11 @@ public class GoTweenConfig
     }
 
     /// <summary>
-    /// Adds a completion callback; every callback added runs, in order.
+    /// Sets the completion callback; a later call replaces an earlier one.
     /// </summary>
     public GoTweenConfig onComplete(Action<AbstractGoTween> onComplete)
     {
+        onCompleteActions.Clear();
         onCompleteActions.Add(onComplete);
         return this;
     }

@@ -364,9 +364,6 @@ namespace UI.TopBar
                 .onComplete(tween =>
                 {
                     defaultTopBar.SetActive(false);
-                })
-                .onComplete(a =>
-                {
                     fullyLoaded = true;
                 }));
         }
