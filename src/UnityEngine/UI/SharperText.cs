@@ -5,13 +5,6 @@ namespace UnityEngine.UI
 	[AddComponentMenu("UI/SharperText", 11)]
 	public class SharperText : Text
 	{
-		/// <summary>
-		/// Separate from the base class font data and not serialized, so it always holds the
-		/// default values.
-		/// </summary>
-		[System.NonSerialized]
-		private FontData m_FontData = FontData.defaultFontData;
-
 		[SerializeField]
 		public int textureScaleFactor = 2;
 
@@ -34,13 +27,13 @@ namespace UnityEngine.UI
 				}
 
 				// Guards against division by zero in the ratio below.
-				if (m_FontData.fontSize <= 0 || font.fontSize <= 0)
+				if (fontSize <= 0 || font.fontSize <= 0)
 				{
 					return textureScaleFactor;
 				}
 
 				// For example, font size 32, data size 16 and factor 2 give 4.
-				return font.fontSize / (float)m_FontData.fontSize * textureScaleFactor;
+				return font.fontSize / (float)fontSize * textureScaleFactor;
 			}
 		}
 
@@ -61,7 +54,7 @@ namespace UnityEngine.UI
 			cachedTextGenerator.Populate(m_Text, generationSettings);
 
 			Rect bounds = rectTransform.rect;
-			Vector2 anchorPivot = GetTextAnchorPivot(m_FontData.alignment);
+			Vector2 anchorPivot = GetTextAnchorPivot(alignment);
 
 			Vector2 anchorPoint = Vector2.zero;
 			// Any horizontal pivot other than 1 is treated as left, and any vertical pivot other
