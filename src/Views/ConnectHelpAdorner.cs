@@ -62,6 +62,7 @@ namespace Views
             // Balances the subscription made in SetupLayout; without it the manager would keep
             // calling into a destroyed panel.
             BuildConfigurationManager.Instance.OnLocaleChanged -= SetLocalizedText;
+            NotificationCenter.Instance.BluetoothOn -= RelaunchInAppBluetooth;
         }
 
         public override void Initialize(IAdornable iAdornable, AdornerTypeDefinition adornerTypeDefinition, AdornerContainerView container)
@@ -252,6 +253,7 @@ namespace Views
             bool accepted = AppManager.Instance.BluetoothManager.BluetoothManagerWrapper.EnableBluetooth();
             if (accepted)
             {
+                NotificationCenter.Instance.BluetoothOn -= RelaunchInAppBluetooth;
                 NotificationCenter.Instance.BluetoothOn += RelaunchInAppBluetooth;
                 return;
             }
