@@ -165,6 +165,7 @@ namespace Views{
 
 			PaletteDragIcon icon = this.dragClone.AddComponent<PaletteDragIcon>();
 			editModus.PaletteDragIcon = icon;
+			selecting = false;
 			this.SetEnabled(false);
 			// The drag is handed to the clone so that it gets the rest of this gesture's drag
 			// events.
