@@ -74,10 +74,10 @@ namespace Views {
 		private void UpdateSize() {
 			// Height is the row count times the first row's minimum height, e.g. two rows of 40
 			// give 80.
-			float minHeight = transform.GetChild(0).GetComponent<LayoutElement>().minHeight;
+			float minHeight = portSelectionRows[0].GetComponent<LayoutElement>().minHeight;
 			RectTransform rt = transform as RectTransform;
 
-			rt.sizeDelta = new Vector2(rt.sizeDelta.x, transform.childCount * minHeight);
+			rt.sizeDelta = new Vector2(rt.sizeDelta.x, portSelectionRows.Count * minHeight);
 
 			SetLayoutParamsToRectTransform();
 		}
