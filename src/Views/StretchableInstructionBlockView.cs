@@ -1752,9 +1752,8 @@ namespace Views
 				    {
 						if (ins.View == null)
 					    {
-						    // This stops the whole walk at the first instruction without a view,
-						    // not just that instruction.
-						    return;
+						    // An instruction without a view is skipped, and the walk goes on.
+						    continue;
 					    }
 
 					    ins.View.MarkAsDirtyForWiring(recursive);
