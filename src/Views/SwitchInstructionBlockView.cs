@@ -276,10 +276,12 @@ namespace Views
         private void UpdateTabsPositions()
         {
             var tabs = SwitchInstruction.Tabs;
+            var pitch = spacing + AddCaseTabButtonRT.sizeDelta.x;
             for (int i = 0; i < tabs.Count; i++)
             {
                 if (tabs[i].View == null) continue;
                 var tabRT = tabs[i].View.transform as RectTransform;
+                pitch = spacing + tabRT.sizeDelta.x;
                 // Each tab uses its own width for its pitch. With width 80 the tabs go to x = 0,
                 // 90, 180.
                 tabRT.anchoredPosition = new Vector2(i * (spacing + tabRT.sizeDelta.x), 0.0f);
@@ -287,8 +289,8 @@ namespace Views
 
             // Kept as the last child so it draws above the tabs.
             AddCaseTabButtonRT.SetAsLastSibling();
-            // Placed one slot past the last tab, with the pitch taken from the button's own width.
-            AddCaseTabButtonRT.anchoredPosition = new Vector2(SwitchInstruction.Tabs.Count * (spacing + AddCaseTabButtonRT.sizeDelta.x), 0.0f);
+            // Placed one slot past the last tab, with the pitch taken from the tabs' width.
+            AddCaseTabButtonRT.anchoredPosition = new Vector2(SwitchInstruction.Tabs.Count * pitch, 0.0f);
         }
 
         public void SetCaseAsDefault(SwitchTab switchTab)
@@ -421,7 +423,7 @@ namespace Views
 
         protected override void GetActiveCanvasWorldCorners(out Vector3[] worldCorners)
         {
-            RectTransform activeCanvas = ActiveScopeView.InnerCanvas;
+            RectTransform activeCanvas = ActiveScopeView != null ? ActiveScopeView.InnerCanvas : null;
             if (activeCanvas != null)
             {
                 worldCorners = new Vector3[4];
