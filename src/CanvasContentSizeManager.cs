@@ -570,7 +570,7 @@ public partial class CanvasContentSizeManager : MonoBehaviour,IBeginDragHandler
 			}
 			// An item is created only if the palette item was released and no more fingers are
 			// down than the maximum seen during the selection.
-			if (!em.IsPressed && ((PaletteSelectionEditModus)em).MaxTouchCount >= Input.touchCount)
+			if (!em.IsPressed && em.MaxTouchCount >= Input.touchCount)
 			{
 				if (em.SelectedPaletteView is CommentPaletteView)
 				{

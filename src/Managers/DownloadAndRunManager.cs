@@ -358,7 +358,7 @@ namespace Managers
 					// of this run; program polling still continues.
 					try 
 					{
-						byte[] traceVarBytes = (byte[])DirectCommands.ProgramStatusCmd.traceVar.DecodeAsArrayFrom (payload);
+						byte[] traceVarBytes = DirectCommands.ProgramStatusCmd.traceVar.DecodeAsArrayFrom (payload);
 
 						traceInterpreter.HandleQueryResult (traceVarBytes);
 					}

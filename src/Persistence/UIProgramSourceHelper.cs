@@ -592,7 +592,7 @@ namespace Persistence {
 			public void Visit_LED_On (int Color, int Pulse)
 			{
 				this.result = builder.AddBrickLightStep (Enums.BrickLEDColors[Color],
-					(bool)EnumToBool(Pulse) ? ColorLEDPattern.PULSE : ColorLEDPattern.CONSTANT);
+					EnumToBool(Pulse) ? ColorLEDPattern.PULSE : ColorLEDPattern.CONSTANT);
 			}
 
 			public void Visit_LED_Reset ()

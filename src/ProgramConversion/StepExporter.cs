@@ -203,7 +203,7 @@ width, out string stepID, int xOffset = 0) {
       }
       bool moreThanTwoParams = count > 2;
       // With 3 or more visible parameters the width is 38 + 41 per parameter, so 4 give 202.
-      float width2Params = moreThanTwoParams ? 38f + 41f * (int)count : 110f;
+      float width2Params = moreThanTwoParams ? 38f + 41f * count : 110f;
       bool moreParamsThanPorts = paramDefs.Length > 2 || portDef != null;
       bool hasTextField = invisibleCount > 0 || (paramDefs.Length > 2 && portDef != null && portDef.ParameterType().Cardinality() == PortParameterCardinality.TWO_OUTPUT_PORTS);
       // The result is the larger of the layout width and the parameter width: 3 visible parameters

@@ -1062,7 +1062,7 @@ namespace ProgramConversion
             // Boolean-style sources ("!bool!") always test membership of value 2, i.e. bit 1 set,
             // without reading any set parameter; other sources read an integer list and turn it
             // into a bitset.
-            uint valueBitset = (uint)((setParamName == "!bool!") ? 2 : DoValueSet(parameters, setParamName));
+            uint valueBitset = (setParamName == "!bool!") ? 2 : DoValueSet(parameters, setParamName);
             return builder.NewDiscreteMembershipCondition(src, valueBitset);
         }
 

@@ -312,7 +312,7 @@ namespace Views
 
             if (adorner is IDrillDown)
             {
-                DrillDownAdorner = adorner as BaseAdorner;
+                DrillDownAdorner = adorner;
                 var drillDown = adorner as IDrillDown;
                 drillDown.ParentListAdorner = ListAdorner;
                 if (adorner is ICollectionAdorner)

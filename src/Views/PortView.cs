@@ -18,7 +18,7 @@ namespace Views {
   public class PortView : MonoBehaviour {
 
     private static LEGO.WelraLor.Logger.ILog logger = 
-      (LEGO.WelraLor.Logger.ILog)LEGO.WelraLor.Logger.LogManager.GetLogger (System.Reflection.MethodBase.GetCurrentMethod ().DeclaringType);
+      LEGO.WelraLor.Logger.LogManager.GetLogger (System.Reflection.MethodBase.GetCurrentMethod ().DeclaringType);
 
     private Coroutine coroutine;
 

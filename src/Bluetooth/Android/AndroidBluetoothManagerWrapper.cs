@@ -35,7 +35,7 @@ namespace Bluetooth.Android
                 {
                     // A cancelled or dropped connection disconnects the comm server only when it
                     // concerns the active brick.
-                    if ((e as Messaging.NotificationCenter.PBrickEventArgs).IsActiveBrickDisconnect)
+                    if (e.IsActiveBrickDisconnect)
                     {
                         disconnectAndClear(e.PBrickAddress);
                     }
@@ -44,7 +44,7 @@ namespace Bluetooth.Android
             Messaging.NotificationCenter.Instance.PBrickDisconnected +=
                 delegate (object sender, Messaging.NotificationCenter.PBrickEventArgs e)
                 {
-                    if ((e as Messaging.NotificationCenter.PBrickEventArgs).IsActiveBrickDisconnect)
+                    if (e.IsActiveBrickDisconnect)
                     {
                         disconnectAndClear(e.PBrickAddress);
                     }

@@ -205,7 +205,7 @@ namespace EV3Programs.Unparser {
             if (soundType is Rep.CustomSound) {
                 var soundData = ((Rep.CustomSound)soundType).SoundData;
                 sndtype = "custom";
-                byte[] soundDataBytes = (byte[])soundData;
+                byte[] soundDataBytes = soundData;
                 // The bytes are passed by ref, so the encoded value is whatever array AddRSFHeader
                 // leaves in soundDataBytes.
                 Utils.MediaUtil.AddRSFHeader(ref soundDataBytes);

@@ -717,7 +717,7 @@ namespace EV3Programs.Compiler.Translation
 
 
                 VariableDecl discriminantVar;
-                var discReader = discriminant.Visit(SensorExpansion.CALC_DISCRETE_SOURCE_READER_FOR_COMPARISON) as DiscreteSourceReader;
+                var discReader = discriminant.Visit(SensorExpansion.CALC_DISCRETE_SOURCE_READER_FOR_COMPARISON);
                 SimpleStep discriminantSteps = discReader.Read(guardedScope, out discriminantVar, ctx);
 
                 // The cases are built inside out, starting with the default. Each non-default case
