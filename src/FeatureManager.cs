@@ -149,9 +149,7 @@ public class FeatureManager : Managers.Manager
 
     public bool FeatureIsEnabled(Feature feature)
     {
-        bool isEnabled = prefs.GetInt(FeatureKey(feature, ActiveMode()), 0) > 0;
-
-        return isEnabled;
+        return prefs.GetInt(FeatureKey(feature, ActiveMode()), 0) > 0;
     }
 
     /// <summary>

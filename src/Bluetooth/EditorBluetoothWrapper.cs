@@ -233,9 +233,7 @@ namespace Bluetooth {
             int index = rnd.Next (possibleTypes.Length);
             byte type = possibleTypes[index];
 
-            var deviceType = DeviceTypeModes.Instance.GetDeviceType (type);
-
-            return deviceType;
+            return DeviceTypeModes.Instance.GetDeviceType (type);
         }
         private DeviceTypes.IDeviceType RandomSensorDevice () {
             // Don't always return device type (to test empty ports)
@@ -249,9 +247,7 @@ namespace Bluetooth {
             int index = rnd.Next (0, possibleTypes.Length);
             byte type = possibleTypes[index];
 
-            var deviceType = DeviceTypeModes.Instance.GetDeviceType (type);
-
-            return deviceType;
+            return DeviceTypeModes.Instance.GetDeviceType (type);
         }
 
         private void PBrickConnected (object sender, object e) {

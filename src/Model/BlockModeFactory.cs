@@ -28,8 +28,7 @@ namespace Model
 
 		public IBlockMode CreateBlockMode(Instruction instruction, IBlockModeDefinition definition, Dictionary<IParameterDefinition, IParameter> existingParameters, Dictionary<IPortParameterDefinition, Port> existingPorts)
 			{
-			BlockMode blockMode = new BlockMode(instruction, definition, existingParameters, existingPorts);
-			return blockMode;
+			return new BlockMode(instruction, definition, existingParameters, existingPorts);
 			}
 		}
 	}

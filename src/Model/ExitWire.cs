@@ -52,8 +52,7 @@ namespace Model
 
 		private static RectTransform TransformOf(Component comp)
 		{
-			RectTransform theThis = comp.transform as RectTransform;
-			return theThis;
+			return comp.transform as RectTransform;
 		}
 	}
 }

@@ -437,8 +437,7 @@ namespace Model
             Dictionary<IParameterDefinition, IParameter> existingParameters,
             Dictionary<IPortParameterDefinition, Port> existingPorts)
         {
-            IBlockMode bm = BlockModeFactory.Instance.CreateBlockMode(instruction, definition, existingParameters, existingPorts);
-            return bm;
+            return BlockModeFactory.Instance.CreateBlockMode(instruction, definition, existingParameters, existingPorts);
         }
 
         public void ResetInactiveParameters()

@@ -216,8 +216,7 @@ namespace Persistence
         public static string PutInstructionIntoEmptyRoot(Instruction instruction)
         {
             var serializer = new ProgramBuilderProgramSerializer();
-            var str = serializer.SerializeSingleInstruction(instruction);
-            return str;
+            return serializer.SerializeSingleInstruction(instruction);
         }
     }
 
@@ -271,8 +270,7 @@ namespace Persistence
 
             // The set is passed on along with the roots so the builder can tell which instructions
             // belong to the selected part.
-            var str = SerializeProgram(rootInstructions, comments, instructionSet);
-            return str;
+            return SerializeProgram(rootInstructions, comments, instructionSet);
         }
     }
 

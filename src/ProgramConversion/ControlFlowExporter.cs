@@ -168,8 +168,7 @@ namespace ProgramConversion
                 el.SetAttribute("Docking", "Bottom");
                 parent.AppendChild(el);
 
-                SubConnector selectorConn = new SubConnector(parentID, elID, el, null);
-                return selectorConn;
+                return new SubConnector(parentID, elID, el, null);
 
             }
 

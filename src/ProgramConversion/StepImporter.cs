@@ -825,8 +825,7 @@ namespace ProgramConversion
             // One sequence with no data wires serves as both entry and exit of an otherwise empty
             // scope.
             Seq seq = builder.AddSequence(scope, 0, 0, null, null).value;
-            CSc body = builder.CreateConnectedScope(scope, seq, seq);
-            return body;
+            return builder.CreateConnectedScope(scope, seq, seq);
         }
 
         #endregion
@@ -854,8 +853,7 @@ namespace ProgramConversion
         {
             String gviName = (String)sourceElem.Attribute("Target");
             Parameters parameters = GatherParameters(sourceElem);
-            DSrc value = BuildSelectorSource(gviName, parameters);
-            return value;
+            return BuildSelectorSource(gviName, parameters);
         }
 
         private DSrc BuildSelectorSource(String gviName, Parameters parameters)
@@ -878,8 +876,7 @@ namespace ProgramConversion
         {
             String gviName = (String)condElem.Attribute("Target");
             Parameters parameters = GatherParameters(condElem);
-            Cond value = BuildCond(gviName, parameters);
-            return value;
+            return BuildCond(gviName, parameters);
         }
 
         private Cond BuildCond(String gviName, Parameters parameters)
@@ -1164,8 +1161,7 @@ namespace ProgramConversion
         {
             // The indexer throws KeyNotFoundException for a missing parameter; use TryGetParameter
             // where a parameter may be absent.
-            XAttribute param = parameters[paramName];
-            return param;
+            return parameters[paramName];
         }
 
         private XAttribute TryGetParameter(Parameters parameters, String paramName)

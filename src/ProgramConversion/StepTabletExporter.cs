@@ -37,8 +37,7 @@ internal class StepTabletExporter : StepExporter
 		else
 			elementName = "ConfigurableMethodCall";
 
-		XmlElement element = program.CreateElement(elementName, NS.BlockNamespace);
-		return element;
+		return program.CreateElement(elementName, NS.BlockNamespace);
 	}
 
 	/// <summary>

@@ -33,8 +33,7 @@ namespace Utils
         public static Vector3 GetPointRelativeToOtherTransform(Vector3 point, Transform current, Transform other)
         {
             Vector3 pointInUniverseSpace = current.TransformPoint(point);
-            Vector3 pointInOtherSpace = other.InverseTransformPoint(pointInUniverseSpace);
-            return pointInOtherSpace;
+            return other.InverseTransformPoint(pointInUniverseSpace);
         }
 
         /// <summary>

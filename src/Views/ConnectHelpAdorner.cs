@@ -184,8 +184,7 @@ namespace Views
             // padding.
             float totalSpacing = vertLayoutGroup.spacing * (childrenWithHeight - 1);
 
-            float totalHeight = height + verticalPadding + totalSpacing - scrollWindow.offsetMax.y;
-            return totalHeight;
+            return height + verticalPadding + totalSpacing - scrollWindow.offsetMax.y;
         }
 
         void SetDialogSize(float totalHeight)

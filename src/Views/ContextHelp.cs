@@ -110,8 +110,7 @@ namespace Views {
 	  while (parent.ParentListAdorner != null) {
 	    parent = parent.ParentListAdorner;
 	  }
-	  var result = parent.FindMatchingLeaf();
-	  return result;
+	  return parent.FindMatchingLeaf();
 	}
 	
 	/// <summary>

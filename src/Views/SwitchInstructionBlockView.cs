@@ -229,8 +229,7 @@ namespace Views
         private SwitchTab CreateSwitchTab(int caseValue)
         {
             var newScope = new Scope(ScopeOwningInstruction);
-            var switchTab = new SwitchTab(newScope, caseValue);
-            return switchTab;
+            return new SwitchTab(newScope, caseValue);
         }
 
         private void UpdateTabs()

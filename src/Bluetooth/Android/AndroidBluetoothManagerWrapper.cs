@@ -327,9 +327,7 @@ namespace Bluetooth.Android
         public static AndroidJavaObject GetPBrickAndroidConnector()
         {
             AndroidJavaClass pBrickAndroidConnectorClass = new AndroidJavaClass("com.lego.lms.ev3.comm.android.PBrickAndroidConnector");
-            AndroidJavaObject pBrickAndroidConnector = pBrickAndroidConnectorClass.CallStatic<AndroidJavaObject>("getInstance");
-
-            return pBrickAndroidConnector;
+            return pBrickAndroidConnectorClass.CallStatic<AndroidJavaObject>("getInstance");
         }
 
         public void PairPBrick(PBrick pBrick)

@@ -151,9 +151,7 @@ namespace Bluetooth.Android
                 if (this.IsConnected)
                 {
                     AndroidJavaObject javaPBrick = AndroidBluetoothManagerWrapper.GetPBrickAndroidConnector().Call<AndroidJavaObject>("getPBrick");
-                    PBrick pBrick = new AndroidPBrick(javaPBrick);
-
-                    return pBrick;
+                    return new AndroidPBrick(javaPBrick);
                 }
 
                 return null; 

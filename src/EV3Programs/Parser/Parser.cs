@@ -229,8 +229,7 @@ namespace EV3Programs.Parser {
             TSeq entrySeq, exitSeq;
             DoSequences(JsonParserUtil.takeArray(scopeNode, "sequences"), capped,
                         entrySeqObj, exitFromID, out entrySeq, out exitSeq);
-            TConnectedScope connScope = builder.CreateConnectedScope(scope, entrySeq, exitSeq);
-            return connScope;
+            return builder.CreateConnectedScope(scope, entrySeq, exitSeq);
         }
 
         private void DoComments(IList comments, ScopeInfo scope) {

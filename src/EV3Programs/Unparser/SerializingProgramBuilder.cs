@@ -220,8 +220,7 @@ namespace EV3Programs.Unparser {
             return step;
         }
         public SerializerStep AddStopSoundStep() {
-            var step = new SerializerStep("Stop-Sound");
-            return step;
+            return new SerializerStep("Stop-Sound");
         }
 
         public SerializerStep AddBrickLightStep(Rep.BrickLEDColor color, Rep.BrickLEDPattern pattern) {
@@ -324,8 +323,7 @@ namespace EV3Programs.Unparser {
         }
 
         public SerializerStep AddStartStep() {
-            var step = new SerializerStep("Start");
-            return step;
+            return new SerializerStep("Start");
         }
 
         public SerializerStep AddWaitStep(SerializerCondition until_cond) {

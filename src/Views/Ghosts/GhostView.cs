@@ -46,9 +46,7 @@ namespace Views.Ghosts
                     pos.y += (OwnerBlockView as StretchableInstructionBlockView).HTop;
                 }
 
-                var visualBounds = new Rect(pos.x, pos.y, rt.rect.width, rt.rect.height);
-
-                return visualBounds;
+                return new Rect(pos.x, pos.y, rt.rect.width, rt.rect.height);
             }
         }
 

@@ -81,8 +81,7 @@ namespace EV3Programs.Compiler.SymbolicBytecode
 		{
 			// Reads one byte at the assigned address.
 			int addr = address.GetAddress();
-			byte b = data [addr];
-			return b;
+			return data [addr];
 		}
 	}
 

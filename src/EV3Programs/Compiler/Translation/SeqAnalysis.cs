@@ -40,8 +40,7 @@ namespace EV3Programs.Compiler.Translation {
 
 			// Connected scopes reach their contents only through the given entry sequence, never
 			// through start steps.
-			m2.Sequence entrySeq2 = DoSequences(scope1.sequences, entrySeq, false, scope1.entry, naturalPathSet);
-			return entrySeq2;
+			return DoSequences(scope1.sequences, entrySeq, false, scope1.entry, naturalPathSet);
 		}
 
 		static m2.Sequence DoScope(Model1.Scope scope1, m2.Sequence entrySeq) {

@@ -61,8 +61,7 @@ namespace EV3Programs.Compiler.Translation
             sequence.Add(new SyncTriggerStep(masterSyncObj));
             sequence.Add(new SyncWaitStep(masterSyncObj));
 
-            Program result = new Program(new Sequence(new CompositeStep(sequence)), globalScope, singleStartModeVar);
-            return result;
+            return new Program(new Sequence(new CompositeStep(sequence)), globalScope, singleStartModeVar);
         }
 
         /// <summary>
@@ -92,8 +91,7 @@ namespace EV3Programs.Compiler.Translation
         /// </summary>
         private static Sequence DoSequenceWrapped(Model2.Sequence seq, GlobalContext globalCtx)
         {
-            Sequence result = new Sequence(DoSequenceWrappedBody(seq, globalCtx));
-            return result;
+            return new Sequence(DoSequenceWrappedBody(seq, globalCtx));
         }
 
         /// <summary>
