@@ -144,7 +144,7 @@ class ControlFlowTabletExporter : ControlFlowExporter
 		float pcmc_w = width - calcBlockWidth + pcmc_cfg_h;
 		wiringScope.AddBlock(ExporterUtil.SetBoundsRaw(s_node, x0 + calcBlockWidth - pcmc_cfg_h, stepY - 30, pcmc_w, height, pcmc_cfg_y0 - (stepY - 30)));
 
-		wiringScope.AddBlock(ExporterUtil.SetBoundsRaw(pcmc_node, x0, y_seq - 138,
+		wiringScope.AddBlock(ExporterUtil.SetBoundsRaw(pcmc_node, x0, y_seq - ExporterUtil.NI_NORMAL_BLOCK_HEIGHT,
 			calcBlockWidth + x_offsets, ExporterUtil.NI_NORMAL_BLOCK_HEIGHT, 91));
 
 		string testExpressionTerm, unusedTerm;

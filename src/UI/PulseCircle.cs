@@ -50,7 +50,7 @@ namespace UI
 			
 			// Scales by screen dpi relative to 140 and by camera scale, e.g. at 280 dpi and camera
 			// scale 1 the size doubles.
-			float scaleCorrection = Screen.dpi / 140f  * ccsm.CameraScale;
+			float scaleCorrection = Screen.dpi / CanvasContentSizeManager.ReferenceDPI  * ccsm.CameraScale;
 			
 			float value = 0f;
 			

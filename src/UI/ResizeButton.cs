@@ -59,7 +59,7 @@ namespace UI
 			float handleScale = cam.orthographicSize / Screen.height;
 			// Using orthographicSize / Screen.height cancels out camera zoom, and the dpi factor
 			// relative to 140 keeps the size physical.
-			handleScale *= Screen.dpi / 140f;
+			handleScale *= Screen.dpi / CanvasContentSizeManager.ReferenceDPI;
 
 			transform.localScale = new Vector3(handleScale, handleScale, handleScale);
 			// Undoes the handle's scale on the hit area, so the touch area keeps its own unscaled

@@ -876,7 +876,7 @@ namespace Views
             // The right snap area starts at the block's right edge and extends 175 units beyond
             // it, which is the same number as SnapColliderExtraWidth.
             front.offset = coll.offset + new Vector2(coll.size.x * 0.5f, 0);
-            front.size = new Vector2(175, coll.size.y);
+            front.size = new Vector2(SnapColliderExtraWidth, coll.size.y);
 
             // Only regular instructions get left and center snap areas. Other instruction kinds
             // keep whatever size their left and center colliders already have.
