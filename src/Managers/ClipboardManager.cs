@@ -141,7 +141,7 @@ namespace Managers
 
                 ActionManager.Instance.RecordAction(ProgramDiffAction.Get());
 
-                // fix for SMAR-5641
+                // A paste that nests blocks too deep is undone and reported.
                 if (AppManager.Instance.InstructionManager.GetDeepestNestingLevel() >= 8)
                 {
                     modus.EditModus.ReplaceTopModus(new UndoRedoModus(true));
