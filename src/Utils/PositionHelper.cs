@@ -60,11 +60,11 @@ namespace Utils
         /// </summary>
         public static Rect RectTransformRectOnScreen(RectTransform t)
         {
-            Vector3[] array = new Vector3[4];
-            t.GetWorldCorners(array);
-            Vector3 vector = WorldToScreenPoint(array[0]);
-            Vector3 vector2 = WorldToScreenPoint(array[2]);
-            return new Rect(vector.x, vector.y, Mathf.Abs(vector.x - vector2.x), Mathf.Abs(vector.y - vector2.y));
+            Vector3[] corners = new Vector3[4];
+            t.GetWorldCorners(corners);
+            Vector3 bottomLeft = WorldToScreenPoint(corners[0]);
+            Vector3 topRight = WorldToScreenPoint(corners[2]);
+            return new Rect(bottomLeft.x, bottomLeft.y, Mathf.Abs(bottomLeft.x - topRight.x), Mathf.Abs(bottomLeft.y - topRight.y));
         }
 
         public static Vector2 GetScreenToRectTransformPoint(Vector2 screenPos, RectTransform trans)
