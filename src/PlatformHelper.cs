@@ -201,8 +201,7 @@ public abstract class PlatformHelper
     public static DeviceFamily ActiveDeviceFamily()
     {
         DeviceModel deviceModel = ActiveDeviceModel();
-        DeviceModel deviceModel2 = deviceModel;
-        switch (deviceModel2)
+        switch (deviceModel)
         {
             case DeviceModel.Samsung_GalaxyTab3_Lite_7:
             case DeviceModel.Samsung_GalaxyTab3_7:
