@@ -38,15 +38,15 @@ namespace UI
         private void OnWireButtonClick()
         {
             popupActive = false;
-            ProgrammingCanvasModus temp;
+            ProgrammingCanvasModus canvasModus;
             // Assumes the canvas is still the main modus when the popup is confirmed; the result
             // is not checked.
-            AppManager.UIMainModus.IsInProgrammingCanvasMode(out temp);
+            AppManager.UIMainModus.IsInProgrammingCanvasMode(out canvasModus);
             image.color = new Color(0f, 0f, 0f, 0f);
 
             // Added after the popup closes, so the wire modus replaces the popup's place on the
             // stack.
-            temp.EditModus.AddModusAuto(new WireModus(this));
+            canvasModus.EditModus.AddModusAuto(new WireModus(this));
         }
 
         private void OnCancelPopupCallback()
