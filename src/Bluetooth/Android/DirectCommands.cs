@@ -703,13 +703,13 @@ namespace Bluetooth.Android
             int lvSize;
             int gvSize;
             
-            var tmp = ProgramStartCmd.GetRestSingleStartCommandBytes(
+            var directCommandBytecodes = ProgramStartCmd.GetRestSingleStartCommandBytes(
                 singleStartInfo,
                 startBlockID,
                 out lvSize,
                 out gvSize);
 
-            byte[] packedCmd = GetCmdBytes(tmp, gvSize, lvSize, out seqNr);
+            byte[] packedCmd = GetCmdBytes(directCommandBytecodes, gvSize, lvSize, out seqNr);
 
             Managers.AppManager.Instance.BluetoothManager
                 .BluetoothManagerWrapper.EV3CommServer
