@@ -321,13 +321,13 @@ namespace EV3Programs.Compiler.Translation
                     // motor. For example, left -80 and right 40 give power -80.
                     float powerWant = leftAbs >= rightAbs ? on.power_left : on.power_right;
                     float differenceWant = on.power_left - on.power_right;
-                    int tmp = (int)powerWant;
+                    int truncatedPower = (int)powerWant;
                     float powerWantNew = powerWant;
                     // The difference is expressed relative to the driving power as a percentage,
                     // using the power truncated to an int. For left 50, right 25: difference 25,
                     // so the ratio is 100*25/50 = 50. If the truncated power is 0, the ratio is
                     // forced to 0 to avoid dividing by zero.
-                    float differenceWantNew = tmp == 0 ? 0.0f : 100.0f * differenceWant / tmp;
+                    float differenceWantNew = truncatedPower == 0 ? 0.0f : 100.0f * differenceWant / truncatedPower;
 
                     if (step.duration == null)
                     {
