@@ -362,8 +362,7 @@ namespace EV3Programs.Parser {
 
         private TStep DoStep(JsonData stepNode0, ScopeInfo scope, bool isFirst) {
             IDictionary stepNode = JsonParserUtil.assertObject(stepNode0);
-            string _stype = JsonParserUtil.takeString(stepNode, "stype");
-            string stype = _stype;
+            string stype = JsonParserUtil.takeString(stepNode, "stype");
             switch (stype) {
             case "Start":        return DoStartStep(stepNode, scope, isFirst);
             case "Large-Motor":  return DoMotorStep(stepNode, MotorType.Large);
@@ -387,7 +386,7 @@ namespace EV3Programs.Parser {
             case "If-Switch":    return DoIfSwitchStep(stepNode);
             case "Case-Switch":  return DoCaseSwitchStep(stepNode);
             default:
-                throw new ProgramValidityException("Unknown step type '" + _stype + "'");
+                throw new ProgramValidityException("Unknown step type '" + stype + "'");
             }
         }
 
@@ -566,8 +565,7 @@ namespace EV3Programs.Parser {
             if (obj == null) {
                 return null;
             }
-            string _dtype = JsonParserUtil.takeString(obj, "dtype");
-            string dtype = _dtype;
+            string dtype = JsonParserUtil.takeString(obj, "dtype");
             switch (dtype) {
             case "time":
                 double seconds = JsonParserUtil.takeNumber(obj, "seconds");
@@ -587,7 +585,7 @@ namespace EV3Programs.Parser {
                 JsonParserUtil.assertNoExtraKeys(obj);
                 return builder.NewDegreesMotorDuration(degrees);
             default:
-                throw new ProgramValidityException("Unknown motor duration type '" + _dtype + "'");
+                throw new ProgramValidityException("Unknown motor duration type '" + dtype + "'");
             }
         }
 
@@ -721,14 +719,13 @@ namespace EV3Programs.Parser {
         }
 
         private SoundPlayMode DoSoundPlayMode(IDictionary stepNode) {
-            string _mode = JsonParserUtil.takeMandatoryString(stepNode, "mode");
-            string mode = _mode;
+            string mode = JsonParserUtil.takeMandatoryString(stepNode, "mode");
             switch (mode) {
             case "wait":   return SoundPlayMode.WaitForCompletion;
             case "once":   return SoundPlayMode.Once;
             case "repeat": return SoundPlayMode.Repeat;
             default:
-                throw new ProgramValidityException("Invalid play mode: '" + _mode + "'");
+                throw new ProgramValidityException("Invalid play mode: '" + mode + "'");
             }
         }
 
@@ -737,8 +734,7 @@ namespace EV3Programs.Parser {
             if (node == null) {
                 return new StockSound();
             }
-            string _sndtype = JsonParserUtil.takeMandatoryString(node, "sndtype");
-            string sndtype = _sndtype;
+            string sndtype = JsonParserUtil.takeMandatoryString(node, "sndtype");
             switch (sndtype) {
             case "stock":
                 return new StockSound();
@@ -752,7 +748,7 @@ namespace EV3Programs.Parser {
                 Utils.MediaUtil.RemoveRSFHeader(ref data);
                 return new CustomSound(data);
             default:
-                throw new ProgramValidityException("Invalid sound type: '" + _sndtype + "'");
+                throw new ProgramValidityException("Invalid sound type: '" + sndtype + "'");
             }
         }
 
@@ -766,8 +762,7 @@ namespace EV3Programs.Parser {
         }
 
         private BrickLEDColor DoLEDColor(string colorStr) {
-            string color = colorStr;
-            switch (color) {
+            switch (colorStr) {
             case "black":  return BrickLEDColor.BLACK;
             case "green":  return BrickLEDColor.GREEN;
             case "red":    return BrickLEDColor.RED;
@@ -778,8 +773,7 @@ namespace EV3Programs.Parser {
         }
 
         private BrickLEDPattern DoLEDPattern(string patternStr) {
-            string pattern = patternStr;
-            switch (pattern) {
+            switch (patternStr) {
             // An absent pattern means constant.
             case null:
             case "constant": return BrickLEDPattern.CONSTANT;
@@ -873,8 +867,7 @@ namespace EV3Programs.Parser {
         }
 
         private FontID DoFontName(string fontName) {
-            string font = fontName;
-            switch (font) {
+            switch (fontName) {
             case "normal": return FontID.NORMAL;
             case "bold":   return FontID.BOLD;
             case "large":  return FontID.LARGE;
@@ -1029,8 +1022,7 @@ namespace EV3Programs.Parser {
         }
 
         private TAnalogSrc DoAnalogSource(IDictionary srcNode, out double minRange, out double maxRange) {
-            string _mtype = JsonParserUtil.takeString(srcNode, "mtype");
-            string mtype = _mtype;
+            string mtype = JsonParserUtil.takeString(srcNode, "mtype");
             TAnalogSrc src;
             switch (mtype) {
             case "Reflected-Light":
@@ -1110,8 +1102,7 @@ namespace EV3Programs.Parser {
         }
 
         private TDiscreteSrc DoDiscreteSource(IDictionary srcNode, out int domainSize) {
-            string _mtype = JsonParserUtil.takeString(srcNode, "mtype");
-            string mtype = _mtype;
+            string mtype = JsonParserUtil.takeString(srcNode, "mtype");
             TDiscreteSrc src;
             switch (mtype) {
             case "Touch":
@@ -1158,8 +1149,7 @@ namespace EV3Programs.Parser {
         }
 
         private Comparison DoComparison(string comparisonStr) {
-            string comparison = comparisonStr;
-            switch (comparison) {
+            switch (comparisonStr) {
             case "<":  return Comparison.LessThan;
             case ">":  return Comparison.GreaterThan;
             case "=":  return Comparison.Equal;
@@ -1172,8 +1162,7 @@ namespace EV3Programs.Parser {
         }
 
         private ChangeDirection DoChangeDirection(string dirStr) {
-            string dir = dirStr;
-            switch (dir) {
+            switch (dirStr) {
             case "inc": return ChangeDirection.Increase;
             case "dec": return ChangeDirection.Decrease;
             case "chg": return ChangeDirection.AnyChange;
@@ -1183,8 +1172,7 @@ namespace EV3Programs.Parser {
         }
 
         private ButtonCheckType DoButtonCheckType(string checkStr) {
-            string check = checkStr;
-            switch (check) {
+            switch (checkStr) {
             case "released": return ButtonCheckType.Released;
             case "pressed":  return ButtonCheckType.Pressed;
             case "bumped":   return ButtonCheckType.Bumped;
@@ -1283,8 +1271,7 @@ namespace EV3Programs.Parser {
         }
 
         private static CommentColor stringToCommentColor(string s) {
-            string str = s;
-            switch (str) {
+            switch (s) {
             case "green":  return CommentColor.Green;
             case "yellow": return CommentColor.Yellow;
             case "purple": return CommentColor.Purple;
