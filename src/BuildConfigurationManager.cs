@@ -114,12 +114,11 @@ public class BuildConfigurationManager {
         {
             CurrentCultureInfo = new CultureInfo(GetLanguageCodeID(locale));
         }
-        string localeName = locale;
         if(streamingReader == null)
         {
             streamingReader = new BlockDefs.LocalizationHelper.StreamingAssetsReader(path => GetTextForStreamingAssetsPath(path));
         }
-        return new LocalizationHelper(localeName, streamingReader);
+        return new LocalizationHelper(locale, streamingReader);
     }
 
     private string _locale;
