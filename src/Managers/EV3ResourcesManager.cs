@@ -306,8 +306,8 @@ namespace Managers
                             id = parent.Substring(parent.IndexOf("/files/") + "/files/".Length);
                         }
                         string prefix = BuildConfigurationManager.Instance.AppType == BlockDefs.AppType.RETAIL ? "Retail" : "Education";
-                        string prefix2 = AssetType.Image.Equals(resourceType) ? "Images" : "Sounds";
-                        string localizationKey = "TabletStrings.BrickResources." + prefix + "." + prefix2 + "." +
+                        string assetTypePrefix = AssetType.Image.Equals(resourceType) ? "Images" : "Sounds";
+                        string localizationKey = "TabletStrings.BrickResources." + prefix + "." + assetTypePrefix + "." +
                                                  id;
                         BlockDefs.ILocalizationHelper loc = BuildConfigurationManager.Instance.LocalizationHelper;
                         string localizedString = loc.LocalizedString(localizationKey);
