@@ -546,8 +546,8 @@ namespace EV3Programs.Parser {
             // Each present part adds a distinct decimal digit, so the sum encodes the combination:
             // on+dur+off is 111, off alone is 001. Only off alone, on alone, or all three are
             // accepted; any other mix throws.
-            int num = (on == null ? 0 : 100) + (dur == null ? 0 : 10) + (off == null ? 0 : 1);
-            switch (num) {
+            int partsPresent = (on == null ? 0 : 100) + (dur == null ? 0 : 10) + (off == null ? 0 : 1);
+            switch (partsPresent) {
             case 001:  /* nop */     break;
             case 100:  /* on only */ break;
             case 111:  /* all */     break;
