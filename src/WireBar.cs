@@ -44,10 +44,10 @@ public class WireBar : MonoBehaviour
     {
         foreach (KeyValuePair<Button, string> kv in buttonLocalizationKeys)
         {
-            TextMeshProUGUI component = kv.Key.GetComponentInChildren<TextMeshProUGUI>();
-            if (component != null)
+            TextMeshProUGUI buttonText = kv.Key.GetComponentInChildren<TextMeshProUGUI>();
+            if (buttonText != null)
             {
-                component.text = localization.LocalizedString(kv.Value);
+                buttonText.text = localization.LocalizedString(kv.Value);
             }
             // Set inside the loop, so with no keyed buttons the title would never be localized.
             title.text = localization.LocalizedString("TabletStrings.WiringSelectNode");
