@@ -48,7 +48,6 @@ public abstract class PlatformHelper
         var model = SystemInfo.deviceModel;
         if (model != null)
         {
-            Dictionary<string, int> dictionary;
             // The table is built once, on first call, and reused after that. The check and the
             // assignment are not locked, so two threads calling at the same time could each build
             // it.
@@ -57,7 +56,7 @@ public abstract class PlatformHelper
                 // Keys must match the reported model string exactly, including the manufacturer
                 // prefix and its case. Each value is the index of a DeviceModel member, which the
                 // switch below maps back to that member.
-                dictionary = new Dictionary<string, int>(25)
+                deviceModelLookup = new Dictionary<string, int>(25)
                 {
                     {
                         "samsung SM-T110",
@@ -160,7 +159,6 @@ public abstract class PlatformHelper
                         8
                     }
                 };
-                deviceModelLookup = dictionary;
             }
 
             // A new table value needs its own case in the switch. Without one, the model falls
