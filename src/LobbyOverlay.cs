@@ -4,7 +4,7 @@ using UnityEngine;
 using Utils;
 
 /// <summary>
-/// Dims the program lobby except the edit button, the expand/collapse drawer row and, outside slim
+/// Dims the program lobby except the edit button, the expand/collapse drawer row and, in slim
 /// mode, the Reptar button. It also places three program placeholders that line up with the lobby
 /// grid.
 /// </summary>
@@ -77,13 +77,13 @@ public class LobbyOverlay : BaseOverlay
         float y3 = Hel.anchoredPosition.y + Hel.rect.yMin;
         float y4 = Hel.anchoredPosition.y + Hel.rect.yMax;
 
-        // The variable is inverted: "slim" is true when the lobby is NOT in slim mode, and the
-        // Reptar pieces stay active only when this flag is false.
-        bool slim = !programContainer.IsSlimMode;
-        BGReptarLeft.gameObject.SetActive(!slim);
-        BGReptarRight.gameObject.SetActive(!slim);
-        BGmid.gameObject.SetActive(!slim);
-        ReptarButton.gameObject.SetActive(!slim);
+        // "tall" is true when the lobby shows more than one row of programs; the Reptar pieces
+        // stay active only when this flag is false.
+        bool tall = !programContainer.IsSlimMode;
+        BGReptarLeft.gameObject.SetActive(!tall);
+        BGReptarRight.gameObject.SetActive(!tall);
+        BGmid.gameObject.SetActive(!tall);
+        ReptarButton.gameObject.SetActive(!tall);
 
         //Position Static Sizes
         BGbot.anchoredPosition3D = Vector3.zero;
@@ -91,7 +91,7 @@ public class LobbyOverlay : BaseOverlay
         BGtop.anchoredPosition3D = Vector3.zero;
         // When the Reptar row is shown, the top band starts above it (y4). Otherwise it starts
         // above the drawer row (y2).
-        BGtop.sizeDelta = new Vector2(width, !slim ? (height - y4) : (height - y2));
+        BGtop.sizeDelta = new Vector2(width, !tall ? (height - y4) : (height - y2));
         BGmid.anchoredPosition3D = new Vector3(0, y2, 0);
         BGmid.sizeDelta = new Vector3(width, (y3 - y2), 0);
 
