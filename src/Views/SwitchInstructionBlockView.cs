@@ -283,7 +283,7 @@ namespace Views
                 pitch = spacing + tabRT.sizeDelta.x;
                 // Each tab uses its own width for its pitch. With width 80 the tabs go to x = 0,
                 // 90, 180.
-                tabRT.anchoredPosition = new Vector2(i * (spacing + tabRT.sizeDelta.x), 0.0f);
+                tabRT.anchoredPosition = new Vector2(i * pitch, 0.0f);
             }
 
             // Kept as the last child so it draws above the tabs.
