@@ -376,12 +376,7 @@ namespace Managers
 
                 if (string.IsNullOrEmpty (www.error))
                 {
-                    //Remove old assets
-                    if(File.Exists(assetDestPath))
-                    {
-                        File.Delete(assetDestPath);
-                    }
-
+                    // WriteAllBytes replaces the old revision of this asset only.
                     Directory.CreateDirectory(assetDestFolderPath);
                     File.WriteAllBytes(assetDestPath, www.bytes);
 
