@@ -42,5 +42,11 @@ namespace Tests
             var ex = Assert.Throws<ProgramValidityException>(() => CompilerAPI.CompileJson(json, new KeepNameRenamer()));
             Assert.Contains("port pair", ex.Message);
         }
+
+        [Fact]
+        public void EachSensorSourceCarriesTheSensorsPort()
+        {
+            Assert.Same(BlockDefs.BlockDefs.p_ColorSensor_Port, BlockDefs.BlockDefs.dms_Color.PortParameterDefinition());
+        }
     }
 }

@@ -8,60 +8,6 @@ namespace BlockDefs
     public partial class BlockDefs : IBlockDefs
     {
         /// <summary>
-        /// Static initializers in this class run in textual order. Any field that refers to another
-        /// static field must come after it, or it reads null at initialization.
-        /// </summary>
-        public static readonly DiscreteMeasurementSource dms_BrickButtonsCheck = new DiscreteMeasurementSource("Brick-Buttons-Check", null);
-        /// <summary>
-        /// Only the switch Measure mode and the brick-button Change wait use this source. The
-        /// Compare modes use dms_BrickButtonsCheck instead.
-        /// </summary>
-        public static readonly DiscreteMeasurementSource dms_PressedBrickButton = new DiscreteMeasurementSource("Pressed-Brick-Button", null);
-        /// <summary>
-        /// Each measurement source carries the port parameter of its sensor. This lets a condition
-        /// built on it find which port to read.
-        /// </summary>
-        public static readonly DiscreteMeasurementSource dms_Color = new DiscreteMeasurementSource("Color", p_ColorSensor_Port);
-        /// <summary>
-        /// Reflected and ambient light come from the same color sensor port. They are told apart
-        /// only by the source name.
-        /// </summary>
-        public static readonly AnalogMeasurementSource ams_ReflectedLight = new AnalogMeasurementSource("Reflected-Light", null, p_ColorSensor_Port);
-        public static readonly AnalogMeasurementSource ams_AmbientLight = new AnalogMeasurementSource("Ambient-Light", null, p_ColorSensor_Port);
-        /// <summary>
-        /// Angle and rate share the gyro port. The Compare and Change conditions choose between
-        /// them through these two sources.
-        /// </summary>
-        public static readonly AnalogMeasurementSource ams_GyroAngle = new AnalogMeasurementSource("Gyro-Angle", null, p_Gyro_Port);
-        public static readonly AnalogMeasurementSource ams_GyroRate = new AnalogMeasurementSource("Gyro-Rate", null, p_Gyro_Port);
-        /// <summary>
-        /// The three analog IR sources and the remote source all read the one infrared port.
-        /// </summary>
-        public static readonly AnalogMeasurementSource ams_IRProximity = new AnalogMeasurementSource("IR-Proximity", null, p_InfraredSensor_Port);
-        public static readonly AnalogMeasurementSource ams_IRBeaconHeading = new AnalogMeasurementSource("IR-Beacon-Heading", null, p_InfraredSensor_Port);
-        public static readonly AnalogMeasurementSource ams_IRBeaconProximity = new AnalogMeasurementSource("IR-Beacon-Proximity", null, p_InfraredSensor_Port);
-        public static readonly DiscreteMeasurementSource dms_IRRemote = new DiscreteMeasurementSource("IR-Remote", p_InfraredSensor_Port);
-        /// <summary>
-        /// Degrees, rotations and speed are all read from a motor port. The rotation sensor uses an
-        /// output port, not an input port.
-        /// </summary>
-        public static readonly AnalogMeasurementSource ams_MotorDegrees = new AnalogMeasurementSource("Motor-Degrees", null, p_RotationSensor_MotorPort);
-        public static readonly AnalogMeasurementSource ams_MotorRotations = new AnalogMeasurementSource("Motor-Rotations", null, p_RotationSensor_MotorPort);
-        public static readonly AnalogMeasurementSource ams_MotorSpeed = new AnalogMeasurementSource("Motor-Speed", null, p_RotationSensor_MotorPort);
-        public static readonly DiscreteMeasurementSource dms_Touch = new DiscreteMeasurementSource("Touch", p_TouchSensor_Port);
-        /// <summary>
-        /// Centimeters and inches use the same source name. Only the "units" subtype tells them
-        /// apart, so the subtype must stay different between the two.
-        /// </summary>
-        public static readonly AnalogMeasurementSource ams_USDistanceCentimeters = new AnalogMeasurementSource("US-Distance", new SensorSubType("units", "cm"), p_UltrasonicSensor_Port);
-        public static readonly AnalogMeasurementSource ams_USDistanceInches = new AnalogMeasurementSource("US-Distance", new SensorSubType("units", "inch"), p_UltrasonicSensor_Port);
-        /// <summary>
-        /// Presence is discrete, unlike the two distance sources on the same port. It feeds a
-        /// membership condition, not an absolute or relative one.
-        /// </summary>
-        public static readonly DiscreteMeasurementSource dms_USPresence = new DiscreteMeasurementSource("US-Presence", p_UltrasonicSensor_Port);
-
-        /// <summary>
         /// These are the sound choices for the retail set. Each entry is a name plus its category,
         /// and the categories appear in alphabetical blocks.
         /// </summary>
@@ -1620,6 +1566,60 @@ namespace BlockDefs
         );
 
 
+
+        /// <summary>
+        /// Static initializers in this class run in textual order. Any field that refers to another
+        /// static field must come after it, or it reads null at initialization.
+        /// </summary>
+        public static readonly DiscreteMeasurementSource dms_BrickButtonsCheck = new DiscreteMeasurementSource("Brick-Buttons-Check", null);
+        /// <summary>
+        /// Only the switch Measure mode and the brick-button Change wait use this source. The
+        /// Compare modes use dms_BrickButtonsCheck instead.
+        /// </summary>
+        public static readonly DiscreteMeasurementSource dms_PressedBrickButton = new DiscreteMeasurementSource("Pressed-Brick-Button", null);
+        /// <summary>
+        /// Each measurement source carries the port parameter of its sensor. This lets a condition
+        /// built on it find which port to read.
+        /// </summary>
+        public static readonly DiscreteMeasurementSource dms_Color = new DiscreteMeasurementSource("Color", p_ColorSensor_Port);
+        /// <summary>
+        /// Reflected and ambient light come from the same color sensor port. They are told apart
+        /// only by the source name.
+        /// </summary>
+        public static readonly AnalogMeasurementSource ams_ReflectedLight = new AnalogMeasurementSource("Reflected-Light", null, p_ColorSensor_Port);
+        public static readonly AnalogMeasurementSource ams_AmbientLight = new AnalogMeasurementSource("Ambient-Light", null, p_ColorSensor_Port);
+        /// <summary>
+        /// Angle and rate share the gyro port. The Compare and Change conditions choose between
+        /// them through these two sources.
+        /// </summary>
+        public static readonly AnalogMeasurementSource ams_GyroAngle = new AnalogMeasurementSource("Gyro-Angle", null, p_Gyro_Port);
+        public static readonly AnalogMeasurementSource ams_GyroRate = new AnalogMeasurementSource("Gyro-Rate", null, p_Gyro_Port);
+        /// <summary>
+        /// The three analog IR sources and the remote source all read the one infrared port.
+        /// </summary>
+        public static readonly AnalogMeasurementSource ams_IRProximity = new AnalogMeasurementSource("IR-Proximity", null, p_InfraredSensor_Port);
+        public static readonly AnalogMeasurementSource ams_IRBeaconHeading = new AnalogMeasurementSource("IR-Beacon-Heading", null, p_InfraredSensor_Port);
+        public static readonly AnalogMeasurementSource ams_IRBeaconProximity = new AnalogMeasurementSource("IR-Beacon-Proximity", null, p_InfraredSensor_Port);
+        public static readonly DiscreteMeasurementSource dms_IRRemote = new DiscreteMeasurementSource("IR-Remote", p_InfraredSensor_Port);
+        /// <summary>
+        /// Degrees, rotations and speed are all read from a motor port. The rotation sensor uses an
+        /// output port, not an input port.
+        /// </summary>
+        public static readonly AnalogMeasurementSource ams_MotorDegrees = new AnalogMeasurementSource("Motor-Degrees", null, p_RotationSensor_MotorPort);
+        public static readonly AnalogMeasurementSource ams_MotorRotations = new AnalogMeasurementSource("Motor-Rotations", null, p_RotationSensor_MotorPort);
+        public static readonly AnalogMeasurementSource ams_MotorSpeed = new AnalogMeasurementSource("Motor-Speed", null, p_RotationSensor_MotorPort);
+        public static readonly DiscreteMeasurementSource dms_Touch = new DiscreteMeasurementSource("Touch", p_TouchSensor_Port);
+        /// <summary>
+        /// Centimeters and inches use the same source name. Only the "units" subtype tells them
+        /// apart, so the subtype must stay different between the two.
+        /// </summary>
+        public static readonly AnalogMeasurementSource ams_USDistanceCentimeters = new AnalogMeasurementSource("US-Distance", new SensorSubType("units", "cm"), p_UltrasonicSensor_Port);
+        public static readonly AnalogMeasurementSource ams_USDistanceInches = new AnalogMeasurementSource("US-Distance", new SensorSubType("units", "inch"), p_UltrasonicSensor_Port);
+        /// <summary>
+        /// Presence is discrete, unlike the two distance sources on the same port. It feeds a
+        /// membership condition, not an absolute or relative one.
+        /// </summary>
+        public static readonly DiscreteMeasurementSource dms_USPresence = new DiscreteMeasurementSource("US-Presence", p_UltrasonicSensor_Port);
 
         /* CONDITION BLOCK TYPES */
         public static readonly ConditionBlockModeDefinition
