@@ -17,10 +17,7 @@ public class CachingPlayerPrefs
 
     public bool HasKey(string key)
     {
-        // A key present in the cache counts as existing, even when it only came from a cached
-        // default.
-        if(cache.ContainsKey(key))
-            return true;
+        // The cache also holds defaults of keys never saved, so only the storage can tell.
         return PlayerPrefs.HasKey(key);
     }
 

@@ -126,6 +126,15 @@ namespace Tests
         }
 
         [Fact]
+        public void AFeatureSettingReadButNeverSavedIsNotStored()
+        {
+            var prefs = new CachingPlayerPrefs();
+            prefs.GetInt("feature.NEVER_SAVED.DAILY", 0);
+
+            Assert.False(prefs.HasKey("feature.NEVER_SAVED.DAILY"));
+        }
+
+        [Fact]
         public void LogMessagesPassTheRootLevelAndThenEachAppendersFilter()
         {
             FileLogAppender file = new FileLogAppender { LevelFilter = LogLevel.Info };
