@@ -19,7 +19,10 @@ public class HardwarePageBase : MonoBehaviour {
         // Both enter and leave react only to edit-mode entries of the hardware page mode.
         if (args.IsEditModus && args.Modus is Modi.HardwarePageModus) {
             // Brick connect events are subscribed only while the hardware page mode is active, and
-            // ModusLeave removes them again.
+            // ModusLeave removes them again. A leave missed while disabled left them subscribed,
+            // so they are removed first and never held twice.
+            NotificationCenter.Instance.PBrickConnected -= PBrickConnected;
+            NotificationCenter.Instance.PBrickDisconnected -= PBrickDisconnected;
             NotificationCenter.Instance.PBrickConnected += PBrickConnected;
             NotificationCenter.Instance.PBrickDisconnected += PBrickDisconnected;
 

@@ -180,11 +180,12 @@ public class HardwarePageView : MonoBehaviour {
     }
 
     /// <summary>
-    /// Disabling stops only the value poll; the available-bricks poll is stopped by
-    /// ToggleHWPage(false), OnDestroy or OnPause.
+    /// Deactivating kills the object's coroutines, so both poll handles are cleared here and
+    /// OnEnable can start them again.
     /// </summary>
     void OnDisable() {
         StopUpdatingValues();
+        StopUpdatingAvailableBricks();
     }
 
     void OnDestroy() {

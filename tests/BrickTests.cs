@@ -156,6 +156,25 @@ namespace Tests
         }
 
         [Fact]
+        public void TheHardwarePageEnteredAgainAfterADisableHearsABrickOnce()
+        {
+            HWP_GFXUpdater updater = new GameObject("HardwarePage").AddComponent<HWP_GFXUpdater>();
+            var hardwarePage = new NotificationCenter.ModusEventArgs(new HardwarePageModus());
+            NotificationCenter.Instance.OnModusEnter(hardwarePage);
+            updater.enabled = false;
+            updater.enabled = true;
+
+            NotificationCenter.Instance.OnModusEnter(hardwarePage);
+            int handlers = ((Delegate)typeof(NotificationCenter).GetField("PBrickConnected",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(NotificationCenter.Instance))
+                .GetInvocationList().Count(d => d.Target == updater);
+            NotificationCenter.Instance.OnModusLeave(hardwarePage);
+            UnityEngine.Object.DestroyImmediate(updater.gameObject);
+
+            Assert.Equal(1, handlers);
+        }
+
+        [Fact]
         public void AfterADisconnectNoBrickIsListedAndThePortsStayEmpty()
         {
             BluetoothManager bm = AppManager.Instance.BluetoothManager;
