@@ -124,6 +124,10 @@ namespace Bluetooth.Android
 
             // Replaces any earlier receiver, so reply listeners registered before a restart are
             // dropped.
+            if (this.receiver != null)
+            {
+                this.receiver.Dispose();
+            }
             this.receiver = new MessageReceiver();
         }
 

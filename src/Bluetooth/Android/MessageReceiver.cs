@@ -9,7 +9,7 @@ namespace Bluetooth.Android
     /// Matches replies from the brick to the handler registered under the same sequence number;
     /// each handler fires at most once, for either an OK or an error reply.
     /// </summary>
-    public class MessageReceiver
+    public class MessageReceiver : System.IDisposable
     {
         private static readonly ILog logger = LogManager.GetLogger (MethodBase.GetCurrentMethod ().DeclaringType);
         private readonly Dictionary<int, MessageReplyHandler> replyRequests = new Dictionary<int, MessageReplyHandler>();
@@ -17,12 +17,12 @@ namespace Bluetooth.Android
         public MessageReceiver() {
             logger.Debug("Constructing instance of MessageReceiver - and adding MessageReceiver listener");
             // Subscribes to the shared notification center, so every reply reaches this instance
-            // until the finalizer unsubscribes.
+            // until Dispose unsubscribes.
             NotificationCenter.Instance.MessageReplyReceived += HandleReceivedMessageReply;
             NotificationCenter.Instance.MessageErrorReplyReceived += HandleReceivedMessageErrorReply;
         }
         
-        ~MessageReceiver() {
+        public void Dispose() {
             logger.Debug("Destroying instance of MessageReceiver - and removing MessageReceiver listener - missing replies: " + replyRequests.Count);
             NotificationCenter.Instance.MessageReplyReceived -= HandleReceivedMessageReply;
             NotificationCenter.Instance.MessageErrorReplyReceived -= HandleReceivedMessageErrorReply;
