@@ -213,15 +213,15 @@ namespace Persistence
         }
 
         /// <summary>
-        /// Only TabValueChange entries carry a Nr. Any other pair compares equal, so the sort
-        /// leaves their relative position undefined.
+        /// Only TabValueChange entries carry a Nr. The other changes go after them, in no set order
+        /// among themselves.
         /// </summary>
         private static int CompareTabChangeSort(TabChange a, TabChange b)
         {
             var aValue = a as TabValueChange;
             var bValue = b as TabValueChange;
             if (aValue == null || bValue == null)
-                return 0;
+                return (aValue == null).CompareTo(bValue == null);
 
             // b is compared to a so the result is in descending order of Nr.
             return bValue.Nr.CompareTo(aValue.Nr);
