@@ -747,9 +747,8 @@ public partial class CanvasContentSizeManager : MonoBehaviour,IBeginDragHandler
 		Vector2 newDist = newDragPoint2 - newDragPoint1;
 		Vector2 oldDist = oldDragPoint2 - oldDragPoint1;
 
-		// If the old touch points coincide, oldDist is 0 and scaleMod becomes infinite or NaN
-		// rather than 0.
-		scaleMod  = newDist.magnitude / oldDist.magnitude;
+		// If the old touch points coincide, oldDist is 0 and scaleMod is 0, so the scale is kept.
+		scaleMod  = oldDist.magnitude > 0 ? newDist.magnitude / oldDist.magnitude : 0;
 		oldScale = CameraScale;
 		newScale = oldScale;
 
@@ -856,8 +855,10 @@ public partial class CanvasContentSizeManager : MonoBehaviour,IBeginDragHandler
 
 	public void AdjustOverdragAndOverscroll()
 	{
+		// A destroyed zoom-to-fit tween never turns background updates back on, so it is done here.
 		if (activeTween != null)
 			activeTween.destroy();
+		doAutoCanvasUpdate = true;
 
 		float scale = CameraScale;
 		Vector3 pos = CameraCenterPosition;
@@ -996,8 +997,10 @@ public partial class CanvasContentSizeManager : MonoBehaviour,IBeginDragHandler
 	/// </summary>
 	private AbstractGoTween AnimateCameraTo(Vector3 targetPosition, float targetScale, float time = 0.2f, bool updateBackgroundAtEnd = false, GoEaseType easeType = GoEaseType.QuintOut)
 	{
+		// Background updates stay paused only for a tween that turns them back on at its end.
 		if (activeTween != null)
 			activeTween.destroy();
+		doAutoCanvasUpdate = !updateBackgroundAtEnd;
 
 		GoTweenConfig conf = new GoTweenConfig()
 			.floatProp("CameraScale", targetScale)

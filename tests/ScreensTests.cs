@@ -228,6 +228,37 @@ namespace Tests
         }
 
         [Fact]
+        public void ADecimalTypedOnTheDialPadUnderACommaCultureKeepsItsValue()
+        {
+            Model.Instruction wait = Model.InstructionFactory.Instance.CreateInstruction(BlockDefShortcuts.Instance.Wait, "wait");
+            Model.Parameter seconds = (Model.Parameter)wait.ActiveMode.Parameters.First(p => p.RawValue is float);
+            GameObject go = Made("DialPad", typeof(RectTransform));
+            DialPadAdorner dialPad = go.AddComponent<DialPadAdorner>();
+            dialPad.InputText = Child(go, "Input").AddComponent<TextMeshProUGUI>();
+            dialPad.DeleteAllButton = Child(go, "DeleteAll").AddComponent<Button>();
+            dialPad.TextBorder = Child(go, "Border").AddComponent<Image>();
+            Set(dialPad, "IAdornable", seconds);
+            Set(dialPad, "Container", go.AddComponent<AdornerContainerView>());
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            BuildConfigurationManager.Instance.Locale = "de";
+            System.Globalization.CultureInfo.CurrentCulture = BuildConfigurationManager.Instance.CurrentCultureInfo;
+            try
+            {
+                foreach (string key in new[] { "1", ",", "5" })
+                {
+                    dialPad.AppendString(key);
+                }
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+                BuildConfigurationManager.Instance.Locale = "en-US";
+            }
+
+            Assert.Equal(1.5f, seconds.RawValue);
+        }
+
+        [Fact]
         public void ASelectedBlockIsHeldOnce()
         {
             Model.Instruction start = Model.InstructionFactory.Instance.CreateInstruction(BlockDefShortcuts.Instance.Start, "start");
@@ -386,6 +417,21 @@ namespace Tests
         }
 
         [Fact]
+        public void TermsOfUseReopenedFromTheStackSwitchToCopyright()
+        {
+            DialogController dialogs = Dialogs();
+            dialogs.ReplaceDialogTypeInStack(Page("termsofuse.html", WebDialog.DialogType.TermsOfUse), WebDialog.DialogType.TermsOfUse);
+            dialogs.ShowWebURLFromStack();
+            WebDialog webDialog = dialogs.CurrentPanel.GetComponentInChildren<WebDialog>();
+            Assert.True(EngineLoop.RunFramesUntil(() => webDialog.UniWebView.currentUrl == "termsofuse.html", 100));
+
+            webDialog.OnClickLeft();
+            EngineLoop.RunFrames(5);
+
+            Assert.EndsWith("/copyrights.html", webDialog.UniWebView.currentUrl);
+        }
+
+        [Fact]
         public void APdfPageThatFailsToLoadClosesOnce()
         {
             DialogController dialogs = Dialogs();
@@ -400,6 +446,43 @@ namespace Tests
             EngineLoop.RunFrames(60);
 
             Assert.Null(dialogs.CurrentPanel);
+        }
+
+        [Fact]
+        public void ResettingBluetoothWithNoDialogOpenAsksYesOrNo()
+        {
+            DialogController dialogs = Dialogs();
+            GameObject yesNo = Prefab("YesNoDialog");
+            yesNo.AddComponent<VerticalLayoutGroup>();
+            YesNoDialog dialog = yesNo.AddComponent<YesNoDialog>();
+            GameObject texts = Child("Texts", yesNo);
+            texts.AddComponent<LayoutElement>();
+            dialog.headerText = Child("Header", texts).AddComponent<TextMeshProUGUI>();
+            dialog.bodyText = Child("Body", texts).AddComponent<TextMeshProUGUI>();
+            dialog.yesText = Child("YesText", yesNo).AddComponent<TextMeshProUGUI>();
+            dialog.noText = Child("NoText", yesNo).AddComponent<TextMeshProUGUI>();
+            dialog.yesButton = Child("Yes", yesNo).AddComponent<Button>();
+            dialog.noButton = Child("No", yesNo).AddComponent<Button>();
+            dialogs.YesNoDialogPrefab = yesNo;
+
+            dialogs.DisplayResetBluetoothDialog(null, null);
+            EngineLoop.RunFrames(2);
+
+            Assert.IsType<YesNoDialog>(dialogs.CurrentPanel.GetComponentInChildren<BaseDialog>());
+        }
+
+        [Fact]
+        public void ClosingSeveralDialogsCallsBackOnce()
+        {
+            DialogController dialogs = Dialogs();
+            dialogs.DisplayWebDialog(WebDialog.DialogType.Helper);
+            dialogs.DisplayWebDialog(WebDialog.DialogType.TermsOfUse);
+            int calls = 0;
+
+            dialogs.CloseAllDialogs(true, () => calls++);
+            EngineLoop.RunFrames(60);
+
+            Assert.Equal(1, calls);
         }
 
         [Fact]
@@ -434,6 +517,48 @@ namespace Tests
                 .GetField("onRescaled", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))();
 
             Assert.Equal(110f, (lobby.transform as RectTransform).sizeDelta.y);
+        }
+
+        [Fact]
+        public void APanDuringZoomToFitLeavesTheBackgroundFollowingTheCanvas()
+        {
+            CanvasContentSizeManager sizes = Sizes();
+
+            sizes.ZoomToFit(Vector4.zero);
+            sizes.AdjustOverdragAndOverscroll();
+            EngineLoop.RunFrames(60);
+            sizes.CameraCenterPosition = new Vector3(5000, 5000, 0);
+            sizes.UpdateCanvasSize();
+
+            Assert.Equal(sizes.ContentArea.max, sizes.CanvasContentBackground.offsetMax);
+        }
+
+        [Fact]
+        public void APinchFromTwoTouchesOnOnePointKeepsTheScale()
+        {
+            CanvasContentSizeManager sizes = Sizes();
+            float scale = sizes.CameraScale;
+
+            sizes.ScalingAdjustment(new Vector2(100, 100), new Vector2(100, 100), new Vector2(80, 100), new Vector2(120, 100));
+            EngineLoop.RunFrame();
+
+            Assert.Equal(scale, sizes.CameraScale);
+        }
+
+        /// <summary>The canvas size manager on the shown canvas, sized between the top and bottom panels.</summary>
+        private CanvasContentSizeManager Sizes()
+        {
+            Manager<InstructionManager>();
+            CanvasContentSizeManager sizes = Manager<CanvasContentSizeManager>();
+            sizes.CanvasContentBackground = Child("Background").transform as RectTransform;
+            sizes.ProgrammingCanvas = scene.transform as RectTransform;
+            Child("TopPanel").tag = "TopPanel";
+            Child("BottomPanel").tag = "BottomPanel";
+            EngineLoop.RunFrame();
+            sizes.Initialize(Vector3.zero);
+            EngineLoop.RunFrame();
+            ShowCanvas(new ProgrammingCanvasModus("Robot"));
+            return sizes;
         }
 
         private T Manager<T>() where T : Component

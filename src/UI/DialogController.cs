@@ -506,9 +506,9 @@ namespace UI
 		public void DisplayResetBluetoothDialog(Action okAction, Action cancelAction)
 		{
 			logger.Info("ShowResetBluetooth");
-			// CurrentPanel is null when no dialog was ever opened, which would throw here. If a
-			// YesNo dialog is already on top, nothing is shown.
-			if (!(CurrentPanel
+			// CurrentPanel is null when no dialog was ever opened. If a YesNo dialog is already on
+			// top, nothing is shown.
+			if (CurrentPanel == null || !(CurrentPanel
 				.transform.GetComponentInChildren<BaseDialog>() is YesNoDialog))
 			{
 				// We need to close all dialogs before displaying this
@@ -563,12 +563,23 @@ namespace UI
 		/// <param name="doneAnimating">Done animating.</param>
 		public void CloseAllDialogs(bool animate = true, System.Action doneAnimating = null)
 		{
-			// Every panel gets the same doneAnimating, so it runs once per panel in the stack,
-			// including panels that already closed.
+			// With no panel open, closing is done at once.
+			if (activeDialogs.Count == 0)
+			{
+				if (doneAnimating != null)
+					doneAnimating();
+				return;
+			}
+			// Each panel that finishes closing empties the stack, so doneAnimating runs once: after
+			// the last animated panel, or after the first one without animation.
+			int closing = animate ? activeDialogs.Count : 1;
 			for (int i = 0; i < activeDialogs.Count; ++i)
 			{
 				DialogPanel dialogPanel = activeDialogs.ElementAt(i);
-				dialogPanel.CloseDialog(animate, doneAnimating, HideWebViewOnFullyClosed);
+				dialogPanel.CloseDialog(animate, () => {
+					if (--closing == 0 && doneAnimating != null)
+						doneAnimating();
+				}, HideWebViewOnFullyClosed);
 			}
 		}
 		

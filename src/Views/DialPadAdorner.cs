@@ -1,3 +1,4 @@
+using System.Globalization;
 using Model;
 using UnityEngine;
 using UnityEngine.UI;
@@ -99,12 +100,12 @@ namespace Views
         void UpdateParameterValue()
         {
             float value;
-            // The current separator is swapped for "." before parsing, so input like "1,5" under a
-            // comma culture parses as 1.5. Text that fails to parse leaves the parameter
+            // The current separator is swapped for "." and parsed invariantly, so input like "1,5"
+            // under a comma culture parses as 1.5. Text that fails to parse leaves the parameter
             // unchanged.
             if (float.TryParse(CombinedInput.Replace(
                     BuildConfigurationManager.Instance.CurrentCultureInfo.NumberFormat.NumberDecimalSeparator, "."), 
-                out value)) {
+                NumberStyles.Float, CultureInfo.InvariantCulture, out value)) {
                 bool inRange = true;
                 if (doRangeCheckMin && value < minValue)
                 {
@@ -161,7 +162,7 @@ namespace Views
 
             float value;
             // Keys that would make unparsable text, such as a second separator, are ignored.
-            if (!float.TryParse(possibleNewInput.Replace(BuildConfigurationManager.Instance.CurrentCultureInfo.NumberFormat.NumberDecimalSeparator, "."), out value))
+            if (!float.TryParse(possibleNewInput.Replace(BuildConfigurationManager.Instance.CurrentCultureInfo.NumberFormat.NumberDecimalSeparator, "."), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
             {
                 return;
             }

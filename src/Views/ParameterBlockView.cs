@@ -190,13 +190,14 @@ namespace Views
 
             // Maybe this is an input block that might need updating if some other input block has changed
             BlockDefs.FloatNumericParameterType floatParamType;
-            // Numeric parameters with a dependency may depend on this parameter, so they are
-            // redrawn now and not left until their own value changes.
+            // Numeric parameters that depend on this parameter are redrawn now and not left until
+            // their own value changes.
             foreach (IParameter parameter in this.Parameter.Instruction.ActiveMode.Parameters)
             {
                 floatParamType = parameter.Definition.ParameterType() as BlockDefs.FloatNumericParameterType;
                 // Skipping this view itself stops it from calling itself again without end.
-                if ((parameter != this.Parameter) && (floatParamType != null) && floatParamType.HasDependency() && parameter.View != null)
+                if ((parameter != this.Parameter) && (floatParamType != null) && floatParamType.HasDependency()
+                    && floatParamType.Dependency() == this.Parameter.Definition.ID() && parameter.View != null)
                 {
                     parameter.View.UpdateParameterDisplay();
                 }

@@ -220,6 +220,8 @@ namespace UI.Dialogs
             }
 
             type = DialogType.Copyright;
+            // The stored page was terms of use; copyright is loaded from its type.
+            webURLStackItem = null;
             Show();
         }
 
@@ -276,7 +278,7 @@ namespace UI.Dialogs
                     break;
             }
 
-            // A stack item's URL always wins over the URL built from the type.
+            // A stack item's URL wins over the URL built from the type.
             if (webURLStackItem != null)
             {
                 UniWebView.Load(webURLStackItem.WebURL);
