@@ -136,14 +136,20 @@ namespace Tests
             Assert.False(bm.IsPollingForEV3s);
         }
 
+        /// <summary>How many handlers of the notification center's event belong to the target.</summary>
+        private static int Handlers(string eventName, object target)
+        {
+            return ((Delegate)typeof(NotificationCenter).GetField(eventName,
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(NotificationCenter.Instance))
+                ?.GetInvocationList().Count(d => d.Target == target) ?? 0;
+        }
+
         [Fact]
         public void StoppedScansLeaveNoResetDialogHandlerBehind()
         {
             BluetoothManager bm = AppManager.Instance.BluetoothManager;
             bm.StopPollingForEV3s();
-            Func<int> handlers = () => ((Delegate)typeof(NotificationCenter).GetField("ScanForEV3sCouldNotBeStarted",
-                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(NotificationCenter.Instance))
-                ?.GetInvocationList().Count(d => d.Target == bm) ?? 0;
+            Func<int> handlers = () => Handlers("ScanForEV3sCouldNotBeStarted", bm);
             int before = handlers();
 
             for (int i = 0; i < 2; i++)
@@ -165,9 +171,7 @@ namespace Tests
             updater.enabled = true;
 
             NotificationCenter.Instance.OnModusEnter(hardwarePage);
-            int handlers = ((Delegate)typeof(NotificationCenter).GetField("PBrickConnected",
-                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(NotificationCenter.Instance))
-                .GetInvocationList().Count(d => d.Target == updater);
+            int handlers = Handlers("PBrickConnected", updater);
             NotificationCenter.Instance.OnModusLeave(hardwarePage);
             UnityEngine.Object.DestroyImmediate(updater.gameObject);
 
